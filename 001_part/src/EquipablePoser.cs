@@ -1,0 +1,28 @@
+using System;
+using System.Linq;
+using LanvaTor.Entities;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class EquipablePoser : MonoBehaviour
+{
+    [SerializeField]
+    private Dropdown gripDropdown;
+    [SerializeField]
+    private Animator poserAnimator;
+    
+    private void Start()
+    {
+        // fill dropdown menu with the given grip options from our mega list of options
+        gripDropdown.AddOptions(Enum.GetNames(typeof(LanvaTor.Required.Grip)).ToList());
+    }
+    
+    public void UpdateGripAnimation()
+    {
+        // Dropdown index is passed as the grip number, so option order must match the Grip enum
+        // order added in Start; values must be sequential from zero.
+        poserAnimator.SetInteger("grip", gripDropdown.value);
+        // Set the grip before firing the trigger so the transition reads the new value.
+        poserAnimator.SetTrigger("startSwitch");
+    }
+}

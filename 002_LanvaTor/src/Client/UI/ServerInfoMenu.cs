@@ -1,0 +1,20 @@
+using LanvaTor.Managers;
+using LanvaTor.Utility;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace LanvaTor.Client.UI
+{
+    public class ServerInfoMenu : Menu
+    {
+        [SerializeField] private Text infoText;
+
+        public override void Initialize(ShManager manager, params object[] args)
+        {
+            base.Initialize(manager, args);
+            // args[0] must be a string; a missing or non-string argument throws here.
+            var text= (string)args[0];
+            infoText.text = text;
+        }
+    }
+}

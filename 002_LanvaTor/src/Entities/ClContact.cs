@@ -1,0 +1,16 @@
+using UnityEngine;
+using UnityEngine.Audio;
+using LanvaTor.API;
+using LanvaTor.Client.Pictograms;
+using LanvaTor.Required;
+using LanvaTor.Utility.Networking;
+
+namespace LanvaTor.Entities
+{
+    /// <summary>
+    /// Client half of a contact explosion; it adds nothing.
+    /// </summary>
+    public class ClContact : ClExplosion
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using LanvaTor.Required;
+
+namespace LanvaTor.Entities
+{
+    public class ClHelo : ClAircraft
+    {
+    }
+}

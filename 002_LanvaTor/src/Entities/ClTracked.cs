@@ -1,0 +1,19 @@
+using UnityEngine;
+using UnityEngine.Audio;
+using LanvaTor.API;
+using LanvaTor.Collections;
+using LanvaTor.Managers;
+using LanvaTor.CraftSystem;
+using LanvaTor.Client.Buttons;
+using LanvaTor.Utility;
+using LanvaTor.Utility.Networking;
+
+namespace LanvaTor.Entities
+{
+    /// <summary>
+    /// Client half of a tracked vehicle; it adds nothing to ClWheeled.
+    /// </summary>
+    public class ClTracked : ClWheeled
+    {
+    }
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+using UnityEngine.AI;
+using UnityEngine.Audio;
+using UnityEngine.Rendering;
+using LanvaTor.API;
+using LanvaTor.LiteDB;
+using LanvaTor.Managers;
+using LanvaTor.Utility;
+using LanvaTor.Utility.Networking;
+using LanvaTor.Collections;
+using LanvaTor.Required;
+
+namespace LanvaTor.Entities
+{
+    /// <summary>
+    /// Explosion subtype; it adds nothing to ShExplosion.
+    /// </summary>
+    public class ShContact : ShExplosion
+    {
+    }
+}

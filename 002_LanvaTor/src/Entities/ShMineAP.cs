@@ -1,0 +1,15 @@
+using UnityEngine;
+
+using LanvaTor.Utility;
+using LanvaTor.Entities;
+using LanvaTor.Managers;
+
+namespace LanvaTor.Entities
+{
+    /// <summary>
+    /// Shared side of the anti-personnel mine; adds nothing to ShExplosion.
+    /// </summary>
+    public class ShMineAP : ShExplosion
+    {
+    }
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+using LanvaTor.Utility;
+using LanvaTor.Entities;
+using LanvaTor.Managers;
+using LanvaTor.API;
+using LanvaTor.CustomTypes;
+using LanvaTor.GameSource.Types;
+
+namespace LanvaTor.Entities
+{
+    /// <summary>
+    /// Server base for hitscan tools; adds nothing to SvUsable.
+    /// </summary>
+    public class SvHitscan : SvUsable
+    {
+    }
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+using LanvaTor.Utility;
+using LanvaTor.Entities;
+using LanvaTor.Managers;
+using LanvaTor.API;
+using LanvaTor.CustomTypes;
+using LanvaTor.GameSource.Types;
+
+namespace LanvaTor.Entities
+{
+    /// <summary>
+    /// Server side of the restraint; adds nothing to SvHitscan.
+    /// </summary>
+    public class SvRestraint : SvHitscan
+    {
+
+    }
+}

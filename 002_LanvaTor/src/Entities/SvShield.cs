@@ -1,0 +1,19 @@
+using UnityEngine;
+
+using LanvaTor.Utility;
+using LanvaTor.Entities;
+using LanvaTor.Managers;
+using LanvaTor.API;
+using LanvaTor.CustomTypes;
+using LanvaTor.GameSource.Types;
+
+namespace LanvaTor.Entities
+{
+    /// <summary>
+    /// Server side of a shield; adds nothing to SvEquipable.
+    /// </summary>
+    public class SvShield : SvEquipable
+    {
+
+    }
+}

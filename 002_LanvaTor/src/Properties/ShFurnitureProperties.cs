@@ -1,0 +1,60 @@
+using UnityEngine;
+using LanvaTor.Required;
+
+namespace LanvaTor.Properties
+{
+    /// <summary>
+    /// Shared furniture item settings; renaming a serialized field discards saved prefab values.
+    /// </summary>
+    public class ShFurnitureProperties : ShProperties
+    {
+        //Entity
+        public bool hasInventory;
+
+        //GameEntity
+        public bool shop;
+
+        //ActiveEntity
+        public Transform mainT;
+        public int value;
+        public Seat[] seats;
+        public float viewAngleLimit;
+        public Transform exitTransform;
+
+        //CombativeEntity
+        public ThrownEntity[] thrownEntities;
+        public int ammoMax;
+        public float fireDelay;
+        public AudioSource fireSound;
+        public GameObject hideInterior;
+        public Transform turretT;
+        public Transform barrelT;
+
+        //ItemReference
+        public string itemName;
+
+        //RestictedItem
+        public bool needItem;
+        public bool illegal;
+        public ShReference license;
+
+        //TransportableItem
+        public float weight;
+        public Grip grip;
+        public float moveSpeed;
+
+        //EquipableItem
+        public ShReference ammoItem;
+        /// <summary>
+        /// A byte, so only 0 to 255 can be entered.
+        /// </summary>
+        public byte burstSize;
+        public float useDelay;
+        public bool fireAnimation;
+        public AudioSource useSound;
+
+        //FurnitureItem
+        public ShReference placeableEntity;
+        public bool showInHand;
+    }
+}

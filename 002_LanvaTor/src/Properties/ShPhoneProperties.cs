@@ -1,0 +1,47 @@
+using UnityEngine;
+using LanvaTor.Required;
+
+namespace LanvaTor.Properties
+{
+	//Properties Attached to the Items Prefab, cannot use custom class
+	public class ShPhoneProperties : ShProperties
+	{
+        /// <summary>
+        /// Unity saves each public field on the prefab by its name, so renaming one drops the saved
+        /// value.
+        /// </summary>
+        public bool hasInventory;
+        public bool shop;
+        public Transform mainT;
+
+        public int value;
+        public Seat[] seats;
+        public float viewAngleLimit;
+        public Transform exitTransform;
+        public ThrownEntity[] thrownEntities;
+        public int ammoMax;
+        public float fireDelay;
+        public AudioSource fireSound;
+        public GameObject hideInterior;
+        public Transform turretT;
+        public Transform barrelT;
+
+        public string itemName;
+        public bool needItem;
+        public bool illegal;
+        public ShReference license;
+        public float weight;
+
+        public Grip grip;
+        public float moveSpeed;
+        public ShReference ammoItem;
+        /// <summary>
+        /// This is a byte, so a burst runs from 0 to 255. A larger size needs a wider type.
+        /// </summary>
+        public byte burstSize;
+        public float useDelay;
+        public bool fireAnimation;
+
+        public AudioSource useSound;
+    }
+}

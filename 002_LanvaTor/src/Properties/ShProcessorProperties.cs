@@ -1,0 +1,55 @@
+using UnityEngine;
+using LanvaTor.Required;
+
+namespace LanvaTor.Properties
+{
+    //Properties Attached to the Items Prefab, cannot use custom class
+    public class ShProcessorProperties : ShProperties
+    {
+        /// <summary>
+        /// Renaming a field drops the values that prefabs saved under it.
+        /// </summary>
+        public bool hasInventory;
+        public bool shop;
+        public Transform mainT;
+
+        public int value;
+        public Seat[] seats;
+        public float viewAngleLimit;
+        public Transform exitTransform;
+        public ThrownEntity[] thrownEntities;
+        public int ammoMax;
+        public float fireDelay;
+        public AudioSource fireSound;
+        public GameObject hideInterior;
+        public Transform turretT;
+        public Transform barrelT;
+
+        public string itemName;
+        public bool needItem;
+        public bool illegal;
+        public ShReference license;
+        public float weight;
+
+        public Grip grip;
+        public float moveSpeed;
+        public ShReference ammoItem;
+        /// <summary>
+        /// As a byte, this is limited to 0 to 255.
+        /// </summary>
+        public byte burstSize;
+        public float useDelay;
+        public bool fireAnimation;
+
+        public AudioSource useSound;
+
+        public ShReference placeableEntity;
+        public bool showInHand;
+
+        /// <summary>
+        /// Unity saves both arrays on the prefab, and either may have zero entries.
+        /// </summary>
+        public InventoryStruct[] input;
+        public InventoryStruct[] output;
+    }
+}

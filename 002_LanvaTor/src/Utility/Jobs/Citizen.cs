@@ -1,0 +1,18 @@
+using LanvaTor.Utility.AI;
+using UnityEngine;
+
+namespace LanvaTor.Utility.Jobs
+{
+    public class Citizen : Job
+    {
+        public override void ServerCoroutine()
+        {
+            // NPC-only check, with a 0.5% chance per tick, and only while the NPC is in its Normal
+            // state.
+            if (!player.isHuman && Random.value < 0.005f && player.IsMobile() && player.svPlayer.currentState.index == StateType.Normal)
+            {
+                player.svPlayer.TryFindInnocent();
+            }
+        }
+    }
+}

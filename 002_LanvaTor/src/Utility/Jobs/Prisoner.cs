@@ -1,0 +1,14 @@
+using LanvaTor.Required;
+using LanvaTor.Utility.AI;
+
+namespace LanvaTor.Utility.Jobs
+{
+    public class Prisoner : Job
+    {
+        public override void ResetJobAI()
+        {
+            // Always returns to Normal, ignoring the stop flag.
+            player.svPlayer.SetState(StateType.Normal);
+        }
+    }
+}
