@@ -1,0 +1,2 @@
+// Stands in for Unity (UnityEngine.Object).
+namespace UnityEngine { public class Object { } }
