@@ -191,4 +191,60 @@ namespace LanvaTor.Collections
         /// </summary>
         public V Current => Map.ElementAt(i1).Value.ElementAt(i2).Value;
     }
+
+    /// <summary>
+    /// The three-key walk of MultiDictionaryEnum: the innermost position moves first, then the
+    /// middle, then the outer one.
+    /// </summary>
+    public sealed class MultiDictionaryEnum<K1, K2, K3, V> : IEnumerator
+    {
+        public Dictionary<K1, Dictionary<K2, Dictionary<K3, V>>> Map { get; }
+
+        /// <summary>
+        /// Starts before the first innermost element (i3 = -1); Remove keeps no empty level, so
+        /// position 0 exists at every depth.
+        /// </summary>
+        private int i1;
+        private int i2;
+        private int i3 = -1;
+
+        public MultiDictionaryEnum(Dictionary<K1, Dictionary<K2, Dictionary<K3, V>>> map)
+        {
+            Map = map;
+        }
+
+        public bool MoveNext()
+        {
+            if (i1 >= Map.Count) return false;
+
+            i3++;
+
+            if (i3 >= Map.ElementAt(i1).Value.ElementAt(i2).Value.Count)
+            {
+                i3 = 0;
+                i2++;
+
+                if (i2 >= Map.ElementAt(i1).Value.Count)
+                {
+                    i2 = 0;
+                    i1++;
+
+                    if (i1 >= Map.Count) return false;
+                }
+            }
+
+            return true;
+        }
+
+        public void Reset()
+        {
+            i1 = 0;
+            i2 = 0;
+            i3 = -1;
+        }
+
+        object IEnumerator.Current => Current;
+
+        public V Current => Map.ElementAt(i1).Value.ElementAt(i2).Value.ElementAt(i3).Value;
+    }
 }

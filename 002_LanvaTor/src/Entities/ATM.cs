@@ -26,7 +26,7 @@ namespace LanvaTor.Entities
         protected void AccessATMAction()
         {
             // Only the entity ID is sent. The server decides what access means.
-            clManager.SendToServer(Channel.Reliable, (byte)PacketType.AccessATM, entity.ID);
+            clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.AccessATM, entity.ID);
         }
     }
 }

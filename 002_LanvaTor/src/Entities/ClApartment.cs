@@ -37,7 +37,7 @@ namespace LanvaTor.Entities
 
         protected void BuyApartmentAction()
         {
-            clManager.SendToServer(Channel.Reliable, (byte) EntityPacket.Buy, entity.ID);
+            clManager.SendToServer(Channel.Reliable, (byte) ReceiveOpcodes.BuyApartment, entity.ID);
         }
 
         protected bool PreviewTest()
@@ -55,7 +55,7 @@ namespace LanvaTor.Entities
         
         protected void SellApartmentAction()
         {
-            clManager.SendToServer(Channel.Reliable, (byte) EntityPacket.Sell, entity.ID);
+            clManager.SendToServer(Channel.Reliable, (byte) ReceiveOpcodes.SellApartment, entity.ID);
         }
     }
 }

@@ -1,4 +1,3 @@
-using LanvaTor.Client.Menus;
 using LanvaTor.Managers;
 using LanvaTor.Utility;
 using LanvaTor.Utility.Networking;
@@ -26,7 +25,7 @@ namespace LanvaTor.Entities
 		public void ConsumeAction()
 		{
 			// The server decides the effect; the client sends only the item index.
-			buttonInfo.myPlayer.clPlayer.clManager.SendToServer(Channel.Reliable, MsgType.Consume, buttonInfo.invItem.item.index);
+			buttonInfo.myPlayer.clPlayer.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.Consume, buttonInfo.invItem.item.index);
 		}
 	}
 }

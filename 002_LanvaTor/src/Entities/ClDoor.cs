@@ -22,7 +22,7 @@ namespace LanvaTor.Entities
 
         protected void EnterDoorAction()
         {
-            clManager.SendToServer(Channel.Reliable, (byte) EntityPacket.Enter, entity.ID);
+            clManager.SendToServer(Channel.Reliable, (byte) ReceiveOpcodes.EnterDoor, entity.ID);
         }
     }
 }

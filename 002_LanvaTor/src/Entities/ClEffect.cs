@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.Audio;
 using LanvaTor.API;
-using LanvaTor.Client.Pictograms;
 using LanvaTor.Required;
 using LanvaTor.Utility.Networking;
 

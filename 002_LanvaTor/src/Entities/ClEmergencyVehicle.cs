@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.Audio;
 using LanvaTor.API;
 using LanvaTor.Managers;
-using LanvaTor.CraftSystem;
 using LanvaTor.Client.Buttons;
 using LanvaTor.Utility;
 using LanvaTor.Utility.Callbacks;
@@ -26,7 +25,7 @@ namespace LanvaTor.Entities
     /// </summary>
     public class ClEmergencyVehicle : ClVehicle
     {
-        const byte sirenPacket = 51;
+        const byte sirenPacket = (byte)ReceiveOpcodes.SetSiren;
 
         [SerializeField]
         protected ShEmergencyVehicle emergencyVehicle;

@@ -1,4 +1,3 @@
-using LanvaTor.Client.Menus;
 using LanvaTor.Managers;
 using LanvaTor.Utility;
 using System.Collections.Generic;
@@ -41,12 +40,12 @@ namespace LanvaTor.Entities
 		
         protected void RemoveAction()
         {
-			clManager.SendToServer(Channel.Reliable, MsgType.Remove, entity.ID);
+			clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.RemoveEntity, entity.ID);
 		}
 
 		protected void BuyFurnitureAction()
 		{
-			buttonInfo.manager.clManager.SendToServer(Channel.Reliable, MsgType.PlaceZone, entity.index);
+			buttonInfo.manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.BuyFurniture, entity.index);
 			// The menu closes right away rather than waiting for the server's answer.
 			buttonInfo.manager.clManager.DestroyCurrentMenu();
 		}

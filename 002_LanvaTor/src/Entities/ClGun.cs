@@ -2,7 +2,6 @@ using LanvaTor.Utility;
 using LanvaTor.Entities;
 using LanvaTor.Managers;
 using LanvaTor.Utility.Networking;
-using LanvaTor.GameSource.Types;
 
 namespace LanvaTor.Entities
 {

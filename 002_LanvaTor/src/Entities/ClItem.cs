@@ -5,7 +5,6 @@ using UnityEngine.UI;
 
 using LanvaTor.Utility;
 using LanvaTor.Managers;
-using LanvaTor.GameSource.Types;
 using LanvaTor.Client.UI;
 using LanvaTor.Utility.Callbacks;
 using LanvaTor.Utility.Networking;
@@ -132,7 +131,7 @@ namespace LanvaTor.Entities
         protected void GetItemValueAction()
         {
             // The server looks up the value and replies; nothing is computed on the client.
-            buttonInfo.manager.clManager.SendToServer(Channel.Reliable, (byte)ClientSend.SellableValue, entity.index);
+            buttonInfo.manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.GetItemValue, entity.index);
         }
     }
 }

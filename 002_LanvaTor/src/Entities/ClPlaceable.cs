@@ -4,7 +4,6 @@ using LanvaTor.Utility.Networking;
 using System.Collections;
 using UnityEngine;
 using LanvaTor.Utility.AI;
-using LanvaTor.Client.Menus;
 using LanvaTor.Client;
 
 namespace LanvaTor.Entities 

@@ -1,4 +1,3 @@
-using LanvaTor.Client.Menus;
 using LanvaTor.Managers;
 using LanvaTor.Utility;
 using UnityEngine;
@@ -25,7 +24,7 @@ namespace LanvaTor.Entities {
 		
         protected void ProcessAction()
         {
-			clManager.SendToServer(Channel.Reliable, MsgType.Process, (byte)0, entity.ID);
+			clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.ProgressAction, (byte)0, entity.ID);
 		}
 
 	}

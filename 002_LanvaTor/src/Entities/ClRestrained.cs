@@ -3,7 +3,6 @@ using LanvaTor.Utility;
 using LanvaTor.Utility.Networking;
 using UnityEngine;
 using LanvaTor.Utility.AI;
-using LanvaTor.Client.Menus;
 using LanvaTor.Client;
 
 namespace LanvaTor.Entities {

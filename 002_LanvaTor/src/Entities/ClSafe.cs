@@ -27,7 +27,7 @@ namespace LanvaTor.Entities
         protected void RobAction()
         {
             // Robbing is a Seize request; the server decides what happens.
-            clManager.SendToServer(Channel.Reliable, (byte) EntityPacket.Seize, entity.ID);
+            clManager.SendToServer(Channel.Reliable, (byte) ReceiveOpcodes.Rob, entity.ID);
         }
     }
 }

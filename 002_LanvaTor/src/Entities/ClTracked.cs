@@ -3,7 +3,6 @@ using UnityEngine.Audio;
 using LanvaTor.API;
 using LanvaTor.Collections;
 using LanvaTor.Managers;
-using LanvaTor.CraftSystem;
 using LanvaTor.Client.Buttons;
 using LanvaTor.Utility;
 using LanvaTor.Utility.Networking;

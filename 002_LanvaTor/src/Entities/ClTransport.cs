@@ -58,19 +58,19 @@ namespace LanvaTor.Entities
 		protected override bool BuyEntityTest() => transport.state == 2;
 		protected void BuyEntityAction()
 		{
-			clManager.SendToServer(Channel.Reliable, ClPacket.BuyEntity, entity.ID);
+			clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.BuyTransport, entity.ID);
 		}
 
 		protected bool LockTest() => transport.state == 0 && transport.owner == clManager.myPlayer;
 		protected void LockAction()
 		{
-			clManager.SendToServer(Channel.Reliable, ClPacket.ToggleLock, entity.ID, true);
+			clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.TransportState, entity.ID, true);
 		}
 
 		protected bool UnlockTest() => transport.state == 1 && transport.owner == clManager.myPlayer;
 		protected void UnlockAction()
 		{
-			clManager.SendToServer(Channel.Reliable, ClPacket.ToggleLock, entity.ID, false);
+			clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.TransportState, entity.ID, false);
 		}
 
 		/// <summary>
@@ -80,7 +80,7 @@ namespace LanvaTor.Entities
 		protected bool LockpickTest() => transport.state != 0 && transport.owner != clManager.myPlayer && !transport.ActiveController() && !clManager.myPlayer.IsRestrained() && clManager.myPlayer.HasItem(transport.manager.lockpick.index);
 		protected void LockpickAction()
 		{
-			clManager.SendToServer(Channel.Reliable, ClPacket.PlayerKeyPress, (byte)KeyPress.Lockpick, entity.ID);
+			clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.ProgressAction, ProgressIndex.Lockpick, entity.ID);
 		}
 
 		/// <summary>
@@ -89,7 +89,7 @@ namespace LanvaTor.Entities
 		protected bool RepairTest() => !transport.IsDead() && transport.health < transport.maxStat && clManager.myPlayer.HasItem(transport.manager.toolkit.index);
 		protected void RepairAction()
 		{
-			clManager.SendToServer(Channel.Reliable, ClPacket.PlayerKeyPress, (byte)KeyPress.Repair, entity.ID);
+			clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.ProgressAction, ProgressIndex.Repair, entity.ID);
 		}
 
 		public void Explode()

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using LanvaTor.Utility;
 using LanvaTor.Client.UI;
 using LanvaTor.Entities;
-using LanvaTor.GameSource.Types;
 using LanvaTor.Managers;
 using LanvaTor.Utility.Networking;
 

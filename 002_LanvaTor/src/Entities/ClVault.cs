@@ -109,7 +109,7 @@ namespace LanvaTor.Entities
         protected void BombAction()
         {
             // Only a request. The server decides, and the effects come back through ClSetVault.
-            clManager.SendToServer(Channel.Reliable, (byte)49, (byte)1, vault.ID);
+            clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.ProgressAction, (byte)1, vault.ID);
         }
     }
 }

@@ -1,4 +1,3 @@
-using LanvaTor.Client.Menus;
 using LanvaTor.Managers;
 using LanvaTor.Utility;
 using LanvaTor.Utility.Networking;

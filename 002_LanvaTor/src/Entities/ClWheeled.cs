@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.Audio;
 using LanvaTor.API;
 using LanvaTor.Managers;
-using LanvaTor.CraftSystem;
 using LanvaTor.Client.Buttons;
 using LanvaTor.Utility;
 using LanvaTor.Utility.Networking;

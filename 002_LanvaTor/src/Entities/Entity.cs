@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using LanvaTor.API;
 using LanvaTor.Client.Buttons;
 using LanvaTor.Collections;
-using LanvaTor.GUI;
 using LanvaTor.Managers;
 using LanvaTor.Utility;
 using LanvaTor.Utility.Callbacks;
@@ -52,7 +51,7 @@ namespace LanvaTor.Entities
 
         protected void CollectAction()
         {
-            clManager.SendToServer(Channel.Reliable, (byte)PacketType.CollectAll, entity.ID);
+            clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.Collect, entity.ID);
         }
 
         protected virtual bool ShopTest()
@@ -67,7 +66,7 @@ namespace LanvaTor.Entities
 
         protected void ShopAction()
         {
-            clManager.SendToServer(Channel.Reliable, (byte)PacketType.OpenShop, entity.ID);
+            clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.Shop, entity.ID);
         }
 
         protected virtual bool ViewTest()
@@ -77,7 +76,7 @@ namespace LanvaTor.Entities
 
         protected void ViewAction()
         {
-            clManager.SendToServer(Channel.Reliable, (byte)PacketType.OpenStorage, entity.ID);
+            clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.View, entity.ID);
         }
 
         /// <summary>
@@ -91,7 +90,7 @@ namespace LanvaTor.Entities
 
         protected void GetEntityValueAction()
         {
-            clManager.SendToServer(Channel.Reliable, (byte)PacketType.GetEntityValue, entity.ID);
+            clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.GetEntityValue, entity.ID);
         }
 
         /// <summary>

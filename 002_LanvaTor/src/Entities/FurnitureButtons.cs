@@ -1,5 +1,4 @@
 using LanvaTor.Client.Buttons;
-using LanvaTor.Client.Menus;
 using LanvaTor.Managers;
 using LanvaTor.Utility;
 

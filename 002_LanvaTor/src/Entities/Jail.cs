@@ -53,7 +53,7 @@ namespace LanvaTor.Entities
                     // The crime is added before the job is reset, and the client is then told to
                     // reset its character.
                     insider.svPlayer.SvResetJob(false);
-                    insider.svPlayer.Send(SvSendType.Self, Channel.Reliable, (byte)PacketType.ResetCharacter);
+                    insider.svPlayer.Send(SvSendType.Self, Channel.Reliable, (byte)SendOpcodes.ResetCharacter);
                 }
             }
         }

@@ -1,6 +1,5 @@
 using LanvaTor.Client.Buttons;
 using LanvaTor.Collections;
-using LanvaTor.Controllers;
 using LanvaTor.Managers;
 using LanvaTor.Utility;
 using LanvaTor.Utility.Callbacks;
@@ -44,7 +43,7 @@ namespace LanvaTor.Entities
                 // other clients do not echo it back.
                 if (active && active.clPlayer.isMain)
                 {
-                    clManager.SendToServer(Channel.Reliable, (byte)PacketType.PlayAlert);
+                    clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.Horn);
                 }
             }
         }
@@ -60,7 +59,7 @@ namespace LanvaTor.Entities
 
         protected void MountAction()
         {
-            clManager.SendToServer(Channel.Reliable, (byte)PacketType.Mount, entity.ID);
+            clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.MountPrimary, entity.ID);
         }
 
         protected bool MountBackTest()
@@ -72,7 +71,7 @@ namespace LanvaTor.Entities
 
         protected void MountBackAction()
         {
-            clManager.SendToServer(Channel.Reliable, (byte)PacketType.BackSeat, entity.ID);
+            clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.MountBack, entity.ID);
         }
 
         public override void ClActivateEntity(MyReader reader)

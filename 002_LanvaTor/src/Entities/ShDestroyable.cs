@@ -4,6 +4,7 @@ using LanvaTor.Entities;
 using LanvaTor.Utility;
 using LanvaTor.Managers;
 using LanvaTor.API;
+using Events = LanvaTor.API.Events;
 
 namespace LanvaTor.Entities
 {

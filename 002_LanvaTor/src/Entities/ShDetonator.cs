@@ -5,7 +5,6 @@ using LanvaTor.Utility;
 using LanvaTor.Required;
 using LanvaTor.Managers;
 using LanvaTor.API;
-using LanvaTor.CustomTypes;
 using LanvaTor.Entities;
 
 namespace LanvaTor.Entities

@@ -3,15 +3,13 @@ using System.Linq;
 using System.Collections;
 using UnityEngine;
 using LanvaTor.Client;
-using LanvaTor.Client.States;
 using LanvaTor.Utility;
-using LanvaTor.Utility.Character;
 using LanvaTor.Managers;
 using LanvaTor.Server;
-using LanvaTor.Server.States;
 using LanvaTor.Utility.Jobs;
 using LanvaTor.Collections;
 using LanvaTor.Required;
+using LanvaTor.Utility.AI;
 
 namespace LanvaTor.Entities {
 	/// <summary>
@@ -137,7 +135,7 @@ namespace LanvaTor.Entities {
 					// when they hear a shot.
 					if (!shPlayer.isHuman && shPlayer.svPlayer.currentState.index == StateIndex.Restrained && shPlayer.job.info.groupIndex != GroupIndex.LawEnforcement)
 					{
-						shPlayer.svPlayer.SetState(StateIndex.Wanted);
+						shPlayer.svPlayer.SetState(StateIndex.Flee);
 					}
 				}
 			} 
@@ -289,7 +287,7 @@ namespace LanvaTor.Entities {
 				{
 					// Resends the real ammo count so a client that thinks it can fire is
 					// corrected.
-					owner.svPlayer.Send(SvSendType.Self, Channel.Reliable, MsgType.ShowGunInfo, owner.AmmoCount(this));
+					owner.svPlayer.Send(SvSendType.Self, Channel.Reliable, (byte)SendOpcodes.ShowGunInfo, owner.AmmoCount(this));
 				}
 			}
 			if(currentClip == 0 && Time.time > nextUsableTime)

@@ -5,7 +5,6 @@ using LanvaTor.Utility;
 using LanvaTor.Required;
 using LanvaTor.API;
 using LanvaTor.Utility.Networking;
-using LanvaTor.GameSource.Types;
 
 namespace LanvaTor.Entities
 {
@@ -43,7 +42,7 @@ namespace LanvaTor.Entities
                 if (manager.isClient)
                 {
                     if (owner.clPlayer.isMain)
-                        manager.clManager.SendToServer(Channel.Reliable, (byte)ClientSend.UseItem, owner.originT.rotation, destroyable.ID, currentBurst);
+                        manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.CheckHit, owner.originT.rotation, destroyable.ID, currentBurst);
                 }
                 else if (!owner.isHuman)
                 {

@@ -1,5 +1,4 @@
 using LanvaTor.Collections;
-using LanvaTor.Entities.AI;
 using LanvaTor.Managers;
 using LanvaTor.Server;
 using LanvaTor.Utility;

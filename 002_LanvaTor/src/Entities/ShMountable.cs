@@ -226,7 +226,7 @@ namespace LanvaTor.Entities
                                 }
                             }
                         }
-                        svMountable.Send(SvSendType.LocalOthers, Channel.Reliable, (byte) ClientPacket.MountFire,
+                        svMountable.Send(SvSendType.LocalOthers, Channel.Reliable, (byte) SendOpcodes.MountFire,
                             ID);
                     }
                     else
@@ -250,7 +250,7 @@ namespace LanvaTor.Entities
             {
                 // With no controller, ActiveController() returns null here.
                 ActiveController().svPlayer.Send(SvSendType.Self, Channel.Reliable,
-                    (byte) ServerPacket.MountAmmo,
+                    (byte) SendOpcodes.MountAmmo,
                     ammoCount);
             }
 

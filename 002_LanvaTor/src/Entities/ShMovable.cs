@@ -1,7 +1,7 @@
 using UnityEngine;
 using LanvaTor.API;
+using Events = LanvaTor.API.Events;
 using LanvaTor.Collections;
-using LanvaTor.LowLevel;
 using LanvaTor.Managers;
 using LanvaTor.Required;
 using LanvaTor.Server;

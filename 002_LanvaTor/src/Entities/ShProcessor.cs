@@ -25,7 +25,7 @@ namespace LanvaTor.Entities
 				// Input names with no matching item are skipped, not failed.
 				if (itemProperties && player.MyItemCount(itemProperties.index) < item.count)
 				{
-					player.svPlayer.Send(SvSendType.Self, Channel.Unsequenced, MsgType.Error, "Don't have enough " + itemProperties.itemName);
+					player.svPlayer.Send(SvSendType.Self, Channel.Unsequenced, (byte)SendOpcodes.Notification, "Don't have enough " + itemProperties.itemName);
 					return false;
 				}
 			}

@@ -44,7 +44,7 @@ namespace LanvaTor.Entities
 					}
 				} else
                 {
-					owner.svPlayer.Send(SvSendType.Self, Channel.Unsequenced, MsgType.Error, $"Throwable limit reached, reconnect to reset");
+					owner.svPlayer.Send(SvSendType.Self, Channel.Unsequenced, (byte)SendOpcodes.Notification, $"Throwable limit reached, reconnect to reset");
 				}
 				
 			}

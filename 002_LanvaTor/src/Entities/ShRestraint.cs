@@ -5,7 +5,6 @@ using LanvaTor.Utility;
 using LanvaTor.Required;
 using LanvaTor.API;
 using LanvaTor.Utility.Networking;
-using LanvaTor.GameSource.Types;
 using LanvaTor.Utility.Jobs;
 
 namespace LanvaTor.Entities

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Audio;
-using LanvaTor.Client.Pictograms;
 using LanvaTor.Required;
 using LanvaTor.Client.Buttons;
 using LanvaTor.Utility;

@@ -1,6 +1,5 @@
 using LanvaTor.Utility.Networking;
 using LanvaTor.Entities;
-using LanvaTor.Server.States;
 using System;
 using UnityEngine;
 using LanvaTor.Managers;

@@ -4,7 +4,6 @@ using UnityEngine.AI;
 using UnityEngine.Audio;
 using UnityEngine.Rendering;
 using LanvaTor.API;
-using LanvaTor.LiteDB;
 using LanvaTor.Managers;
 using LanvaTor.Utility;
 using LanvaTor.Utility.Networking;

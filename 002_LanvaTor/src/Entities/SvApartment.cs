@@ -37,7 +37,7 @@ namespace LanvaTor.Entities
 
             // Clients are told first with the same index and slot, so their copies line up with
             // the server's.
-            Send(SvSendType.All, Channel.Reliable, (byte) ServerPacket.CloneApartment, other.GetPlaceIndex(),
+            Send(SvSendType.All, Channel.Reliable, (byte) SendOpcodes.CloneApartment, other.GetPlaceIndex(),
                 cloneParentIndex, i);
 
             var clone = entity.manager.CloneInterior(apartment.svDoor.other.GetPlaceIndex(), cloneParentIndex, i);
@@ -45,7 +45,7 @@ namespace LanvaTor.Entities
             buyer.ownedApartments[apartment] = clone;
 
             // Only the buyer gets the unlock, carrying the index of the copy they own.
-            buyer.svPlayer.Send(SvSendType.Self, Channel.Reliable, (byte) EntityPacket.UnlockObject, entity.ID,
+            buyer.svPlayer.Send(SvSendType.Self, Channel.Reliable, (byte) SendOpcodes.UnlockObject, entity.ID,
                 cloneParentIndex);
 
             return clone;

@@ -5,28 +5,20 @@ using UnityEngine;
 using LanvaTor.Utility;
 using LanvaTor.Utility.AI;
 using LanvaTor.Utility.Jobs;
-using LanvaTor.Utility.VoiceLine;
 using LanvaTor.Managers;
 using LanvaTor.Entities;
-using LanvaTor.GameSource.Types;
 using LanvaTor.Required;
 using LanvaTor.Client;
 using LanvaTor.Collections;
 using LanvaTor.Client.UI;
 using UnityEngine.UI;
 using LanvaTor.Client.Buttons;
-using LanvaTor.Game;
-using LanvaTor.GameSource.Rules;
-using LanvaTor.Login;
 using LanvaTor.API;
 using LiteDB;
-using LanvaTor.Console;
 using System.Linq.Expressions;
 using Newtonsoft.Json.Bson;
 using Newtonsoft.Json;
 using Swan;
-using LanvaTor.Networking.AsyncTCP;
-using LanvaTor.CustomTypes;
 using LanvaTor.Utility.Networking;
 
 namespace LanvaTor.Entities
@@ -50,7 +42,7 @@ namespace LanvaTor.Entities
             // release does not detonate.
             if (entity && Time.time >= activateTime)
             {
-                Send(SvSendType.LocalOthers, Channel.Reliable, (byte)ServerSend.ThrownHit, physical.ID, physical.GetPosition(), physical.GetRotation());
+                Send(SvSendType.LocalOthers, Channel.Reliable, (byte)SendOpcodes.ThrownHit, physical.ID, physical.GetPosition(), physical.GetRotation());
 
                 entity.Destroy();
             }

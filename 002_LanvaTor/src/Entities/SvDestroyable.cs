@@ -5,6 +5,7 @@ using LanvaTor.Entities;
 using LanvaTor.Managers;
 using LanvaTor.Utility;
 using LanvaTor.API;
+using Events = LanvaTor.API.Events;
 using LanvaTor.Utility.AI;
 using LanvaTor.Required;
 using LanvaTor.Utility.Networking;
@@ -21,7 +22,7 @@ namespace LanvaTor.Entities
         [NonSerialized]
         public ShPlayer lastAttacker;
 
-        public virtual void Damage(DamageIndex damageIndex, float amount, ShPlayer attacker, Collider collider)
+        public virtual void Damage(DamageIndex damageIndex, float amount, ShPlayer attacker = null, Collider collider = null)
         {
             // Damage is passed to the OnDamage event, and those handlers decide the health change.
             GameSourceHandler.Call(Events.Destroyable.OnDamage, destroyable, damageIndex, amount, attacker, collider);
@@ -45,7 +46,7 @@ namespace LanvaTor.Entities
 
                 // Health is sent after ShDie so clients receive the value as it stands after
                 // death.
-                Send(SvSendType.Local, Channel.Reliable, (byte)ServerSend.DestroyableKillSelf, destroyable.ID, destroyable.health);
+                Send(SvSendType.Local, Channel.Reliable, (byte)SendOpcodes.UpdateHealth, destroyable.ID, destroyable.health);
             }
         }
     }

@@ -3,7 +3,6 @@ using UnityEngine.AI;
 using UnityEngine.Audio;
 using UnityEngine.Rendering;
 using LanvaTor.API;
-using LanvaTor.LiteDB;
 using LanvaTor.Managers;
 using LanvaTor.Utility;
 using LanvaTor.Utility.Networking;

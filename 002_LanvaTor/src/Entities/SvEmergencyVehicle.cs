@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.Audio;
 using LanvaTor.API;
 using LanvaTor.Managers;
-using LanvaTor.CraftSystem;
 using LanvaTor.Utility;
 using LanvaTor.Utility.Networking;
 

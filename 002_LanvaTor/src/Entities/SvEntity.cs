@@ -96,20 +96,20 @@ namespace LanvaTor.Entities
 				return true;
 			}
 
-			buyer.svPlayer.Send(SvSendType.Self, Channel.Unsequenced, (byte)ClientPacket.GameMessage, "Not enough funds");
+			buyer.svPlayer.Send(SvSendType.Self, Channel.Unsequenced, (byte)SendOpcodes.Notification, "Not enough funds");
 			return false;
 		}
 
 		public void SvRelocate(Transform t)
 		{
 			entity.SetTransform(t.position, t.rotation);
-			Send(SvSendType.Local, Channel.Reliable, (byte)ClientPacket.Relocate, entity.ID, t.position, t.rotation);
+			Send(SvSendType.Local, Channel.Reliable, (byte)SendOpcodes.Relocate, entity.ID, t.position, t.rotation);
 		}
 
 		public void SvRelocate(Vector3 position, Quaternion rotation)
 		{
 			entity.SetTransform(position, rotation);
-			Send(SvSendType.Local, Channel.Reliable, (byte)ClientPacket.Relocate, entity.ID, position, rotation);
+			Send(SvSendType.Local, Channel.Reliable, (byte)SendOpcodes.Relocate, entity.ID, position, rotation);
 		}
 
 		protected virtual void ActivateParameters()
@@ -121,7 +121,7 @@ namespace LanvaTor.Entities
 				activateArgs = new object[3];
 			}
 
-			activateArgs[0] = (byte)ClientPacket.ActivateEntity;
+			activateArgs[0] = (byte)SendOpcodes.ActivateEntity;
 			activateArgs[1] = entity.ID;
 			// Tells the client whether the entity is sector-tracked (true) or visible only to
 			// subscribers (false).
@@ -142,7 +142,7 @@ namespace LanvaTor.Entities
 		{
 			if (other != entity)
 			{
-				other.svEntity.Send(SvSendType.Self, Channel.Reliable, (byte)ClientPacket.DeactivateEntity, entity.ID);
+				other.svEntity.Send(SvSendType.Self, Channel.Reliable, (byte)SendOpcodes.DeactivateEntity, entity.ID);
 			}
 		}
 
@@ -150,7 +150,7 @@ namespace LanvaTor.Entities
 		{
 			object[] initializeArgs = null;
 			InitializeParameters(ref initializeArgs, false);
-			Send(SvSendType.AllOthers, Channel.Reliable, (byte)ClientPacket.AddEntity, initializeArgs);
+			Send(SvSendType.AllOthers, Channel.Reliable, (byte)SendOpcodes.AddEntity, initializeArgs);
 		}
 
 		public virtual void Initialize()
@@ -220,7 +220,7 @@ namespace LanvaTor.Entities
 			// the entity joins its subscribed set.
 			object[] initializeArgs = null;
 			InitializeParameters(ref initializeArgs, false);
-			player.svPlayer.Send(SvSendType.Self, Channel.Reliable, (byte)ClientPacket.AddEntity, initializeArgs);
+			player.svPlayer.Send(SvSendType.Self, Channel.Reliable, (byte)SendOpcodes.AddEntity, initializeArgs);
 
 			SendActivateToOther(player);
 			player.svPlayer.subscribedEntities.Add(entity);
@@ -232,7 +232,7 @@ namespace LanvaTor.Entities
 			// left unchanged; only this side of the link is dropped.
 			if (dispatch)
 			{
-				player.svPlayer.Send(SvSendType.Self, Channel.Reliable, (byte)ClientPacket.RemoveEntity, entity.ID);
+				player.svPlayer.Send(SvSendType.Self, Channel.Reliable, (byte)SendOpcodes.RemoveEntity, entity.ID);
 				player.svPlayer.subscribedEntities.Remove(entity);
 			}
 
@@ -361,7 +361,7 @@ namespace LanvaTor.Entities
 				// No deactivate packets are sent here; the RemoveEntity broadcast below covers
 				// every other player.
 				RemoveSectors(false);
-				Send(SvSendType.AllOthers, Channel.Reliable, (byte)ClientPacket.RemoveEntity, entity.ID);
+				Send(SvSendType.AllOthers, Channel.Reliable, (byte)SendOpcodes.RemoveEntity, entity.ID);
 
 				if (subscribers != null)
 				{
@@ -484,7 +484,7 @@ namespace LanvaTor.Entities
 		{
 			// Clients are sent the reset before the server moves the entity, so it goes to the
 			// players local to the old position.
-			Send(SvSendType.Local, Channel.Reliable, (byte)ClientPacket.ResetPosition, entity.ID, position, rotation, placeIndex);
+			Send(SvSendType.Local, Channel.Reliable, (byte)SendOpcodes.ResetPosition, entity.ID, position, rotation, placeIndex);
 			entity.Reset(position, rotation, SceneManager.Instance.places[placeIndex].mTransform);
 		}
 
@@ -633,12 +633,12 @@ namespace LanvaTor.Entities
 		{
 			customer.otherEntity = entity;
 			entity.viewers.Add(customer);
-			customer.svPlayer.Send(SvSendType.Self, Channel.Fragmented, (byte)ClientPacket.Shop, entity.ID, entity.SerializeShop());
+			customer.svPlayer.Send(SvSendType.Self, Channel.Fragmented, (byte)SendOpcodes.Shop, entity.ID, entity.SerializeShop());
 		}
 
 		public void SendGameMessage(string message)
 		{
-			Send(SvSendType.Self, Channel.Unsequenced, (byte)ClientPacket.GameMessage, message);
+			Send(SvSendType.Self, Channel.Unsequenced, (byte)SendOpcodes.Notification, message);
 		}
 
 		#region Send

@@ -4,8 +4,6 @@ using LanvaTor.Utility;
 using LanvaTor.Entities;
 using LanvaTor.Managers;
 using LanvaTor.API;
-using LanvaTor.CustomTypes;
-using LanvaTor.GameSource.Types;
 
 namespace LanvaTor.Entities
 {

@@ -3,7 +3,6 @@ using UnityEngine;
 using LanvaTor.Utility;
 using LanvaTor.Managers;
 using LanvaTor.API;
-using LanvaTor.CustomTypes;
 using LanvaTor.Entities;
 
 namespace LanvaTor.Entities

@@ -58,7 +58,7 @@ namespace LanvaTor.Entities
                 var driver = mountable.ActiveController();
                 if (driver)
                 {
-                    driver.svPlayer.Send(SvSendType.Self, Channel.Reliable, (byte) ServerPacket.MountAmmo,
+                    driver.svPlayer.Send(SvSendType.Self, Channel.Reliable, (byte) SendOpcodes.MountAmmo,
                         mountable.ammoCount);
                 }
             }

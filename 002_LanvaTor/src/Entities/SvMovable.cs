@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using LanvaTor.API;
+using Events = LanvaTor.API.Events;
 using LanvaTor.Managers;
 using LanvaTor.Server;
 using LanvaTor.Utility;
@@ -22,7 +23,7 @@ namespace LanvaTor.Entities
         protected WaypointType waypointType;
         public override WaypointType WaypointProperty { get { return waypointType; } }
 
-        public override void Damage(DamageIndex damageIndex, float amount, ShPlayer attacker, Collider collider)
+        public override void Damage(DamageIndex damageIndex, float amount, ShPlayer attacker = null, Collider collider = null)
         {
             GameSourceHandler.Call(Events.Movable.OnDamage
                 , movable, damageIndex, amount, attacker, collider);
@@ -31,7 +32,7 @@ namespace LanvaTor.Entities
         public override void Heal(float amount)
         {
             base.Heal(amount);
-            Send(SvSendType.Local, Channel.Reliable, ClPacket.Health, movable.ID, movable.health);
+            Send(SvSendType.Local, Channel.Reliable, (byte)SendOpcodes.UpdateHealth, movable.ID, movable.health);
         }
 
         public override float GetRespawnDelay()
@@ -144,7 +145,7 @@ namespace LanvaTor.Entities
             ShPlayer controller = mountable.ActiveController();
             // The controller is told to skip the teleport in its own control handling.
             if (controller)
-                controller.svPlayer.Send(SvSendType.Self, Channel.Reliable, ClPacket.TeleportControlIgnore, position);
+                controller.svPlayer.Send(SvSendType.Self, Channel.Reliable, (byte)SendOpcodes.TeleportControlIgnore, position);
         }
     }
 }

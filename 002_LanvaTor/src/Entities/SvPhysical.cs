@@ -6,7 +6,6 @@ using UnityEngine.AI;
 using UnityEngine.Audio;
 using UnityEngine.Rendering;
 using LanvaTor.API;
-using LanvaTor.LiteDB;
 using LanvaTor.Managers;
 using LanvaTor.Utility;
 using LanvaTor.Utility.Networking;
@@ -21,8 +20,8 @@ namespace LanvaTor.Entities
     /// </summary>
     public class SvPhysical : SvDestroyable
     {
-        const byte forcePacket = 51;
-        const byte entityStatePacket = 83;
+        const byte forcePacket = (byte)SendOpcodes.Force;
+        const byte entityStatePacket = (byte)SendOpcodes.EntityState;
 
         public ShPhysical physical;
 

@@ -2,7 +2,6 @@ using LanvaTor.Utility;
 using LanvaTor.API;
 using LanvaTor.Collections;
 using LanvaTor.Managers;
-using LanvaTor.Utility.Events;
 using LanvaTor.Utility.Networking;
 using UnityEngine;
 

@@ -27,7 +27,7 @@ namespace LanvaTor.Entities
         {
             scalable.GetPositionT().localScale = scale;
             // The sender already applied the scale locally, so only the others are told.
-            Send(SvSendType.AllOthers, Channel.Reliable, (byte) ClientPacket.AssignScale, scalable.ID, scale);
+            Send(SvSendType.AllOthers, Channel.Reliable, (byte) SendOpcodes.AssignScale, scalable.ID, scale);
         }
     }
 }

@@ -50,7 +50,7 @@ namespace LanvaTor.Entities
             territory.ownerIndex = owner;
             territory.attackerIndex = attacker;
 
-            Send(SvSendType.LocalOthers, Channel.Reliable, (byte)ClientPacket.SetTerritory, entity.ID, (int)owner, (int)attacker);
+            Send(SvSendType.LocalOthers, Channel.Reliable, (byte)SendOpcodes.SetTerritory, entity.ID, (int)owner, (int)attacker);
         }
 
         public void StartGangWar(JobIndex attackerJob)
@@ -86,7 +86,7 @@ namespace LanvaTor.Entities
 
         public void SendTerritoryStats()
         {
-            Send(SvSendType.All, Channel.Reliable, (byte)ClientPacket.TerritoryStats, defenderLimit - defendersKilled, attackerLimit - attackersKilled, (int)(endTime - Time.time));
+            Send(SvSendType.All, Channel.Reliable, (byte)SendOpcodes.TerritoryStats, defenderLimit - defendersKilled, attackerLimit - attackersKilled, (int)(endTime - Time.time));
         }
 
         public void EndGangWar(JobIndex owner)

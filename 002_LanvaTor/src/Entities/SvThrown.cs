@@ -3,7 +3,6 @@ using UnityEngine;
 using LanvaTor.Managers;
 using LanvaTor.Utility;
 using LanvaTor.Entities;
-using LanvaTor.GameSource.Types;
 
 namespace LanvaTor.Entities
 {

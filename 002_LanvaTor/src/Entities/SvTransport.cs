@@ -6,7 +6,6 @@ using UnityEngine.AI;
 using UnityEngine.Audio;
 using UnityEngine.Rendering;
 using LanvaTor.API;
-using LanvaTor.LiteDB;
 using LanvaTor.Managers;
 using LanvaTor.Utility;
 using LanvaTor.Utility.Networking;
@@ -21,9 +20,9 @@ namespace LanvaTor.Entities
     /// </summary>
     public class SvTransport : SvMovable
     {
-        const byte transportStatePacket = 27;
-        const byte transportOwnerPacket = 28;
-        const byte destroyEffectPacket = 55;
+        const byte transportStatePacket = (byte)SendOpcodes.TransportState;
+        const byte transportOwnerPacket = (byte)SendOpcodes.TransportOwner;
+        const byte destroyEffectPacket = (byte)SendOpcodes.DestroyEffect;
 
         public ShTransport transport;
 

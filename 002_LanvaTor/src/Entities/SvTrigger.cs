@@ -72,7 +72,7 @@ namespace LanvaTor.Entities
             trigger.color = color;
             // Stored on the server first so clients joining later get it through the initialize
             // arguments.
-            Send(SvSendType.AllOthers, Channel.Reliable, (byte) ClientPacket.AssignColor, trigger.ID, color);
+            Send(SvSendType.AllOthers, Channel.Reliable, (byte) SendOpcodes.AssignColor, trigger.ID, color);
         }
     }
 }

@@ -47,7 +47,7 @@ namespace LanvaTor.Entities
             }
 
             // Sent to every state, including 1 on reset, so clients stop the alarm too.
-            Send(SvSendType.LocalOthers, Channel.Reliable, (byte)66, vault.ID, setting);
+            Send(SvSendType.LocalOthers, Channel.Reliable, (byte)SendOpcodes.SetVault, vault.ID, setting);
         }
 
         private IEnumerator BombVault()

@@ -1,4 +1,5 @@
 using LanvaTor.API;
+using Events = LanvaTor.API.Events;
 using LanvaTor.Managers;
 using LanvaTor.Utility;
 using Microsoft.Win32.SafeHandles;
@@ -144,7 +145,8 @@ namespace LanvaTor.GameConsole
         /// </summary>
         private void Update()
         {
-            if (Console.KeyAvailable)
+            // Keys can only be read from a console; .NET throws where input is redirected.
+            if (!Console.IsInputRedirected && Console.KeyAvailable)
             {
                 var pressedKey = Console.ReadKey();
 

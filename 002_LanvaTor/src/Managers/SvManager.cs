@@ -1,4 +1,5 @@
 using LanvaTor.API;
+using Events = LanvaTor.API.Events;
 using LanvaTor.Collections;
 using LanvaTor.Entities;
 using LanvaTor.GameConsole;
@@ -27,6 +28,7 @@ using System.Linq;
 using System.Threading;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
+using Host = ENet.Host;
 using Event = ENet.Event;
 
 namespace LanvaTor.Managers
@@ -215,7 +217,7 @@ namespace LanvaTor.Managers
 
         public void SvCustomEnvironmentPacket()
         {
-            SendToAll(PacketFlags.Reliable, (byte)SendOpcodes.Environment, EnvironmentData());
+            SendToAll(PacketFlags.Reliable, (byte)SendOpcodes.Environment, EnvironmentData()[1..]);
             // Marks the environment as custom, so it no longer follows the default cycle.
             MonoBehaviourSingleton<SceneManager>.Instance.defaultEnvironment = false;
         }
@@ -1266,7 +1268,7 @@ namespace LanvaTor.Managers
                 return;
             }
 
-            SendToMaster((byte)2, serverDescription);
+            SendToMaster(MasterPacket.ServerDescription, serverDescription);
         }
 
         private void SetupSteam()
@@ -1372,7 +1374,7 @@ namespace LanvaTor.Managers
                 {
                     case ENet.EventType.Connect:
                         // Opcode 0 sends the full listing as JSON each time the master connects.
-                        SendToMaster((byte)0, JsonConvert.SerializeObject(new ServerData()
+                        SendToMaster(MasterPacket.Info, JsonConvert.SerializeObject(new ServerData()
                         {
                             Name = settings.serverName,
                             ServerVersion = manager.Version,
@@ -1434,7 +1436,7 @@ namespace LanvaTor.Managers
             playerCount = connectedPlayers.Count;
             // Opcode 1 carries the steamIDs of all connected players as a JSON array. playerCount
             // records what was sent.
-            SendToMaster((byte)1, JsonConvert.SerializeObject(connectedPlayers.Select(x => x.Value.steamID)));
+            SendToMaster(MasterPacket.PlayerCount, JsonConvert.SerializeObject(connectedPlayers.Select(x => x.Value.steamID)));
         }
         public void LoadSavedPlayer(User playerData, AuthData authData, ConnectData connectData)
         {
@@ -1487,7 +1489,7 @@ namespace LanvaTor.Managers
 
             // Reached when the saved skin index has no prefab or instantiation fails. The client
             // is told its user data is unusable.
-            Disconnect(authData.connection, DisconnectReason.UserData);
+            Disconnect(authData.connection, DisconnectTypes.UserData);
         }
         public void AddNewPlayer(AuthData authData, ConnectData connectData)
         {
@@ -1513,7 +1515,7 @@ namespace LanvaTor.Managers
 
             player.svPlayer.SetInitialWearables();
 
-            player.svPlayer.SvSetJob(player.jobs[JobType.Unemployed], false, false);
+            player.svPlayer.SvSetJob(player.jobs[JobIndex.Citizen], false, false);
             // New characters are paid from the Treasury: 100000 in test builds, 1000 otherwise.
             player.TransferMoney(ShManager.Treasury, StartMoney, true);
         }
@@ -1678,7 +1680,7 @@ namespace LanvaTor.Managers
             {
                 Debug.Log("[SVR] Incompatible version connecting from: " + authData.steamID + " " +
                           authData.connection.IP);
-                Disconnect(authData.connection, DisconnectReason.Version);
+                Disconnect(authData.connection, DisconnectTypes.Incompatible);
                 return;
             }
 
@@ -1706,7 +1708,7 @@ namespace LanvaTor.Managers
                 {
                     Debug.Log("[SVR] Existing SteamID on server: " + authData.steamID + " " +
                               authData.connection.IP);
-                    Disconnect(authData.connection, DisconnectReason.Login);
+                    Disconnect(authData.connection, DisconnectTypes.Authentication);
                     return;
                 }
             }
@@ -1731,7 +1733,7 @@ namespace LanvaTor.Managers
                 if (authData.connection.State != PeerState.Connected)
                 {
                     Debug.Log("[SVR] Peer already disconnected: " + authData.steamID);
-                    Disconnect(authData.connection, DisconnectReason.Unknown);
+                    Disconnect(authData.connection, DisconnectTypes.Unknown);
                     return;
                 }
 
@@ -1744,7 +1746,7 @@ namespace LanvaTor.Managers
                 {
                     Debug.Log("[SVR] Exception on Authentication: " + ex.ToString() + " " + authData.steamID +
                               " " + authData.connection.IP);
-                    Disconnect(authData.connection, DisconnectReason.Login);
+                    Disconnect(authData.connection, DisconnectTypes.Authentication);
                     return;
                 }
 
@@ -1753,7 +1755,7 @@ namespace LanvaTor.Managers
                 {
                     Debug.Log("[SVR] Authentication response.params not found: " + authData.steamID + " " +
                               authData.connection.IP);
-                    Disconnect(authData.connection, DisconnectReason.Login);
+                    Disconnect(authData.connection, DisconnectTypes.Authentication);
                     return;
                 }
 
@@ -1762,7 +1764,7 @@ namespace LanvaTor.Managers
                 {
                     Debug.Log("[SVR] Authentication result not found: " + authData.steamID + " " +
                               authData.connection.IP);
-                    Disconnect(authData.connection, DisconnectReason.Login);
+                    Disconnect(authData.connection, DisconnectTypes.Authentication);
                     return;
                 }
 
@@ -1772,7 +1774,7 @@ namespace LanvaTor.Managers
                 {
                     Debug.Log("[SVR] Authentication result is: " + resultString + " " + authData.steamID +
                               " " + authData.connection.IP);
-                    Disconnect(authData.connection, DisconnectReason.Login);
+                    Disconnect(authData.connection, DisconnectTypes.Authentication);
                     return;
                 }
 
@@ -1783,7 +1785,7 @@ namespace LanvaTor.Managers
                 {
                     Debug.Log("[SVR] SteamID discrepancy detected: " + authData.steamID + " " +
                               authData.connection.IP);
-                    Disconnect(authData.connection, DisconnectReason.Login);
+                    Disconnect(authData.connection, DisconnectTypes.Authentication);
                     return;
                 }
 
@@ -1792,7 +1794,7 @@ namespace LanvaTor.Managers
             }).Catch(ex =>
             {
                 Debug.LogError($"[SVR] Authentication error: {ex.Message}");
-                Disconnect(authData.connection, DisconnectReason.Login);
+                Disconnect(authData.connection, DisconnectTypes.Authentication);
             });
         }
 
@@ -1942,7 +1944,7 @@ namespace LanvaTor.Managers
                         // limit, is refused before any state is recorded for it.
                         if (connections.Contains(@event.Peer.ID) || recentConnections.OverLimit(@event.Peer.IP))
                         {
-                            Disconnect(@event.Peer, DisconnectReason.UserData);
+                            Disconnect(@event.Peer, DisconnectTypes.UserData);
                             break;
                         }
 
@@ -1950,7 +1952,7 @@ namespace LanvaTor.Managers
                         // a kick vote, is turned away with the Kicked reason.
                         if (kickedConnections.OverLimit(@event.Peer.IP))
                         {
-                            Disconnect(@event.Peer, DisconnectReason.Kicked);
+                            Disconnect(@event.Peer, DisconnectTypes.Kicked);
                             break;
                         }
 
@@ -2033,7 +2035,7 @@ namespace LanvaTor.Managers
             // The IP is recorded before disconnecting so the Connect check above turns away an
             // immediate reconnect.
             kickedConnections.Add(connection.IP);
-            Disconnect(connection, DisconnectReason.Kicked);
+            Disconnect(connection, DisconnectTypes.Kicked);
         }
 
         public void Disconnect(Peer connection, uint data)

@@ -22,5 +22,6 @@ namespace LanvaTor.Utility
         public const byte Murder = 13;
         public const byte NoLicense = 14;
         public const byte Trespassing = 15;
+        public const byte Escaping = 16;
     }
 }

@@ -2,25 +2,18 @@ using System;
 using LanvaTor.Client;
 using LanvaTor.Collections;
 using LanvaTor.Entities;
-using LanvaTor.LiteDB;
-using LanvaTor.LiteDB.Shared;
 using LanvaTor.Managers;
 using LanvaTor.Prefabs;
 using LanvaTor.Required;
-using LanvaTor.AI;
 using LanvaTor.Client.Builder;
 using UnityEngine;
 using System.Collections.Generic;
 using Unity.Jobs;
 using Unity.Collections;
 using UnityEngine.Jobs;
-using LanvaTor.Configuration;
-using LanvaTor.Client.Utility;
 using LanvaTor.Utility.Networking;
 using LanvaTor.API;
-using LanvaTor.HttpModules;
 using ENet;
-using LanvaTor.LiteDB.SetData;
 
 namespace LanvaTor.Utility
 {
@@ -43,7 +36,7 @@ namespace LanvaTor.Utility
             // The open menu is closed before the call packet is sent, whether or not the server
             // accepts it.
             manager.clManager.DestroyCurrentMenu();
-            manager.clManager.SendToServer(Channel.Reliable, (byte)ClPacket.Call, callIndex);
+            manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.SendCall, callIndex);
         }
     }
 
@@ -65,7 +58,7 @@ namespace LanvaTor.Utility
 
         public void RequestAdd()
         {
-            manager.clManager.SendToServer(Channel.Reliable, (byte)ClPacket.RequestItem, index);
+            manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.RequestAdd, index);
         }
     }
 

@@ -110,15 +110,15 @@ namespace LanvaTor.Client.Buttons
         /// Vote kick sends an extra byte before the player ID. Restrain, teleport and remove job
         /// send only the ID.
         /// </summary>
-        protected void VoteKickAction() { buttonInfo.manager.clManager.SendToServer(Channel.Reliable, (byte)53, (byte)1, playerInfo.player.ID); }
+        protected void VoteKickAction() { buttonInfo.manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.StartVote, (byte)1, playerInfo.player.ID); }
         /// <summary>
         /// Kick and ban open a further menu instead of messaging the server from here.
         /// </summary>
         protected void KickAction() { buttonInfo.manager.clManager.ShowPlayerKickMenu(playerInfo.player); }
         protected void BanAction() { buttonInfo.manager.clManager.ShowPlayerBanMenu(playerInfo.player); }
-        protected void RestrainAction() { buttonInfo.manager.clManager.SendToServer(Channel.Reliable, (byte)65, playerInfo.player.ID); }
-        protected void TeleportAction() { buttonInfo.manager.clManager.SendToServer(Channel.Reliable, (byte)66, playerInfo.player.ID); }
-        protected void RemoveJobAction() { buttonInfo.manager.clManager.SendToServer(Channel.Reliable, (byte)67, playerInfo.player.ID); }
+        protected void RestrainAction() { buttonInfo.manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.Restrain, playerInfo.player.ID); }
+        protected void TeleportAction() { buttonInfo.manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.Teleport, playerInfo.player.ID); }
+        protected void RemoveJobAction() { buttonInfo.manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.RemoveJob, playerInfo.player.ID); }
 
         #endregion
 

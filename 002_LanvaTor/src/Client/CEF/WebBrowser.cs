@@ -326,7 +326,7 @@ namespace LanvaTor.Client.CEF
             }
 
             // Keys
-            if (clManager.typingState == ClManager.TypingState.None)
+            if (clManager.typingState == TypingState.None)
             {
                 foreach (KeyCode keyCode in Util.keyCodes)
                 {
@@ -419,7 +419,7 @@ namespace LanvaTor.Client.CEF
                             break;
 
                         case ClientEventType.EXECUTE_SERVER:
-                            clManager?.SendToServer(PacketFlags.Reliable, (byte)81, eventParams.arg1, eventParams.arg2);
+                            clManager?.SendToServer(PacketFlags.Reliable, (byte)Utility.Networking.ReceiveOpcodes.TriggerEvent, eventParams.arg1, eventParams.arg2);
                             break;
 
                         case ClientEventType.ENABLE_CURSOR:

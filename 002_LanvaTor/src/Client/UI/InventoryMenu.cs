@@ -169,7 +169,7 @@ namespace LanvaTor.Client.UI
         {
             // Only CloseMenu tells the server; a direct DestroyMenu sends no InventoryClose
             // packet.
-            manager.clManager.SendToServer(Channel.Reliable, (byte)ClPacket.InventoryClose);
+            manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.StopInventory);
             base.CloseMenu();
         }
 

@@ -29,7 +29,7 @@ namespace LanvaTor.Client.UI
             }
 
             // The packet carries no arguments.
-            manager.clManager.SendToServer(Channel.Reliable, (byte)ClPacket.Suicide);
+            manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.Suicide);
         }
 
         public void Controls()

@@ -13,7 +13,7 @@ namespace LanvaTor.Client.UI
         public void Ban()
         {
             // Sends the target's ID and the reason text, which may be empty; the menu stays open.
-            manager.clManager.SendToServer(Channel.Reliable, (byte)ClPacket.Ban, targetPlayer.ID, reasonInput.text);
+            manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.Ban, targetPlayer.ID, reasonInput.text);
         }
     }
 }

@@ -13,7 +13,7 @@ namespace LanvaTor.Client.UI
         public void Kick()
         {
             // Sends the target's ID and the reason text, which may be empty; the menu stays open.
-            manager.clManager.SendToServer(Channel.Reliable, (byte)ClPacket.Kick, targetPlayer.ID, reasonInput.text);
+            manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.Kick, targetPlayer.ID, reasonInput.text);
         }
     }
 }

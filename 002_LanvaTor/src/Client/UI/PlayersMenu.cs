@@ -37,7 +37,7 @@ namespace LanvaTor.Client.UI
         /// </summary>
         public void ServerInfo()
         {
-            manager.clManager.SendToServer(Channel.Reliable, (byte)ClPacket.ServerInfo);
+            manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.RequestServerInfo);
             DestroyMenu();
         }
 

@@ -21,12 +21,12 @@ namespace LanvaTor.Client.UI
         {
             // Giving and taking share the first byte and differ only in the second, both on the
             // reliable channel.
-            manager.clManager.SendToServer(Channel.Reliable, (byte)6, (byte)5, index, amount);
+            manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.TransferShop, (byte)5, index, amount);
         }
 
         public override void TakeAmount(int index, int amount)
         {
-            manager.clManager.SendToServer(Channel.Reliable, (byte)6, (byte)6, index, amount);
+            manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.TransferShop, (byte)6, index, amount);
         }
     }
 }

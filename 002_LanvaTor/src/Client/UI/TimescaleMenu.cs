@@ -13,7 +13,7 @@ namespace LanvaTor.Client.UI
             // The parsed value is sent as-is. The menu closes right after sending, without waiting
             // for any reply.
             var timescale = inputField.text.TryParseFloat();
-            manager.clManager.SendToServer(Channel.Reliable, (byte)62, timescale);
+            manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.Timescale, timescale);
             DestroyMenu();
         }
     }

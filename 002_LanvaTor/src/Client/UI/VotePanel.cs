@@ -46,7 +46,7 @@ namespace LanvaTor.Client.UI
 
         public void VoteYes()
         {
-            manager.clManager.SendToServer(Channel.Reliable, (byte)CoreClientToServer.VoteYes);
+            manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.VoteYes);
             // Both buttons are disabled after any vote, so a click sends at most one vote.
             yesButton.interactable = false;
             noButton.interactable = false;
@@ -54,7 +54,7 @@ namespace LanvaTor.Client.UI
 
         public void VoteNo()
         {
-            manager.clManager.SendToServer(Channel.Reliable, (byte)CoreClientToServer.VoteNo);
+            manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.VoteNo);
             yesButton.interactable = false;
             noButton.interactable = false;
         }

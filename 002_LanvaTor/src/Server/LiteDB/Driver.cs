@@ -21,8 +21,8 @@ namespace LanvaTor.Server.LiteDB
         public static string Version { get; } = "1.01";
 
         public LiteDatabase LiteDB { get; set; }
-        public LiteCollection<User> Users { get; set; }
-        public LiteCollection<Setting> Settings { get; set; }
+        public ILiteCollection<User> Users { get; set; }
+        public ILiteCollection<Setting> Settings { get; set; }
 
         private SvManager SvManager { get; set; }
 

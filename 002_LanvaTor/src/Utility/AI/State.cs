@@ -110,7 +110,7 @@ namespace LanvaTor.Utility.AI
                     }
                     else
                     {
-                        player.svPlayer.SetState((int)AIState.Unstuck);
+                        player.svPlayer.SetState((int)StateIndex.Unstuck);
                         return false;
                     }
                 }

@@ -1,7 +1,5 @@
 using LanvaTor.Client.Builder;
-using LanvaTor.Controllers;
 using LanvaTor.Entities;
-using LanvaTor.LiteDB;
 using LanvaTor.Required;
 using UnityEngine;
 

@@ -9,7 +9,7 @@ namespace LanvaTor.Utility.Jobs
         {
             // NPC-only check, with a 1% chance per tick, and only while the NPC is in its Normal
             // state.
-            if (!player.isHuman && Random.value < 0.01f && player.IsMobile() && player.svPlayer.currentState.index == StateType.Normal)
+            if (!player.isHuman && Random.value < 0.01f && player.IsMobile() && player.svPlayer.currentState.index == StateIndex.Waypoint)
             {
                 player.svPlayer.TryFindVictim();
             }

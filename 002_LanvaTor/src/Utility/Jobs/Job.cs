@@ -43,11 +43,11 @@ namespace LanvaTor.Utility.Jobs
             // Players flagged to stop go idle instead of returning to their normal routine.
             if (player.svPlayer.stop)
             {
-                player.svPlayer.SetState(StateType.Idle);
+                player.svPlayer.SetState(StateIndex.Stop);
             }
             else
             {
-                player.svPlayer.SetState(StateType.Normal);
+                player.svPlayer.SetState(StateIndex.Waypoint);
             }
         }
 
@@ -71,7 +71,7 @@ namespace LanvaTor.Utility.Jobs
             if (spawner && spawner.IsOutside() && spawner.wantedLevel >= info.attackLevel && Random.value < spawner.wantedNormalized && player.DistanceSqr(spawner) < 51200f)
             {
                 player.svPlayer.targetEntity = spawner;
-                if (player.svPlayer.SetState(StateType.Combat))
+                if (player.svPlayer.SetState(StateIndex.Attack))
                 {
                     return true;
                 }

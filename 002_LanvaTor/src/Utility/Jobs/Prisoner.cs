@@ -8,7 +8,7 @@ namespace LanvaTor.Utility.Jobs
         public override void ResetJobAI()
         {
             // Always returns to Normal, ignoring the stop flag.
-            player.svPlayer.SetState(StateType.Normal);
+            player.svPlayer.SetState(StateIndex.Waypoint);
         }
     }
 }

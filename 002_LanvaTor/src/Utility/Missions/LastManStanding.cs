@@ -21,7 +21,7 @@ namespace LanvaTor.Utility.Missions
             lastCount = count;
             foreach (Entities.ShPlayer player in manager.svManager.missionPlayers)
             {
-                player.svPlayer.Send(SvSendType.Self, Channel.Reliable, (byte)SvPacket.MissionCount, count);
+                player.svPlayer.Send(SvSendType.Self, Channel.Reliable, (byte)SendOpcodes.MissionCount, count);
             }
         }
 
@@ -48,7 +48,7 @@ namespace LanvaTor.Utility.Missions
             // iterating over it would invalidate the enumerator.
             foreach (Entities.ShPlayer player in removePlayers)
             {
-                player.svPlayer.Send(SvSendType.Self, Channel.Reliable, (byte)SvPacket.MissionCount, 0);
+                player.svPlayer.Send(SvSendType.Self, Channel.Reliable, (byte)SendOpcodes.MissionCount, 0);
                 manager.svManager.missionPlayers.Remove(player);
             }
             if (manager.svManager.missionPlayers.Count != lastCount)
@@ -59,7 +59,7 @@ namespace LanvaTor.Utility.Missions
                 {
                     foreach (Entities.ShPlayer player in manager.svManager.missionPlayers)
                     {
-                        player.svEntity.Send(SvSendType.All, Channel.Unsequenced, (byte)SvPacket.ChatLocal, player.username + " has won " + name);
+                        player.svEntity.Send(SvSendType.All, Channel.Unsequenced, (byte)SendOpcodes.LocalChatMessage, player.username + " has won " + name);
                         player.TransferMoney(1, 3000, true);
                         break;
                     }

@@ -31,7 +31,7 @@ namespace LanvaTor.Utility.Missions
         {
             // Asks the server to start a vote for this mission, identified by its index, and then
             // closes the open menu.
-            manager.clManager.SendToServer(Channel.Reliable, (byte)ClPacket.StartVote, (byte)0, index);
+            manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.StartVote, (byte)0, index);
             manager.clManager.DestroyCurrentMenu();
         }
 

@@ -103,7 +103,7 @@ namespace LanvaTor.Utility.Missions
                         --tryCount;
                         if (tryCount <= 0)
                         {
-                            manager.svManager.SendToAll(PacketFlags.Unsequenced, (byte)SvPacket.ChatLocal, "Cannot spawn all racers");
+                            manager.svManager.SendToAll(PacketFlags.Unsequenced, (byte)SendOpcodes.LocalChatMessage, "Cannot spawn all racers");
                             manager.svManager.curMission = null;
                             return false;
                         }
@@ -134,13 +134,13 @@ namespace LanvaTor.Utility.Missions
             foreach (ShPlayer player in removePlayers)
             {
                 manager.svManager.missionPlayers.Remove(player);
-                player.svPlayer.Send(SvSendType.Self, Channel.Unsequenced, (byte)SvPacket.ChatLocal, "You're disqualified for an invalid vehicle");
+                player.svPlayer.Send(SvSendType.Self, Channel.Unsequenced, (byte)SendOpcodes.LocalChatMessage, "You're disqualified for an invalid vehicle");
             }
 
             // A race needs at least two valid racers.
             if (manager.svManager.missionPlayers.Count <= 1)
             {
-                manager.svManager.SendToAll(PacketFlags.Unsequenced, (byte)SvPacket.ChatLocal, "No valid participants, race cancelled");
+                manager.svManager.SendToAll(PacketFlags.Unsequenced, (byte)SendOpcodes.LocalChatMessage, "No valid participants, race cancelled");
                 manager.svManager.curMission = null;
                 return;
             }
@@ -154,7 +154,7 @@ namespace LanvaTor.Utility.Missions
                 startWaypoint = playerA.svPlayer.GetClosestWaypoint();
                 if (!startWaypoint)
                 {
-                    manager.svManager.SendToAll(PacketFlags.Unsequenced, (byte)SvPacket.ChatLocal, "No valid waypoints for race entry");
+                    manager.svManager.SendToAll(PacketFlags.Unsequenced, (byte)SendOpcodes.LocalChatMessage, "No valid waypoints for race entry");
                     manager.svManager.curMission = null;
                     return;
                 }
@@ -207,7 +207,7 @@ namespace LanvaTor.Utility.Missions
         {
             if (Time.time > endTime)
             {
-                manager.svManager.SendToAll(PacketFlags.Unsequenced, (byte)SvPacket.ChatLocal, "Race time limit reached");
+                manager.svManager.SendToAll(PacketFlags.Unsequenced, (byte)SendOpcodes.LocalChatMessage, "Race time limit reached");
                 manager.svManager.curMission = null;
                 return;
             }
@@ -231,7 +231,7 @@ namespace LanvaTor.Utility.Missions
                         }
                         else
                         {
-                            manager.svManager.SendToAll(PacketFlags.Unsequenced, (byte)SvPacket.ChatLocal, player.username + " came in position " + GetPlayerPosition(player));
+                            manager.svManager.SendToAll(PacketFlags.Unsequenced, (byte)SendOpcodes.LocalChatMessage, player.username + " came in position " + GetPlayerPosition(player));
                         }
                         // Incremented after GetPlayerPosition is called, so a finisher's reported
                         // rank does not count themselves.
@@ -257,7 +257,7 @@ namespace LanvaTor.Utility.Missions
                         }
                         checkpointMarkers[player] = manager.svManager.AddNewEntity(checkpoint, MonoBehaviourSingleton<SceneManager>.Instance.places[0],
                             checkpointWaypoints[checkpointIndex[player]].Position(), rotation, new IDCollection<ShPlayer>() { player });
-                        player.svEntity.Send(SvSendType.Self, PacketFlags.Unsequenced, (byte)SvPacket.ChatLocal, "Checkpoint " + checkpointIndex[player] + "/" + checkpointCount + " You're in position " + GetPlayerPosition(player));
+                        player.svEntity.Send(SvSendType.Self, PacketFlags.Unsequenced, (byte)SendOpcodes.LocalChatMessage, "Checkpoint " + checkpointIndex[player] + "/" + checkpointCount + " You're in position " + GetPlayerPosition(player));
                     }
                 }
             }
@@ -269,7 +269,7 @@ namespace LanvaTor.Utility.Missions
             }
             if (manager.svManager.missionPlayers.Count <= 1)
             {
-                manager.svManager.SendToAll(PacketFlags.Unsequenced, (byte)SvPacket.ChatLocal, "Race finished!");
+                manager.svManager.SendToAll(PacketFlags.Unsequenced, (byte)SendOpcodes.LocalChatMessage, "Race finished!");
                 // If one racer is left and nobody has finished, that racer wins by default.
                 if (manager.svManager.missionPlayers.Count == 1 && finishedPlayers == 0)
                 {
@@ -288,7 +288,7 @@ namespace LanvaTor.Utility.Missions
         }
         private void PlayerWon(ShPlayer winner)
         {
-            manager.svManager.SendToAll(PacketFlags.Unsequenced, (byte)SvPacket.ChatLocal, winner.username + " has won the Race!");
+            manager.svManager.SendToAll(PacketFlags.Unsequenced, (byte)SendOpcodes.LocalChatMessage, winner.username + " has won the Race!");
             // The prize amount is the same as the one LastManStanding awards.
             winner.TransferMoney(1, 3000, true);
         }

@@ -14,11 +14,12 @@ namespace LanvaTor.Utility.Networking
         public const uint Banned = 6;
         public const uint Contact = 7;
         public const uint Unknown = 8;
+        public const uint UserData = 9;
 
         /// <summary>
         /// Indexed by the DisconnectTypes constants, so the order of these strings must stay in
-        /// step with the values 0 to 8.
+        /// step with the values 0 to 9.
         /// </summary>
-        public static string[] disconnectMessages = { "Successful Disconnect", "Connection Problem", "Connection Timeout", "Steam Authentication Issue", "Incompatible Game Version", "Kicked", "Banned", "Contact Server Staff", "Unknown Disconnect" };
+        public static string[] disconnectMessages = { "Successful Disconnect", "Connection Problem", "Connection Timeout", "Steam Authentication Issue", "Incompatible Game Version", "Kicked", "Banned", "Contact Server Staff", "Unknown Disconnect", "Invalid User Data" };
     }
 }

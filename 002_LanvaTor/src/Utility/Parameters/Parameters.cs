@@ -614,13 +614,13 @@ namespace LanvaTor.Utility.Parameters
         public TransportParameters(ShTransport serialized) : base(serialized)
         {
             // Only the for-sale state survives; any other state is restored as None.
-            forSale = serialized.state == (byte)TransportState.ForSale;
+            forSale = serialized.state == (byte)EntityState.ForSale;
         }
 
         public override void UpdateObject(GameObject o)
         {
             base.UpdateObject(o);
-            o.GetComponent<ShTransport>().state = forSale ? (byte)TransportState.ForSale : (byte)TransportState.None;
+            o.GetComponent<ShTransport>().state = forSale ? (byte)EntityState.ForSale : (byte)EntityState.Unlocked;
         }
 
         public override Type EditorType

@@ -26,7 +26,7 @@ namespace LanvaTor.Utility.Votes
             // to 4 does not. A player who has since been destroyed fails the first check.
             if (player && manager.svManager.votedYes.Count > 3 && manager.svManager.votedYes.Count > manager.svManager.votedNo.Count)
             {
-                manager.svManager.SendToAll(Channel.Unsequenced, ClientNetworking.ClientsideMethod.LogText, player.username + " Votekicked");
+                manager.svManager.SendToAll(Channel.Unsequenced, (byte)SendOpcodes.Notification, player.username + " Votekicked");
                 manager.svManager.KickConnection(player.svPlayer.connection);
             }
         }

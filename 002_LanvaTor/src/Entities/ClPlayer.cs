@@ -1,0 +1,203 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using LanvaTor.Collections;
+using LanvaTor.Managers;
+using LanvaTor.Required;
+using LanvaTor.Utility;
+using LanvaTor.Utility.Jobs;
+using LanvaTor.Utility.Networking;
+
+namespace LanvaTor.Entities
+{
+    /// <summary>
+    /// Client side of a player: the local player (isMain) with its camera mode, item bindings and
+    /// the actions of its own action menu; the animator and skin for every player.
+    /// </summary>
+    public class ClPlayer : ClMovable
+    {
+        [SerializeField] protected ShPlayer player;
+
+        public Animator animator;
+        /// <summary>
+        /// The body mesh whose bones worn clothes are bound to.
+        /// </summary>
+        public SkinnedMeshRenderer skinnedMesh;
+
+        [NonSerialized] public bool isMain;
+        [NonSerialized] public CameraMode cameraMode;
+        /// <summary>
+        /// The items bound to the Equipment1 to Equipment4 keys; hands fill an empty slot.
+        /// </summary>
+        [NonSerialized] public ShEquipable[] equipable;
+
+        // What the AddEntity data holds until Initialize, when the jobs exist
+        private int jobIndex;
+        private int equipableIndex;
+        private byte[] wearableIndices;
+
+        /// <summary>
+        /// The player slots of SvPlayer.InitializeParameters, in its order.
+        /// </summary>
+        public override void ClEntityData(MyReader reader)
+        {
+            base.ClEntityData(reader);
+
+            player.username = reader.ReadString();
+            player.steamID = reader.ReadString();
+            player.isHuman = reader.ReadBoolean();
+            jobIndex = reader.ReadInt32();
+            equipableIndex = reader.ReadInt32();
+            wearableIndices = reader.ReadBytesAndSize();
+            player.SetStance((StanceIndex)reader.ReadByte());
+            player.wantedLevel = reader.ReadInt32();
+        }
+
+        public override void Initialize()
+        {
+            equipable = new ShEquipable[4];
+            for (var slot = 0; slot < equipable.Length; slot++)
+            {
+                equipable[slot] = player.manager.hands;
+            }
+
+            base.Initialize();
+
+            player.job = player.jobs[(JobIndex)jobIndex];
+            player.SetEquipable(ShManager.GetEntity<ShEquipable>(equipableIndex));
+
+            // Four bytes a wearable type, -1 for none.
+            var word = new byte[Sizes.Index];
+            for (var i = 0; wearableIndices != null && i + Sizes.Index <= wearableIndices.Length; i += Sizes.Index)
+            {
+                Array.Copy(wearableIndices, i, word, 0, Sizes.Index);
+                var wearable = ShManager.GetEntity<ShWearable>(MyConverter.ToInt32(word));
+                if (wearable)
+                {
+                    player.SetWearable(wearable);
+                }
+            }
+        }
+
+        public bool IsFirstPerson()
+        {
+            return cameraMode == CameraMode.FirstPerson;
+        }
+
+        public void ChangeEquipment(int slot, ShEquipable item)
+        {
+            equipable[slot] = item;
+        }
+
+        /// <summary>
+        /// Worn clothes are authored on the body's rig, so they take its bones.
+        /// </summary>
+        public void AssignToActor(SkinnedMeshRenderer wearableMesh)
+        {
+            wearableMesh.bones = skinnedMesh.bones;
+            wearableMesh.rootBone = skinnedMesh.rootBone;
+        }
+
+        public void SendWearable(int wearableIndex)
+        {
+            clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.SetWearable, wearableIndex);
+        }
+
+        public bool DismountTest()
+        {
+            return player.curMount;
+        }
+
+        public void DismountAction()
+        {
+            clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.Dismount);
+        }
+
+        /// <summary>
+        /// On foot, free, and carrying an item that deploys a transport.
+        /// </summary>
+        public bool DeployTest()
+        {
+            if (player.curMount || !player.IsMobile())
+            {
+                return false;
+            }
+
+            foreach (var deployable in player.deployables)
+            {
+                if (player.HasItem(deployable.item.index))
+                {
+                    return true;
+                }
+            }
+
+            return false;
+        }
+
+        public void DeployAction()
+        {
+            clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.Deploy);
+        }
+
+        /// <summary>
+        /// While a firefighter: every fire on the map gets a red marker.
+        /// </summary>
+        public IEnumerator UpdateFires()
+        {
+            return UpdateMarkers(() => player.job is Firefighter, e => e is ShFire, Color.red);
+        }
+
+        /// <summary>
+        /// While a paramedic: every knocked-out player gets a yellow marker.
+        /// </summary>
+        public IEnumerator UpdateInjured()
+        {
+            return UpdateMarkers(() => player.job is Paramedic,
+                e => e is ShPlayer p && p.GetStanceIndex() == StanceIndex.KnockedOut, Color.yellow);
+        }
+
+        /// <summary>
+        /// Once a second, marks the entities that pass the test and unmarks those that no longer
+        /// do; when the job ends every marker goes.
+        /// </summary>
+        private IEnumerator UpdateMarkers(Func<bool> active, Func<ShEntity, bool> test, Color color)
+        {
+            var marked = new List<ShEntity>();
+            var delay = new WaitForSeconds(1f);
+            while (active())
+            {
+                for (var i = marked.Count - 1; i >= 0; i--)
+                {
+                    var entity = marked[i];
+                    if (!entity || !test(entity))
+                    {
+                        if (entity)
+                        {
+                            entity.clEntity.DestroyMapMarker();
+                        }
+                        marked.RemoveAt(i);
+                    }
+                }
+
+                foreach (var entity in EntityCollections.Entities)
+                {
+                    if (entity.clEntity && test(entity) && entity.clEntity.StartMapMarker(color))
+                    {
+                        marked.Add(entity);
+                    }
+                }
+
+                yield return delay;
+            }
+
+            foreach (var entity in marked)
+            {
+                if (entity)
+                {
+                    entity.clEntity.DestroyMapMarker();
+                }
+            }
+        }
+    }
+}

@@ -1,2 +1,0 @@
-// Stands in for Unity (UnityEngine.Object).
-namespace UnityEngine { public class Object { } }
