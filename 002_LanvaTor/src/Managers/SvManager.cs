@@ -2001,10 +2001,13 @@ namespace LanvaTor.Managers
                 Thread.Sleep(delay);
             }
 
-            // Everything is saved and the database closed before the process is killed. Kill
-            // follows Quit so the process ends even if Quit is deferred.
-            SaveAll();
-            Database.Dispose();
+            // Everything is saved and the database closed before the process is killed, once the
+            // database is set up. Kill follows Quit so the process ends even if Quit is deferred.
+            if (Database != null)
+            {
+                SaveAll();
+                Database.Dispose();
+            }
             Application.Quit();
             Process.GetCurrentProcess().Kill();
         }

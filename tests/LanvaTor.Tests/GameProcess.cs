@@ -1,0 +1,65 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+
+namespace LanvaTor.Tests
+{
+    /// <summary>
+    /// The built start program run as its users run it, from a game folder of its own (a copy of
+    /// the files the build places beside it) with its own persistent folder.
+    /// </summary>
+    public sealed class GameProcess
+    {
+        public readonly string folder = Path.Combine(Path.GetTempPath(), "lanvator-" + Guid.NewGuid().ToString("N"));
+        public readonly StringBuilder output = new StringBuilder();
+        private Process process;
+
+        public GameProcess()
+        {
+            foreach (var file in Directory.GetFiles(AppContext.BaseDirectory, "*", SearchOption.AllDirectories))
+            {
+                var target = Path.Combine(folder, Path.GetRelativePath(AppContext.BaseDirectory, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
+            // made by the start program's build
+            Directory.CreateDirectory(Path.Combine(folder, "AssetBundles"));
+            Directory.CreateDirectory(Path.Combine(folder, "Plugins"));
+        }
+
+        public string Path_(string relative) => Path.Combine(folder, relative);
+
+        public GameProcess Start(string arguments)
+        {
+            var info = new ProcessStartInfo("dotnet", "LanvaTor.dll " + arguments)
+            {
+                WorkingDirectory = folder,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                RedirectStandardInput = true,
+            };
+            info.Environment["XDG_DATA_HOME"] = Path.Combine(folder, "persistent");
+            process = Process.Start(info);
+            process.OutputDataReceived += (_, e) => { lock (output) output.AppendLine(e.Data); };
+            process.ErrorDataReceived += (_, e) => { lock (output) output.AppendLine(e.Data); };
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+            return this;
+        }
+
+        /// <summary>True when the program ended by itself within the time.</summary>
+        public bool WaitForExit(int seconds)
+        {
+            if (process.WaitForExit(seconds * 1000))
+            {
+                process.WaitForExit();
+                return true;
+            }
+            process.Kill(true);
+            return false;
+        }
+
+        public string Output { get { lock (output) return output.ToString(); } }
+    }
+}
