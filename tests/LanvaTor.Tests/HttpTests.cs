@@ -1,0 +1,31 @@
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Threading;
+using Xunit;
+
+// The game's processes bind fixed ports (settings.json, ShManager.offlinePort): one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace LanvaTor.Tests
+{
+    public class HttpTests
+    {
+        [Fact]
+        public void ServerServesTheWwwFolderUnderPublic()
+        {
+            var game = new GameProcess();
+            File.WriteAllText(game.Path_("www/hello.txt"), "hello from www");
+            game.Start("-batchmode -singleplayer");
+            for (int i = 0; i < 300 && !game.Output.Contains("Ready to serve clients"); i++) Thread.Sleep(100);
+
+            using var http = new HttpClient();
+            var found = http.GetAsync("http://127.0.0.1:8080/public/hello.txt").Result;
+            var missing = http.GetAsync("http://127.0.0.1:8080/public/nothing.txt").Result;
+
+            Assert.Equal("hello from www", found.Content.ReadAsStringAsync().Result);
+            Assert.Equal(HttpStatusCode.NotFound, missing.StatusCode);
+            Assert.True(game.WaitForExit(60), game.Output);
+        }
+    }
+}
