@@ -46,6 +46,16 @@ namespace LanvaTor.Entities
             //                   e.g. not hijackable ^
         }
 
+        public override void Initialize()
+        {
+            // The first Spawn (in base.Initialize) compares the state the map gave with this.
+            if (manager.isServer)
+            {
+                svTransport.initialState = state;
+            }
+            base.Initialize();
+        }
+
         public override void Spawn(Vector3 position, Quaternion rotation, Transform placeT)
         {
             base.Spawn(position, rotation, placeT);

@@ -23,6 +23,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
@@ -259,7 +260,31 @@ namespace UnityEngine
                 list.CopyTo(array, 0);
                 return array;
             }
-            return value.ToObject(type, UnityContractResolver.Serializer);
+            s_Root = root;
+            return value.ToObject(type, s_Serializer);
+        }
+
+        // Values nested in plain serialized classes (e.g. a job's rank items) hold the same $ref/$prefab links.
+        [ThreadStatic] static GameObject s_Root;
+        static readonly JsonSerializer s_Serializer = JsonSerializer.Create(new JsonSerializerSettings
+        {
+            ContractResolver = UnityContractResolver.Settings.ContractResolver,
+            ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
+            Converters = { new LinkConverter() },
+        });
+
+        sealed class LinkConverter : JsonConverter
+        {
+            public override bool CanWrite => false;
+            public override bool CanConvert(Type objectType) { return typeof(Object).IsAssignableFrom(objectType); }
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+            {
+                JToken token = JToken.Load(reader);
+                if (token is JObject o && (o["$ref"] != null || o["$prefab"] != null)) return Convert(token, objectType, s_Root);
+                if (token.Type != JTokenType.Null) Debug.LogError("[RES] A " + objectType.Name + " needs a $ref or $prefab link");
+                return null;
+            }
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) { throw new NotSupportedException(); }
         }
 
         // "A/B" is the child B of the root's child A; "" is the root.
