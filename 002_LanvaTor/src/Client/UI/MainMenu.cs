@@ -82,13 +82,14 @@ namespace LanvaTor.Client.UI
         public override void Initialize(ShManager manager, params object[] args)
         {
             base.Initialize(manager, args);
+            Debug.Log("[CLT] Main menu");
             GetVersion();
             GetNews();
         }
 
         void GetNews()
         {
-            RestClient.Get(Util.RandomURL(manager.NewsURL)).Then(response => newsText.text = response.Text);
+            RestClient.Get(Util.RandomURL(manager.NewsURL)).Then(response => Debug.Log("[CLT] News: " + (newsText.text = response.Text)));
         }
 
         void GetVersion()
@@ -111,6 +112,7 @@ namespace LanvaTor.Client.UI
                     versionText.color = Color.red;
                     manager.clManager.ShowGameMessage("Your Version: " + manager.Version + " Latest Version: " + response.Text.Trim());
                 }
+                Debug.Log("[CLT] Version: " + versionText.text);
             });
         }
     }
