@@ -1,7 +1,10 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
+using Newtonsoft.Json.Linq;
 
 namespace LanvaTor.Tests
 {
@@ -13,6 +16,8 @@ namespace LanvaTor.Tests
     {
         public readonly string folder = Path.Combine(Path.GetTempPath(), "lanvator-" + Guid.NewGuid().ToString("N"));
         public readonly StringBuilder output = new StringBuilder();
+        /// <summary>Ports of this copy alone (settings.json, ShManager.offlinePort), so that runs do not collide.</summary>
+        public readonly int httpPort = FreePort(), port = FreePort(), offlinePort = FreePort();
         private Process process;
 
         public GameProcess()
@@ -26,6 +31,24 @@ namespace LanvaTor.Tests
             // made by the start program's build
             Directory.CreateDirectory(Path.Combine(folder, "AssetBundles"));
             Directory.CreateDirectory(Path.Combine(folder, "Plugins"));
+
+            var settings = JObject.Parse(File.ReadAllText(Path_("settings.json")));
+            settings["port"] = port;
+            settings["http"]["port"] = httpPort;
+            File.WriteAllText(Path_("settings.json"), settings.ToString());
+            var scene = Path_("LanvaTor_Data/Resources/Scenes/Main.json");
+            var root = JObject.Parse(File.ReadAllText(scene));
+            root["components"][0]["fields"]["offlinePort"] = offlinePort;
+            File.WriteAllText(scene, root.ToString());
+        }
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var free = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return free;
         }
 
         public string Path_(string relative) => Path.Combine(folder, relative);

@@ -4,7 +4,7 @@ using System.Net.Http;
 using System.Threading;
 using Xunit;
 
-// The game's processes bind fixed ports (settings.json, ShManager.offlinePort): one at a time.
+// The frame loop's host (UnityEngine.Host) is one per process: tests that run it go one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace LanvaTor.Tests
@@ -20,8 +20,8 @@ namespace LanvaTor.Tests
             for (int i = 0; i < 300 && !game.Output.Contains("Ready to serve clients"); i++) Thread.Sleep(100);
 
             using var http = new HttpClient();
-            var found = http.GetAsync("http://127.0.0.1:8080/public/hello.txt").Result;
-            var missing = http.GetAsync("http://127.0.0.1:8080/public/nothing.txt").Result;
+            var found = http.GetAsync($"http://127.0.0.1:{game.httpPort}/public/hello.txt").Result;
+            var missing = http.GetAsync($"http://127.0.0.1:{game.httpPort}/public/nothing.txt").Result;
 
             Assert.Equal("hello from www", found.Content.ReadAsStringAsync().Result);
             Assert.Equal(HttpStatusCode.NotFound, missing.StatusCode);
