@@ -1,7 +1,9 @@
 // Stands in for Unity: UnityEngine.Events (UnityAction, UnityEvent, UnityEvent<T0>). Listeners added at
-// run time are called in the order added; an exception in one stops the call, as in Unity.
+// run time are called in the order added, after the persistent ones (wired in a view file: "$listeners" in
+// Core/Resources.cs), which Instantiate keeps; an exception in one stops the call, as in Unity.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine.Events
 {
@@ -12,6 +14,25 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         internal readonly List<Delegate> m_Calls = new List<Delegate>();
+        internal List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
+        // A call wired in a view: the target's method with its static arguments, or (args null) the event's own.
+        [Serializable]
+        internal class PersistentCall
+        {
+            internal Object target;
+            internal MethodInfo method;
+            internal object[] args;
+        }
+
+        // A destroyed target is skipped, as in Unity.
+        internal void InvokePersistent(object[] eventArgs)
+        {
+            foreach (PersistentCall call in m_PersistentCalls.ToArray())
+            {
+                if (call.target) call.method.Invoke(call.target, BindingFlags.DoNotWrapExceptions, null, call.args ?? eventArgs, null);
+            }
+        }
 
         public void RemoveAllListeners() { m_Calls.Clear(); }
 
@@ -26,6 +47,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            InvokePersistent(null);
             foreach (Delegate d in Snapshot()) ((UnityAction)d)();
         }
     }
@@ -38,6 +60,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
+            InvokePersistent(new object[] { arg0 });
             foreach (Delegate d in Snapshot()) ((UnityAction<T0>)d)(arg0);
         }
     }

@@ -83,6 +83,9 @@ namespace LanvaTor.Tests
             return false;
         }
 
+        /// <summary>A line typed on the program's terminal.</summary>
+        public void Type(string line) => process.StandardInput.WriteLine(line);
+
         public string Output { get { lock (output) return output.ToString(); } }
     }
 }

@@ -92,7 +92,7 @@ namespace LanvaTor.Entities
         /// <summary>
         /// Giving away is blocked while the player's trade is locked.
         /// </summary>
-        protected bool RemoveTest() { return ButtonTest() && buttonInfo.type == ButtonType.Equipped && !buttonInfo.myPlayer.lockedTrade; }
+        protected bool RemoveTest() { return ButtonTest() && buttonInfo.type == ButtonType.Mine && !buttonInfo.myPlayer.lockedTrade; }
         protected bool TakeTest() { return ButtonTest() && buttonInfo.type == ButtonType.Others && !buttonInfo.myPlayer.lockedTrade; }
         /// <summary>
         /// The money item can never be bought or sold for itself.

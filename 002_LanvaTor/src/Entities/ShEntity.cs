@@ -94,11 +94,17 @@ namespace LanvaTor.Entities
 
         /// <summary>
         /// Registers the entity, spawns it where it stands (full stats) and then enables its
-        /// halves; the server half announces it to the players.
+        /// halves; the server half announces it to the players. The client half is made before
+        /// the spawn, whose health update uses it (e.g. a transport's smoke).
         /// </summary>
         public virtual void Initialize()
         {
             EntityCollections.Entities.Add(this);
+
+            if (manager.isClient)
+            {
+                clEntity.Initialize();
+            }
 
             Spawn(GetPosition(), GetRotation(), GetParent());
 
@@ -109,7 +115,6 @@ namespace LanvaTor.Entities
             }
             else
             {
-                clEntity.Initialize();
                 clEntity.enabled = true;
             }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using LanvaTor.API;
 using LanvaTor.Collections;
 using LanvaTor.Managers;
 using LanvaTor.Required;
@@ -9,6 +10,7 @@ using LanvaTor.Utility;
 using LanvaTor.Utility.Jobs;
 using LanvaTor.Utility.Networking;
 using LanvaTor.Utility.Parameters;
+using Events = LanvaTor.API.Events;
 
 namespace LanvaTor.Entities
 {
@@ -168,6 +170,21 @@ namespace LanvaTor.Entities
             EntityCollections.NPCs.Remove(this);
 
             base.Destroy();
+        }
+
+        /// <summary>
+        /// As a movable's death, but the server raises Events.Player.OnDeath, with the last
+        /// attacker, in place of Events.Movable.OnDeath.
+        /// </summary>
+        public override void ShDie()
+        {
+            CleanUp();
+            ResetInputs();
+            health = 0;
+            if (manager.isServer)
+            {
+                GameSourceHandler.Call(Events.Player.OnDeath, this, svPlayer.lastAttacker);
+            }
         }
 
         public override void CleanUp()

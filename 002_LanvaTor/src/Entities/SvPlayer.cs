@@ -89,6 +89,8 @@ namespace LanvaTor.Entities
             };
 
             base.Initialize();
+            // Every player starts with empty hands.
+            player.SetEquipable(player.manager.hands);
 
             if (player.isHuman)
             {
@@ -420,7 +422,7 @@ namespace LanvaTor.Entities
             SetStance(stance);
         }
 
-        private void SetStance(StanceIndex stance)
+        public void SetStance(StanceIndex stance)
         {
             player.SetStance(stance);
             Send(SvSendType.Local, Channel.Reliable, (byte)SendOpcodes.Stance, player.ID, (byte)stance);

@@ -251,6 +251,12 @@ namespace LanvaTor.Managers
 
         protected void Start()
         {
+            MonoBehaviourSingleton<DiscordController>.Instantiate();
+            // The browser starts with the client, so that its channels are open by the first navigation.
+            if (File.Exists(Paths.absoluteCefServerPath))
+            {
+                WebBrowser.Instance.Initialize(this);
+            }
             StartCoroutine(ClientLoop());
             ShowMainMenu();
         }
@@ -373,7 +379,7 @@ namespace LanvaTor.Managers
                     case ENet.EventType.Disconnect:
                     case ENet.EventType.Timeout:
                         var reason = @event.Type == ENet.EventType.Timeout ? DisconnectTypes.Timeout : @event.Data;
-                        ShowGameMessage("Disconnected: " + DisconnectTypes.disconnectMessages[Math.Min(reason, DisconnectTypes.Unknown)]);
+                        ShowGameMessage("Disconnected: " + DisconnectTypes.disconnectMessages[Math.Min(reason, DisconnectTypes.UserData)]);
                         ReloadGame();
                         yield break;
                     default:
@@ -647,86 +653,8 @@ namespace LanvaTor.Managers
             var entity = Instantiate(prefab, position, rotation, GetPlaceT(placeIndex));
             entity.name = prefab.name;
             entity.PreInitialize(id, manager, null);
-            if (entity is ShPlayer player)
-            {
-                var data = new PlayerData(reader, false);
-                data.Apply(player);
-            }
-            else
-            {
-                entity.clEntity.ClEntityData(reader);
-                entity.Initialize();
-            }
-        }
-
-        /// <summary>
-        /// The fields SvPlayer.InitializeParameters adds to a player's entity data; the player's
-        /// own client also gets its items.
-        /// </summary>
-        private sealed class PlayerData
-        {
-            private readonly string username;
-            private readonly string steamID;
-            private readonly bool isHuman;
-            private readonly int jobIndex;
-            private readonly int equipableIndex;
-            private readonly byte[] wearables;
-            private readonly byte stance;
-            private readonly int wantedLevel;
-            private readonly byte[] items;
-
-            public PlayerData(MyReader reader, bool isPlayer)
-            {
-                username = reader.ReadString();
-                steamID = reader.ReadString();
-                isHuman = reader.ReadBoolean();
-                jobIndex = reader.ReadInt32();
-                equipableIndex = reader.ReadInt32();
-                wearables = reader.ReadBytesAndSize();
-                stance = reader.ReadByte();
-                wantedLevel = reader.ReadInt32();
-                if (isPlayer)
-                {
-                    items = reader.ReadBytesAndSize();
-                }
-            }
-
-            /// <summary>
-            /// Names before Initialize (it files the player as human or NPC), the job, held and
-            /// worn items after it (Initialize makes the jobs).
-            /// </summary>
-            public void Apply(ShPlayer player)
-            {
-                player.username = username;
-                player.steamID = steamID;
-                player.isHuman = isHuman;
-                player.Initialize();
-
-                player.job = player.jobs[(JobIndex)jobIndex];
-                player.wantedLevel = wantedLevel;
-                if (items != null)
-                {
-                    player.DeserializeShop(items);
-                }
-
-                var word = new byte[Sizes.Index];
-                for (var i = 0; i + Sizes.Index <= wearables.Length; i += Sizes.Index)
-                {
-                    Array.Copy(wearables, i, word, 0, Sizes.Index);
-                    var wearable = ShManager.GetEntity<ShWearable>(MyConverter.ToInt32(word));
-                    if (wearable)
-                    {
-                        player.SetWearable(wearable);
-                    }
-                }
-
-                var equipable = ShManager.GetEntity<ShEquipable>(equipableIndex);
-                if (equipable)
-                {
-                    player.SetEquipable(equipable);
-                }
-                player.SetStance((StanceIndex)stance);
-            }
+            entity.clEntity.ClEntityData(reader);
+            entity.Initialize();
         }
 
         private void RemoveEntity(MyReader reader)
@@ -1177,7 +1105,13 @@ namespace LanvaTor.Managers
             var rotation = reader.ReadQuaternion();
             var placeIndex = reader.ReadInt32();
             var id = reader.ReadInt32();
-            var data = new PlayerData(reader, true);
+            // The player data is read before a cached map is built, which reuses the read
+            // buffer; the player takes its place after it.
+            var prefab = ShManager.GetEntity<ShPlayer>(index);
+            myPlayer = Instantiate(prefab, position, rotation);
+            myPlayer.name = prefab.name;
+            myPlayer.clPlayer.ClEntityData(reader);
+            var items = reader.ReadBytesAndSize();
 
             // A cached map is built now, after the assets that came or were cached.
             if (!mapLoaded)
@@ -1185,12 +1119,11 @@ namespace LanvaTor.Managers
                 LoadMap();
             }
 
-            var prefab = ShManager.GetEntity<ShPlayer>(index);
-            myPlayer = Instantiate(prefab, position, rotation, GetPlaceT(placeIndex));
-            myPlayer.name = prefab.name;
+            myPlayer.SetParent(GetPlaceT(placeIndex));
             myPlayer.PreInitialize(id, manager, null);
             myPlayer.clPlayer.isMain = true;
-            data.Apply(myPlayer);
+            myPlayer.Initialize();
+            myPlayer.DeserializeShop(items);
 
             HUD = Instantiate(hudPrefab, uiRect, false);
             HUD.Initialize(this);

@@ -311,6 +311,7 @@ namespace LanvaTor.Managers
             }
 
             Debug.Log($"[CLT] Connecting to {serverName} ({ip}:{port})");
+            Client.DiscordSDK.DiscordController.Instance.JoinGame(serverName);
             ConfigurePeer(host.Connect(address));
         }
 

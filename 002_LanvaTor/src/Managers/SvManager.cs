@@ -68,7 +68,8 @@ namespace LanvaTor.Managers
         public ShEntity markerSelfPrefab;
         public ShEntity greenCheckpointPrefab;
         public ShEntity redCheckpointPrefab;
-        public LimitQueue<string> recentConnections = new(3, 60);
+        // Checked before each connection is added: three per IP in 60 s, the fourth refused.
+        public LimitQueue<string> recentConnections = new(2, 60);
         public LimitQueue<string> kickedConnections = new(0, 600f);
         public LimitQueue<ShPlayer> startedVote = new(0, 60f);
         public LimitQueue<ShPlayer> placedItem = new(8, 20f);
@@ -140,6 +141,8 @@ namespace LanvaTor.Managers
                     // Range with int bounds excludes the top, so the rank is always a valid
                     // rank-items index.
                     npc.spawnJobRank = UnityEngine.Random.Range(0, npc.jobs[npc.spawnJobIndex].info.rankItems.Length);
+                    // Initialize ran before the spawn job was known: the job and its rank items now.
+                    npc.svPlayer.SvSetJob(npc.jobs[npc.spawnJobIndex], true, false);
                 }
 
                 // k advances even for empty transport arrays, keeping slot numbers aligned with
@@ -939,7 +942,7 @@ namespace LanvaTor.Managers
                 ForceQuit(5000);
             }
 
-            // Configure console, database, http and groups
+            // Configure console, database and groups
             DebugMode = settings.debug;
             // Debug mode also makes BPLogger verbose. Without it, Swan's console logger is
             // removed.
@@ -957,7 +960,6 @@ namespace LanvaTor.Managers
             // HTTP server starts.
             SetupSteam();
             SetupDatabase();
-            SetupHttpServer();
             ReadGroups();
             ReadServerInfo();
 
@@ -1196,8 +1198,14 @@ namespace LanvaTor.Managers
 
             BPLogger.LogVerbose("[SRV] Initializing API..");
             API = new API.API(Paths.absolutePluginsPath, this);
+            // The game's own handlers first, so that plugins' handlers see their result.
+            new GameSource.Destroyable();
+            new GameSource.Movable();
+            new GameSource.Player();
             API.RegisterPlugins();
             LanvaTor.API.Server.SetSvManagerInstance(this);
+            // After the plugins, so that their HttpServer.Setup handlers take part.
+            SetupHttpServer();
 
             BPLogger.LogVerbose($"[SRV] Singleplayer: {singlePlayer}");
             if (singlePlayer)

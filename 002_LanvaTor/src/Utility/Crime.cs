@@ -2,7 +2,8 @@ namespace LanvaTor.Utility
 {
     /// <summary>
     /// What a crime costs: the fine, the jail sentence and how long the offense stays on record
-    /// (seconds). The table is indexed by CrimeIndex.
+    /// (seconds). The table is indexed by CrimeIndex. The sources hold no such table: these values
+    /// are this build's own, each under an hour as the crime menu shows only minutes and seconds.
     /// </summary>
     public sealed class Crime
     {

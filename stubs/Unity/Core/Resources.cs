@@ -14,6 +14,9 @@
 // structs as objects: {"x":1,"y":2,"z":3}), {"$ref": "Child/Path"} (the object at that path under the file's root,
 // "" for the root: the GameObject, its Transform or its component of the field's type), or {"$prefab": "path"}
 // (another resource, loaded with the field's type); arrays and lists take arrays of these.
+// An event field (Button "m_OnClick", "onValueChanged", ...) takes {"$listeners": [{"target": "Child/Path",
+// "type": "Full.Component.Type" (optional), "method": "Name", "arg": value (optional)}]}: Unity's persistent
+// listeners, kept by Instantiate; without "arg" the method takes the event's own argument, or none.
 // A resource of another Object type (e.g. a Material) is { "type": "UnityEngine.Material", "name": ..., "fields": {...} }.
 // An asset bundle file is { "assets": [ GameObject, ... ] }.
 // Loaded GameObjects are inactive templates kept out of the scene: they get no messages until instantiated.
@@ -25,6 +28,7 @@ using System.Linq;
 using System.Reflection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using UnityEngine.Events;
 
 namespace UnityEngine
 {
@@ -249,6 +253,7 @@ namespace UnityEngine
                     return ObjectFor(go, type);
                 }
                 if (o["$prefab"] != null) return Resources.Load((string)o["$prefab"], type);
+                if (o["$listeners"] is JArray calls) return Listeners(calls, type, root);
             }
             if (value is JArray a && (type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))))
             {
@@ -285,6 +290,46 @@ namespace UnityEngine
                 return null;
             }
             public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) { throw new NotSupportedException(); }
+        }
+
+        // The event with its persistent calls: the method on the first of the object and its components (of the
+        // given type) that has it.
+        static object Listeners(JArray calls, Type type, GameObject root)
+        {
+            var e = (UnityEventBase)Cloner.New(type);
+            Type[] eventArgs = Type.EmptyTypes;
+            for (Type t = type; t != null; t = t.BaseType)
+            {
+                if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(UnityEvent<>)) eventArgs = t.GetGenericArguments();
+            }
+            foreach (JObject call in calls)
+            {
+                GameObject go = Find(root, (string)call["target"] ?? "");
+                Type only = FindType((string)call["type"]);
+                string name = (string)call["method"];
+                JToken arg = call["arg"];
+                Object target = null;
+                MethodInfo method = null;
+                foreach (Object candidate in go == null ? new Object[0] : new Object[] { go }.Concat(go.m_Components))
+                {
+                    if (only != null && !only.IsInstanceOfType(candidate)) continue;
+                    MethodInfo[] named = candidate.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).Where(m => m.Name == name).ToArray();
+                    method = arg != null
+                        ? named.FirstOrDefault(m => m.GetParameters().Length == 1)
+                        : named.FirstOrDefault(m => m.GetParameters().Select(p => p.ParameterType).SequenceEqual(eventArgs)) ?? named.FirstOrDefault(m => m.GetParameters().Length == 0);
+                    if (method == null) continue;
+                    target = candidate;
+                    break;
+                }
+                if (method == null)
+                {
+                    Debug.LogError("[RES] No method " + name + " at " + call["target"] + " in " + root?.name);
+                    continue;
+                }
+                object[] args = arg != null ? new[] { Convert(arg, method.GetParameters()[0].ParameterType, root) } : method.GetParameters().Length == 0 ? new object[0] : null;
+                e.m_PersistentCalls.Add(new UnityEventBase.PersistentCall { target = target, method = method, args = args });
+            }
+            return e;
         }
 
         // "A/B" is the child B of the root's child A; "" is the root.

@@ -127,10 +127,8 @@ namespace LanvaTor.Client.Expression
             }
             catch (Exception)
             {
-                if (state != null)
-                    Cache[expression] = state.Script;
-                else
-                    Cache[expression] = null;
+                // It passed the validator: kept, so that a later run is not refused as blacklisted.
+                Cache[expression] = continued;
                 throw;
             }
 

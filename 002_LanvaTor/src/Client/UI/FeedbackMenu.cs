@@ -26,6 +26,7 @@ namespace LanvaTor.Client.UI
         public void StoreLink()
         {
             SetDontAsk();
+            Application.OpenURL("https://store.steampowered.com/app/YOUR_APP_ID/#review_create");
 
             ShowMainMenu();
         }
@@ -41,7 +42,6 @@ namespace LanvaTor.Client.UI
         public void DontAsk()
         {
             SetDontAsk();
-            Application.OpenURL("https://store.steampowered.com/app/YOUR_APP_ID/#review_create");
 
             ShowMainMenu();
         }

@@ -1,0 +1,127 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using LanvaTor.Client.UI;
+using LanvaTor.Utility.Networking;
+using LiteDB;
+using UnityEngine.UI;
+using Xunit;
+
+namespace LanvaTor.Tests
+{
+    public class ConsoleTests
+    {
+        /// <summary>
+        /// The single-player server in a terminal of its own (script(1) gives it one): what it prints
+        /// goes to output, and the cursor position it asks for (ESC[6n) is answered as a terminal does.
+        /// </summary>
+        private static Process StartOnTerminal(GameProcess game, StringBuilder output)
+        {
+            var info = new ProcessStartInfo("script", "-qfec \"dotnet LanvaTor.dll -batchmode -singleplayer\" /dev/null")
+            {
+                WorkingDirectory = game.folder,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+            };
+            info.Environment["XDG_DATA_HOME"] = game.Path_("persistent");
+            var process = Process.Start(info);
+            new Thread(() =>
+            {
+                var buffer = new char[4096];
+                int n;
+                while ((n = process.StandardOutput.Read(buffer, 0, buffer.Length)) > 0)
+                {
+                    var text = new string(buffer, 0, n);
+                    lock (output) output.Append(text);
+                    for (int i = text.IndexOf("\x1b[6n"); i >= 0; i = text.IndexOf("\x1b[6n", i + 1))
+                    {
+                        Type(process, "\x1b[10;1R");
+                    }
+                }
+            }) { IsBackground = true }.Start();
+            return process;
+        }
+
+        private static void Type(Process process, string keys)
+        {
+            lock (process)
+            {
+                process.StandardInput.Write(keys);
+                process.StandardInput.Flush();
+            }
+        }
+
+        [Fact]
+        public void SaveAndExitTypedOnTheServerTerminal()
+        {
+            var game = new GameProcess();
+            var output = new StringBuilder();
+            var server = StartOnTerminal(game, output);
+            using var client = new GameClient();
+            Assert.True(client.Connect(game.offlinePort) && client.Register("Tester"), client.Log + "\nSERVER:\n" + output);
+
+            var saved = DateTime.Now.AddSeconds(-1);
+            Type(server, "save\r");
+            Assert.True(client.RunUntil(() => client.Log.Contains("[CLT] Saving server status..."), 10), output.ToString());
+            lock (output) Assert.Contains("Saving game..", output.ToString());
+
+            Type(server, "exit\r");
+            Assert.True(server.WaitForExit(20000), output.ToString());
+            lock (output) Assert.Contains("Exiting..", output.ToString());
+            var file = Directory.GetFiles(game.Path_("persistent"), "users.db", SearchOption.AllDirectories).Single();
+            using var db = new LiteDatabase($"Filename={file};ReadOnly=true");
+            var user = db.GetCollection("users").FindAll().Single(x => x["Character"]["Username"] == "Tester");
+            Assert.True(user["LastUpdated"].AsDateTime >= saved);
+        }
+
+        [Fact]
+        public void EditedGroupsAndServerInfoAreReloaded()
+        {
+            var server = new GameProcess().Start("-batchmode -singleplayer");
+            using var client = new GameClient();
+            client.Join(server, "Tester");
+            // the default groups grant no save permission: the packet is ignored
+            client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.SaveAll);
+            client.Run(2);
+            Assert.DoesNotContain("Saving server status...", client.Log);
+
+            File.WriteAllText(server.Path_("groups.json"), "[{\"Name\":\"Default\",\"Users\":[\"*\"],\"Permissions\":[\"lanvator.save\"]}]");
+            File.WriteAllText(server.Path_("server_info.txt"), "Edited while running");
+            client.Run(1);
+            client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.SaveAll);
+            Assert.True(client.RunUntil(() => client.Log.Contains("[CLT] Saving server status..."), 10), server.Output);
+            client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.RequestServerInfo);
+            Assert.True(client.RunUntil(() => client.Cl.currentMenu is ServerInfoMenu, 10));
+            Assert.Equal("Edited while running", Field<Text>(client.Cl.currentMenu, "infoText").text);
+        }
+
+        [Fact]
+        public void ChatIsShownSanitizedAndLimited()
+        {
+            var server = new GameProcess().Start("-batchmode -singleplayer");
+            using var client = new GameClient();
+            client.Join(server, "Tester");
+            client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.GlobalChatMessage, "<b>all</b>");
+            client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.LocalChatMessage, "near");
+            var chat = Field<Text>(client.Cl.HUD, "chatText");
+            Assert.True(client.RunUntil(() => chat.text.Contains("Tester: near") && chat.text.Contains("Tester: <<b></b>b>all<<b></b>/b>"), 10), client.Log);
+
+            // eight lines in 20 s: the ninth is refused
+            for (var i = 3; i <= 9; i++)
+            {
+                client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.GlobalChatMessage, "line " + i);
+            }
+            Assert.True(client.RunUntil(() => client.Log.Contains("[CLT] Chat limit reached, wait a moment"), 10), client.Log);
+            client.Run(1);
+            Assert.Contains("Tester: line 8", chat.text);
+            Assert.DoesNotContain("Tester: line 9", chat.text);
+        }
+
+        private static T Field<T>(object target, string name) =>
+            (T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
+    }
+}

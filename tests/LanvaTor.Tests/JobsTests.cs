@@ -1,0 +1,116 @@
+using System.IO;
+using System.Linq;
+using LanvaTor.Client.UI;
+using LanvaTor.Collections;
+using LanvaTor.Entities;
+using LanvaTor.Required;
+using LanvaTor.Utility;
+using LanvaTor.Utility.Networking;
+using UnityEngine.UI;
+using Xunit;
+
+namespace LanvaTor.Tests
+{
+    /// <summary>
+    /// Jobs, crime and the NPC pools, seen by the game's client joined to the single-player server.
+    /// </summary>
+    public class JobsTests
+    {
+        /// <summary>An NPC of the job that the client sees, once it has arrived.</summary>
+        private static ShPlayer Npc(GameClient client, JobIndex job)
+        {
+            ShPlayer npc = null;
+            Assert.True(client.RunUntil(() => npc = EntityCollections.NPCs.FirstOrDefault(x => x && x.isActiveAndEnabled && x.job != null && x.job.jobIndex == job)), client.Log);
+            return npc;
+        }
+
+        private static void Send(GameClient client, ReceiveOpcodes opcode, int id) =>
+            client.Cl.SendToServer(Channel.Reliable, (byte)opcode, id);
+
+        [Fact]
+        public void GetJobGivesTheJobAndItsItemsAndAnOffenseMakesThePlayerWanted()
+        {
+            var server = new GameProcess().Start("-batchmode -singleplayer");
+            using var client = new GameClient();
+            var player = client.Join(server, "Officer");
+            var police = Npc(client, JobIndex.Police);
+
+            Send(client, ReceiveOpcodes.GetJob, police.ID);
+            var items = client.manager.jobInfo[(int)JobIndex.Police].rankItems[0].items;
+            Assert.True(client.RunUntil(() => player.job.jobIndex == JobIndex.Police
+                && items.All(x => player.MyItemCount(x.item.index) >= x.count)), client.Log);
+
+            var citizen = Npc(client, JobIndex.Citizen);
+            Send(client, ReceiveOpcodes.QuitJob, police.ID);
+            Send(client, ReceiveOpcodes.HandsUp, citizen.ID);
+            Assert.True(client.RunUntil(() => player.job.jobIndex == JobIndex.Citizen && player.wantedLevel == 1), client.Log);
+            Assert.Equal(0, player.MyItemCount(client.manager.handcuffs.index));
+            Assert.Equal(CrimeIndex.Intimidation, Assert.Single(player.offenses).crimeIndex);
+        }
+
+        [Fact]
+        public void PooledNpcsStartWithTheirPoolsJobAndItems()
+        {
+            var server = new GameProcess().Start("-batchmode -singleplayer");
+            using var client = new GameClient();
+            client.Join(server, "Watcher");
+            var pools = client.manager.svManager.randomInfo;
+            var npcs = EntityCollections.NPCs.Where(x => x && x.isActiveAndEnabled);
+            Assert.True(client.RunUntil(() => npcs.Count() >= pools.Sum(x => x.poolSize)), client.Log);
+
+            foreach (var pool in pools)
+            {
+                Assert.Equal(pool.poolSize, npcs.Count(x => x.job.jobIndex == pool.jobIndex));
+            }
+            var shirt = "PoliceShirt".GetPrefabIndex();
+            Assert.All(npcs.Where(x => x.job.jobIndex == JobIndex.Police), x => Assert.Contains(x.curWearables, w => w && w.index == shirt));
+        }
+
+        [Fact]
+        public void TheCrimeMenuShowsTheSentenceAndWantedPlayersCannotJoinLawEnforcement()
+        {
+            var server = new GameProcess().Start("-batchmode -singleplayer");
+            using var client = new GameClient();
+            var player = client.Join(server, "Suspect");
+            var citizen = Npc(client, JobIndex.Citizen);
+            Send(client, ReceiveOpcodes.HandsUp, citizen.ID);
+            Assert.True(client.RunUntil(() => player.wantedLevel > 0 && citizen.curEquipable && citizen.curEquipable.index == client.manager.surrender.index), client.Log);
+
+            Send(client, ReceiveOpcodes.ShowCrimes, player.ID);
+            Assert.True(client.RunUntil(() => client.Cl.currentMenu is CrimeMenu), client.Log);
+            var crime = Crime.crimes[CrimeIndex.Intimidation];
+            var texts = client.Cl.currentMenu.GetComponentsInChildren<Text>().Select(x => x.text).ToList();
+            Assert.Contains("$" + crime.fine, texts);
+            Assert.Contains(string.Format(Util.timeFormat, (int)crime.jailtime / 60, (int)crime.jailtime % 60), texts);
+
+            Send(client, ReceiveOpcodes.GetJob, Npc(client, JobIndex.Police).ID);
+            Assert.True(client.RunUntil(() => client.Log.Contains("Wanted players cannot join law enforcement")), client.Log);
+            Assert.Equal(JobIndex.Citizen, player.job.jobIndex);
+        }
+
+        [Fact]
+        public void RestrainedNpcsAreRestrictedAndFreedButNotJailedWithoutCrimes()
+        {
+            var server = new GameProcess();
+            File.WriteAllText(server.Path_("groups.json"), "[{\"Name\": \"Admin\", \"Users\": [\"*\"], \"Permissions\": [\"*\"]}]");
+            server.Start("-batchmode -singleplayer");
+            using var client = new GameClient();
+            var player = client.Join(server, "Sheriff");
+            Send(client, ReceiveOpcodes.GetJob, Npc(client, JobIndex.Police).ID);
+            var citizen = Npc(client, JobIndex.Citizen);
+            bool Holds(string item) => citizen.curEquipable && citizen.curEquipable.index == item.GetPrefabIndex();
+
+            Send(client, ReceiveOpcodes.Restrain, citizen.ID);
+            Assert.True(client.RunUntil(() => player.job.jobIndex == JobIndex.Police && Holds("Restrained")), client.Log);
+            Send(client, ReceiveOpcodes.Restrict, citizen.ID);
+            Assert.True(client.RunUntil(() => Holds("Restricted")), client.Log);
+            Send(client, ReceiveOpcodes.Unrestrict, citizen.ID);
+            Assert.True(client.RunUntil(() => Holds("Restrained")), client.Log);
+            Send(client, ReceiveOpcodes.PlaceInJail, citizen.ID);
+            Assert.True(client.RunUntil(() => client.Log.Contains("has no crimes")), client.Log);
+            Send(client, ReceiveOpcodes.Free, citizen.ID);
+            Assert.True(client.RunUntil(() => Holds("Hands")), client.Log);
+            Assert.Equal(0, player.wantedLevel);
+        }
+    }
+}

@@ -1,0 +1,86 @@
+using System;
+using System.IO;
+using LanvaTor.API;
+using LanvaTor.API.Types;
+using LanvaTor.Entities;
+using LanvaTor.Utility;
+using LanvaTor.Utility.Networking;
+using UnityEngine;
+using Xunit;
+
+namespace LanvaTor.Tests
+{
+    public class PluginTests
+    {
+        /// <summary>
+        /// examples/ExamplePlugin dropped into Plugins/: the start log lists it, its start handler
+        /// runs, and its /hello command runs for a player granted "example.hello" (single-player
+        /// players are "OFF"), its arguments parsed or refused with the usage.
+        /// </summary>
+        [Fact]
+        public void PluginIsListedHandlesTheStartAndRunsItsCommand()
+        {
+            var server = new GameProcess();
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "ExamplePlugin.dll"), server.Path_("Plugins/ExamplePlugin.dll"));
+            File.WriteAllText(server.Path_("groups.json"), "[{\"Name\":\"Example\",\"Users\":[\"OFF\"],\"Permissions\":[\"example.hello\"]}]");
+            server.Start("-batchmode -singleplayer");
+            using var client = new GameClient();
+            client.Join(server, "Tester");
+
+            Assert.Contains("[SRV] Plugins (1):\nExamplePlugin\n", server.Output);
+            Assert.Contains("[EXAMPLE] Started on Unconfigured Server", server.Output);
+            foreach (var (line, answer) in new[]
+            {
+                ("/hello Tester good day", "[CHAT] Tester says good day"),
+                ("/hello Nobody", "[CHAT] 'Nobody' is not a ShPlayer. Usage: /hello <target> [text]"),
+                ("/hello", "[CHAT] Missing target. Usage: /hello <target> [text]"),
+            })
+            {
+                client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.GlobalChatMessage, line);
+                Assert.True(client.RunUntil(() => client.Log.Contains(answer), 10), client.Log + server.Output);
+            }
+        }
+
+        /// <summary>
+        /// A group grants its permissions (or "*", all) to the steamIDs it lists (or "*", everyone).
+        /// </summary>
+        [Fact]
+        public void PermissionIsGrantedByAGroupListingThePlayer()
+        {
+            var go = new GameObject("Player");
+            go.SetActive(false);
+            var svPlayer = go.AddComponent<SvPlayer>();
+            svPlayer.player = go.AddComponent<ShPlayer>();
+            svPlayer.player.steamID = "7";
+            GroupManager.Groups.Clear();
+            GroupManager.Groups["Everyone"] = new Group { Users = { "*" }, Permissions = { "example.hello" } };
+            GroupManager.Groups["Admin"] = new Group { Users = { "7" }, Permissions = { "*" } };
+            GroupManager.Groups["Other"] = new Group { Users = { "8" }, Permissions = { "*" } };
+
+            Assert.True(svPlayer.HasPermission("example.hello"));
+            Assert.True(svPlayer.HasPermission("example.kick"));
+            svPlayer.player.steamID = "9";
+            Assert.True(svPlayer.HasPermission("example.hello"));
+            Assert.False(svPlayer.HasPermission("example.kick"));
+            Assert.False(svPlayer.HasPermission("other.hello"));
+        }
+
+        private static void Typed(ShPlayer player, int count, float scale, SvSendType type, bool flag = true, string text = "none") { }
+
+        /// <summary>
+        /// The first argument is the player, each further one a word of its type (numbers with '.',
+        /// enums by name in any case); missing words take the defaults; the last string takes the
+        /// remaining words.
+        /// </summary>
+        [Fact]
+        public void ArgumentsAreParsedByTheParameterTypes()
+        {
+            var parser = new ArgumentParser(new Action<ShPlayer, int, float, SvSendType, bool, string>(Typed).Method.GetParameters(), true);
+
+            Assert.Equal(new object[] { null, 3, 1.5f, SvSendType.All, false, "a b c" },
+                parser.GetParsedArguments(null, new[] { "3", "1.5", "all", "false", "a", "b", "c" }, "typed"));
+            Assert.Equal(new object[] { null, 3, 1.5f, SvSendType.Self, true, "none" },
+                parser.GetParsedArguments(null, new[] { "3", "1.5", "Self" }, "typed"));
+        }
+    }
+}
