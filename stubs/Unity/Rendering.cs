@@ -389,14 +389,14 @@ namespace UnityEngine
 
         public Camera() { cameras.Add(this); }
 
-        // The first enabled camera tagged MainCamera.
+        // The first enabled camera tagged MainCamera in the scene (not in a loaded template).
         public static Camera main
         {
             get
             {
                 cameras.RemoveAll(c => !c);
                 foreach (Camera c in cameras)
-                    if (c.gameObject && c.isActiveAndEnabled && c.CompareTag("MainCamera")) return c;
+                    if (c.gameObject && !c.gameObject.m_Asset && c.isActiveAndEnabled && c.CompareTag("MainCamera")) return c;
                 return null;
             }
         }

@@ -6,6 +6,8 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using LanvaTor.Client.UI;
+using LanvaTor.Collections;
+using LanvaTor.Entities;
 using LanvaTor.Utility.Networking;
 using LiteDB;
 using UnityEngine.UI;
@@ -119,6 +121,36 @@ namespace LanvaTor.Tests
             client.Run(1);
             Assert.Contains("Tester: line 8", chat.text);
             Assert.DoesNotContain("Tester: line 9", chat.text);
+        }
+
+        /// <summary>
+        /// Global chat reaches every player; local chat only the players near the sender: not one
+        /// who went in at the apartment's door.
+        /// </summary>
+        [Fact]
+        public void GlobalChatReachesEveryoneAndLocalOnlyThoseNear()
+        {
+            var server = new GameProcess().Start("-batchmode -singleplayer");
+            using var client = new GameClient();
+            client.Join(server, "Talker");
+            var other = new RawPlayer(server.offlinePort);
+            var listener = other.Join(client, "Listener");
+            Assert.True(listener, client.Log + server.Output);
+
+            bool Heard(SendOpcodes opcode, string text) => other.Received(opcode).Any(r => r.ReadString() == "Talker: " + text);
+            void Say(ReceiveOpcodes opcode, string text) => client.Cl.SendToServer(Channel.Reliable, (byte)opcode, text);
+            Say(ReceiveOpcodes.GlobalChatMessage, "to all");
+            Say(ReceiveOpcodes.LocalChatMessage, "to near");
+            Assert.True(client.RunUntil(() => Heard(SendOpcodes.GlobalChatMessage, "to all") && Heard(SendOpcodes.LocalChatMessage, "to near"), 10), server.Output);
+
+            other.Send(ReceiveOpcodes.EnterDoor, EntityCollections.Entities.OfType<ShApartment>().First().ID);
+            // moved inside (the world outside goes from its view)
+            Assert.True(client.RunUntil(() => other.Received(SendOpcodes.DeactivateEntity).Any() && listener.GetPlaceIndex() == 1, 10), server.Output);
+            Say(ReceiveOpcodes.LocalChatMessage, "inside?");
+            Say(ReceiveOpcodes.GlobalChatMessage, "everywhere");
+            Assert.True(client.RunUntil(() => Heard(SendOpcodes.GlobalChatMessage, "everywhere"), 10), server.Output);
+            client.Run(1);
+            Assert.False(Heard(SendOpcodes.LocalChatMessage, "inside?"));
         }
 
         private static T Field<T>(object target, string name) =>

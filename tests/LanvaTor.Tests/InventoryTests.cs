@@ -7,6 +7,7 @@ using LanvaTor.Collections;
 using LanvaTor.Entities;
 using LanvaTor.Managers;
 using LanvaTor.Utility;
+using LanvaTor.Utility.Networking;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -132,6 +133,52 @@ namespace LanvaTor.Tests
             var item = Entity<ShItem>(client, x => x.index == toolkit && x.isWorldEntity);
             Act(item.clEntity, ClManager.entityButtons.collect);
             Assert.True(client.RunUntil(() => player.MyItemCount(toolkit) == 1 && !item), client.Log);
+        }
+
+        /// <summary>
+        /// A trade with another player (asked, then asked back): the offers change hands only when
+        /// both confirmed, and a change to one side's offer undoes the other side's confirmation.
+        /// </summary>
+        [Fact]
+        public void TradeChangesHandsOnlyWhenBothConfirmed()
+        {
+            var server = new GameProcess().Start("-batchmode -singleplayer");
+            using var client = new GameClient();
+            var player = client.Join(server, "Seller");
+            var other = new RawPlayer(server.offlinePort);
+            var buyer = other.Join(client, "Buyer");
+            Assert.True(buyer, client.Log + server.Output);
+            Act(Entity<ShItem>(client, x => x.index == toolkit && x.isWorldEntity).clEntity, ClManager.entityButtons.collect);
+            Assert.True(client.RunUntil(() => player.MyItemCount(toolkit) == 1), client.Log);
+            int money = client.manager.money.index;
+
+            client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.TradeRequest, buyer.ID);
+            Assert.True(client.RunUntil(() => other.Received(SendOpcodes.TradeRequest).Any(r => r.ReadInt32() == player.ID)), server.Output);
+            other.Send(ReceiveOpcodes.TradeRequest, player.ID);
+            Assert.True(client.RunUntil(() => client.Cl.currentMenu is TradeMenu), client.Log);
+            var menu = (TradeMenu)client.Cl.currentMenu;
+            menu.GiveAmount(toolkit, 1);
+            menu.Confirm();
+            Assert.True(client.RunUntil(() => player.lockedTrade && player.ItemCount(player.tradeItems, toolkit) == 1), client.Log);
+
+            // the buyer's offer undoes the seller's confirmation; finalized by one side alone, nothing moves
+            other.Send(ReceiveOpcodes.TransferTrade, DeltaInv.MeToTrade, money, 200);
+            Assert.True(client.RunUntil(() => buyer.ItemCount(buyer.tradeItems, money) == 200 && !player.lockedTrade), client.Log);
+            other.Send(ReceiveOpcodes.ConfirmTrade);
+            Assert.True(client.RunUntil(() => buyer.lockedTrade), client.Log);
+            other.Send(ReceiveOpcodes.FinalizeTrade);
+            client.Run(1);
+            Assert.Equal(1, player.ItemCount(player.tradeItems, toolkit));
+            Assert.IsType<TradeMenu>(client.Cl.currentMenu);
+
+            menu.Confirm();
+            Assert.True(client.RunUntil(() => player.lockedTrade), client.Log);
+            menu.FinalizeTrade();
+            Assert.True(client.RunUntil(() => player.MyItemCount(toolkit) == 0 && !(client.Cl.currentMenu is TradeMenu)
+                && other.Received(SendOpcodes.TransferItem).Any(r => r.ReadByte() == DeltaInv.OtherToMe && r.ReadInt32() == toolkit && r.ReadInt32() == 1)), client.Log);
+            client.Run(0.5f);
+            Assert.Equal(1200, Money(client));
+            Assert.Empty(player.tradeItems);
         }
     }
 }

@@ -17,7 +17,7 @@ namespace LanvaTor.Tests
     public class JobsTests
     {
         /// <summary>An NPC of the job that the client sees, once it has arrived.</summary>
-        private static ShPlayer Npc(GameClient client, JobIndex job)
+        internal static ShPlayer Npc(GameClient client, JobIndex job)
         {
             ShPlayer npc = null;
             Assert.True(client.RunUntil(() => npc = EntityCollections.NPCs.FirstOrDefault(x => x && x.isActiveAndEnabled && x.job != null && x.job.jobIndex == job)), client.Log);
@@ -26,6 +26,17 @@ namespace LanvaTor.Tests
 
         private static void Send(GameClient client, ReceiveOpcodes opcode, int id) =>
             client.Cl.SendToServer(Channel.Reliable, (byte)opcode, id);
+
+        /// <summary>A second player on a bare peer (steamID "OFF" as every single-player session), once the client sees it.</summary>
+        internal static ShPlayer Second(GameClient client, GameProcess server, RawPlayer raw, string username)
+        {
+            Assert.True(client.RunUntil(() => raw.Service(ENet.EventType.Connect), 10));
+            raw.Send(ReceiveOpcodes.Login, client.manager.Version, "OFF", new byte[0]);
+            raw.Send(ReceiveOpcodes.RegisterPlayer, (byte)0, username, new byte[0], (byte)0, new byte[0], false);
+            ShPlayer seen = null;
+            Assert.True(client.RunUntil(() => (seen = EntityCollections.Humans.FirstOrDefault(x => x && x.username == username)) && raw.Service(ENet.EventType.Connect)), client.Log + server.Output);
+            return seen;
+        }
 
         [Fact]
         public void GetJobGivesTheJobAndItsItemsAndAnOffenseMakesThePlayerWanted()
@@ -89,15 +100,16 @@ namespace LanvaTor.Tests
         }
 
         [Fact]
-        public void RestrainedNpcsAreRestrictedAndFreedButNotJailedWithoutCrimes()
+        public void RestrainedNpcsAreRestrictedDrugTestedAndFreedButNotJailedWithoutCrimes()
         {
             var server = new GameProcess();
             File.WriteAllText(server.Path_("groups.json"), "[{\"Name\": \"Admin\", \"Users\": [\"*\"], \"Permissions\": [\"*\"]}]");
             server.Start("-batchmode -singleplayer");
             using var client = new GameClient();
             var player = client.Join(server, "Sheriff");
-            Send(client, ReceiveOpcodes.GetJob, Npc(client, JobIndex.Police).ID);
             var citizen = Npc(client, JobIndex.Citizen);
+            Send(client, ReceiveOpcodes.DrugTest, citizen.ID);
+            Send(client, ReceiveOpcodes.GetJob, Npc(client, JobIndex.Police).ID);
             bool Holds(string item) => citizen.curEquipable && citizen.curEquipable.index == item.GetPrefabIndex();
 
             Send(client, ReceiveOpcodes.Restrain, citizen.ID);
@@ -106,11 +118,62 @@ namespace LanvaTor.Tests
             Assert.True(client.RunUntil(() => Holds("Restricted")), client.Log);
             Send(client, ReceiveOpcodes.Unrestrict, citizen.ID);
             Assert.True(client.RunUntil(() => Holds("Restrained")), client.Log);
+            // nothing makes a player intoxicated here: only the police's test runs, and it is negative
+            Send(client, ReceiveOpcodes.DrugTest, citizen.ID);
+            Assert.True(client.RunUntil(() => client.Log.Contains("tested negative")), client.Log);
+            Assert.Single(client.Log.Split('\n'), x => x.Contains("tested negative"));
             Send(client, ReceiveOpcodes.PlaceInJail, citizen.ID);
             Assert.True(client.RunUntil(() => client.Log.Contains("has no crimes")), client.Log);
             Send(client, ReceiveOpcodes.Free, citizen.ID);
             Assert.True(client.RunUntil(() => Holds("Hands")), client.Log);
             Assert.Equal(0, player.wantedLevel);
+        }
+
+        [Fact]
+        public void APlayerWithCrimesIsJailedAsPrisonerForItsSentenceAndReleased()
+        {
+            var server = new GameProcess();
+            File.WriteAllText(server.Path_("groups.json"), "[{\"Name\": \"Admin\", \"Users\": [\"OFF\"], \"Permissions\": [\"*\"]}]");
+            server.Start("-batchmode -singleplayer");
+            using var client = new GameClient();
+            var player = client.Join(server, "Suspect");
+            var raw = new RawPlayer(server.offlinePort);
+            var officer = Second(client, server, raw, "Officer");
+            bool Until(System.Func<bool> condition, int seconds = 30) => client.RunUntil(() => raw.Service(ENet.EventType.Connect) && condition(), seconds);
+            try
+            {
+                Send(client, ReceiveOpcodes.HandsUp, Npc(client, JobIndex.Citizen).ID);
+                Assert.True(Until(() => player.wantedLevel == 1), client.Log);
+
+                // the officer (an admin, to restrain) joins the police at one of its NPCs and jails the suspect beside it
+                var police = Npc(client, JobIndex.Police);
+                raw.Send(ReceiveOpcodes.Teleport, police.ID);
+                raw.Send(ReceiveOpcodes.GetJob, police.ID);
+                raw.Send(ReceiveOpcodes.Teleport, player.ID);
+                raw.Send(ReceiveOpcodes.Restrain, player.ID);
+                raw.Send(ReceiveOpcodes.PlaceInJail, player.ID);
+                var jail = Assert.Single(client.manager.jails);
+                Assert.True(Until(() => player.job.jobIndex == JobIndex.Prisoner && player.DistanceSqr(jail) < 1f), client.Log + server.Output);
+                var sentence = (int)Crime.crimes[CrimeIndex.Intimidation].jailtime;
+                Assert.Contains("[CLT] Jailed for " + sentence + " seconds", client.Log);
+                Assert.Equal(JobIndex.Police, officer.job.jobIndex);
+                Assert.Equal(0, player.wantedLevel);
+                Assert.Empty(player.offenses);
+                Assert.False(player.IsRestrained());
+
+                // released when the sentence is served (ten times faster)
+                raw.Send(ReceiveOpcodes.Timescale, 10f);
+                var watch = System.Diagnostics.Stopwatch.StartNew();
+                Assert.True(Until(() => player.job.jobIndex == JobIndex.Citizen, 20), client.Log);
+                Assert.InRange(watch.Elapsed.TotalSeconds, sentence / 10f - 2, sentence / 10f + 3);
+                // the message travels on another channel than the job: it may come a frame later
+                Assert.True(Until(() => client.Log.Contains("[CLT] Released from jail"), 5), client.Log);
+                Assert.True(player.DistanceSqr(jail) > 1f);
+            }
+            finally
+            {
+                UnityEngine.Time.timeScale = 1f;
+            }
         }
     }
 }

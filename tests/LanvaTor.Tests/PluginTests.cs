@@ -1,10 +1,12 @@
 using System;
 using System.IO;
+using System.Linq;
 using LanvaTor.API;
 using LanvaTor.API.Types;
 using LanvaTor.Entities;
 using LanvaTor.Utility;
 using LanvaTor.Utility.Networking;
+using LiteDB;
 using UnityEngine;
 using Xunit;
 
@@ -63,6 +65,61 @@ namespace LanvaTor.Tests
             Assert.True(svPlayer.HasPermission("example.hello"));
             Assert.False(svPlayer.HasPermission("example.kick"));
             Assert.False(svPlayer.HasPermission("other.hello"));
+        }
+
+        /// <summary>
+        /// The default groups grant the example's command to no one: its sender is answered
+        /// "No Permission" and the command does not run.
+        /// </summary>
+        [Fact]
+        public void CommandWithoutItsPermissionAnswersNoPermission()
+        {
+            var server = new GameProcess();
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "ExamplePlugin.dll"), server.Path_("Plugins/ExamplePlugin.dll"));
+            server.Start("-batchmode -singleplayer");
+            using var client = new GameClient();
+            client.Join(server, "Tester");
+            client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.GlobalChatMessage, "/hello Tester hi");
+            Assert.True(client.RunUntil(() => client.Log.Contains("[CHAT] No Permission"), 10), client.Log + server.Output);
+            client.Run(1);
+            Assert.DoesNotContain("says hi", client.Log);
+        }
+
+        /// <summary>
+        /// A player's CustomData (what plugins keep on it) is saved with the account and read back
+        /// on login: a value the saved account holds comes back with it and is saved again.
+        /// </summary>
+        [Fact]
+        public void CustomDataIsSavedWithTheAccountAndReadBackOnLogin()
+        {
+            var server = new GameProcess();
+            File.WriteAllText(server.Path_("groups.json"), "[{\"Name\":\"Saver\",\"Users\":[\"OFF\"],\"Permissions\":[\"lanvator.save\"]}]");
+            var file = server.Path_("persistent/LanvaTor/users.db");
+            void PlayAndSave(bool login)
+            {
+                server.Start("-batchmode -singleplayer");
+                using var client = new GameClient();
+                if (login)
+                    Assert.True(client.WaitReady(server) && client.Connect(server.offlinePort) && client.Login(), client.Log + server.Output);
+                else
+                    client.Join(server, "Keeper");
+                client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.SaveAll);
+                Assert.True(client.RunUntil(() => client.Log.Contains("[CLT] Saving server status..."), 10), server.Output);
+                client.Run(1);
+                server.WaitForExit(0);
+            }
+
+            PlayAndSave(false);
+            using (var db = new LiteDatabase($"Filename={file}"))
+            {
+                var users = db.GetCollection("users");
+                var user = users.FindAll().Single();
+                user["Character"]["CustomData"]["Data"]["level"] = 3;
+                users.Update(user);
+            }
+            PlayAndSave(true);
+            using var saved = new LiteDatabase($"Filename={file};ReadOnly=true");
+            Assert.Equal(3, saved.GetCollection("users").FindAll().Single()["Character"]["CustomData"]["Data"]["level"].AsInt32);
         }
 
         private static void Typed(ShPlayer player, int count, float scale, SvSendType type, bool flag = true, string text = "none") { }

@@ -9,7 +9,9 @@ using LanvaTor.Client.UI;
 using LanvaTor.Collections;
 using LanvaTor.Entities;
 using LanvaTor.Managers;
+using LanvaTor.Required;
 using LanvaTor.Utility;
+using LanvaTor.Utility.Missions;
 using LanvaTor.Utility.Networking;
 using LanvaTor.Utility.Votes;
 using UnityEngine;
@@ -193,6 +195,68 @@ namespace LanvaTor.Tests
             {
                 Time.timeScale = 1f;
             }
+        }
+
+        [Fact]
+        public void BanTeleportRemoveJobAndStopServerAreRefusedWithoutTheGroupPermissionAndDoneWithIt()
+        {
+            var server = new GameProcess().Start("-batchmode -singleplayer");
+            using var client = new GameClient();
+            var player = client.Join(server, "Admin");
+            var raw = new RawPlayer(server.offlinePort);
+            var other = JobsTests.Second(client, server, raw, "Target");
+            bool Until(Func<bool> condition, int seconds = 30) => client.RunUntil(() => raw.Service(ENet.EventType.Connect) && condition(), seconds);
+            void Send(ReceiveOpcodes opcode, params object[] args) => client.Cl.SendToServer(Channel.Reliable, (byte)opcode, args);
+            var police = JobsTests.Npc(client, JobIndex.Police);
+
+            // the default group grants none of them (both players are "OFF" in single player)
+            Send(ReceiveOpcodes.Ban, other.ID, "test");
+            Send(ReceiveOpcodes.Teleport, police.ID);
+            Send(ReceiveOpcodes.RemoveJob, other.ID);
+            client.Cl.ShowAdminMenu();
+            ((AdminMenu)client.Cl.currentMenu).StopServer();
+            Assert.True(Until(() => client.Log.Split('\n').Count(x => x.Contains("[CLT] No Permission")) == 4), client.Log);
+
+            // granted one by one to "OFF", read again by the server: Teleport to a police NPC, so its job can be taken
+            File.WriteAllText(server.Path_("groups.json"), "[{\"Name\": \"Admin\", \"Users\": [\"OFF\"], \"Permissions\": [\"lanvator.ban\", \"lanvator.teleport\", \"lanvator.removejob\", \"lanvator.stopserver\"]}]");
+            for (int i = 0; i < 10 && player.DistanceSqr(police) > 4f; i++)
+            {
+                Send(ReceiveOpcodes.Teleport, police.ID);
+                Until(() => player.DistanceSqr(police) <= 4f, 2);
+            }
+            Assert.True(player.DistanceSqr(police) <= 4f, client.Log);
+            Send(ReceiveOpcodes.GetJob, police.ID);
+            Assert.True(Until(() => player.job.jobIndex == JobIndex.Police), client.Log);
+
+            raw.Send(ReceiveOpcodes.RemoveJob, player.ID);
+            Assert.True(Until(() => player.job.jobIndex == JobIndex.Citizen && client.Log.Contains("[CLT] Job removed by Target")), client.Log);
+
+            // banned: disconnected, and the account's login refused after
+            raw.Send(ReceiveOpcodes.Ban, player.ID, "cheating");
+            Assert.True(Until(() => !client.Player), client.Log);
+            Assert.Contains("[CLT] Disconnected: " + DisconnectTypes.disconnectMessages[DisconnectTypes.Banned], client.Log);
+            Assert.True(Until(() => client.Cl.currentMenu is MainMenu || client.Cl.currentMenu is FeedbackMenu), client.Log);
+            (client.Cl.currentMenu as FeedbackMenu)?.ShowMainMenu();
+            Assert.True(client.Connect(server.offlinePort), client.Log);
+            ((RegisterMenu)client.Cl.currentMenu).Login();
+            Assert.True(Until(() => client.Log.Contains("[CLT] You're currently banned - cheating")), client.Log);
+            Assert.False(client.Player);
+
+            raw.Send(ReceiveOpcodes.StopServer);
+            Until(() => false, 1);
+            Assert.True(server.WaitForExit(20), server.Output);
+        }
+
+        [Fact]
+        public void ARaceVotedWithoutDriversDisqualifiesTheVoterAndCancelsItself()
+        {
+            var server = new GameProcess().Start("-batchmode -singleplayer");
+            using var client = new GameClient();
+            client.Join(server, "Walker");
+            var race = client.manager.missions.OfType<Race>().Single();
+            race.StartVote();
+            Assert.True(client.RunUntil(() => client.Log.Contains("[CHAT] No valid participants, race cancelled"), 20), client.Log + server.Output);
+            Assert.Contains("[CHAT] You're disqualified for an invalid vehicle", client.Log);
         }
     }
 }

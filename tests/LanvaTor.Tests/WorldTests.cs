@@ -1,8 +1,15 @@
+using System;
 using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using LanvaTor.Collections;
 using LanvaTor.Entities;
+using LanvaTor.Managers;
 using LanvaTor.Required;
 using LanvaTor.Utility;
 using LanvaTor.Utility.Networking;
+using Microsoft.CodeAnalysis;
+using Microsoft.CodeAnalysis.CSharp;
 using UnityEngine;
 using Xunit;
 
@@ -55,6 +62,177 @@ namespace LanvaTor.Tests
             Assert.Equal(7f, GameSource.Player.BodyDamage(player, DamageIndex.Gun, 10f, leg), 3);
             Assert.Equal(7f, GameSource.Player.BodyDamage(player, DamageIndex.Explosion, 10f, null), 3);
             Assert.Equal(10f, GameSource.Player.BodyDamage(player, DamageIndex.Null, 10f, leg), 3);
+        }
+            /// <summary>
+        /// A plugin of these tests, built from source into Plugins/: /where answers where the
+        /// server has the player, /day and /reset set and reset API.Server.World.Environment.
+        /// </summary>
+        private const string pluginSource = @"
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using LanvaTor.API;
+using LanvaTor.API.Types;
+using LanvaTor.Entities;
+
+public class WorldTest : Plugin
+{
+    public WorldTest() { Info = new PluginInfo(""WorldTest"", ""worldtest"", new PluginAuthor(""Tests"")); }
+}
+
+public class WorldTestCommands : IScript
+{
+    public WorldTestCommands()
+    {
+        var commands = LanvaTor.API.API.Instance.Commands;
+        commands.Add(new Command(""Where"", new List<string> { ""where"" }, new Action<ShPlayer>(
+            p => p.SendChatMessage(""at "" + p.GetPosition().x.ToString(""F1"", CultureInfo.InvariantCulture) + "" in "" + p.GetPlaceIndex(), true)), null));
+        commands.Add(new Command(""Day"", new List<string> { ""day"" }, new Action<ShPlayer, float>((p, f) => Server.World.Environment.DayFraction = f), null));
+        commands.Add(new Command(""Reset"", new List<string> { ""reset"" }, new Action<ShPlayer>(p => Server.World.Environment.Reset()), null));
+    }
+}";
+
+        /// <summary>The single-player server with the test plugin, its commands granted to "OFF".</summary>
+        private static GameProcess ServerWithPlugin(Action<GameProcess> setup = null)
+        {
+            var server = new GameProcess();
+            var references = ((string)AppContext.GetData("TRUSTED_PLATFORM_ASSEMBLIES")).Split(Path.PathSeparator)
+                .Append(typeof(ShPlayer).Assembly.Location).Append(typeof(Vector3).Assembly.Location)
+                .GroupBy(Path.GetFileName).Select(x => MetadataReference.CreateFromFile(x.First()));
+            var result = CSharpCompilation.Create("WorldTest", new[] { CSharpSyntaxTree.ParseText(pluginSource) }, references,
+                new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary)).Emit(server.Path_("Plugins/WorldTest.dll"));
+            Assert.True(result.Success, string.Join("\n", result.Diagnostics));
+            File.WriteAllText(server.Path_("groups.json"), "[{\"Name\":\"Test\",\"Users\":[\"OFF\"],\"Permissions\":[\"*\"]}]");
+            setup?.Invoke(server);
+            return server.Start("-batchmode -singleplayer");
+        }
+
+        private static void Chat(GameClient client, string line) =>
+            client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.GlobalChatMessage, line);
+
+        /// <summary>The server's answer to /where is the client's own place.</summary>
+        private static void AssertServerHasPlayerWhereTheClientHas(GameClient client, GameProcess server)
+        {
+            client.Run(1);
+            var x = client.Player.GetPosition().x.ToString("F1", System.Globalization.CultureInfo.InvariantCulture);
+            Chat(client, "/where");
+            Assert.True(client.RunUntil(() => client.Log.Contains($"[CHAT] at {x} in {client.Player.GetPlaceIndex()}"), 10), x + client.Log + server.Output);
+        }
+
+        /// <summary>The first entity of that type, once the world has reached the client.</summary>
+        private static T Entity<T>(GameClient client) where T : ShEntity
+        {
+            Assert.True(client.RunUntil(() => EntityCollections.Entities.OfType<T>().Any(), 10));
+            return EntityCollections.Entities.OfType<T>().First();
+        }
+
+        private static void Act(LanvaTor.Client.Buttons.ClActionable target, Translation label) =>
+            target.actions.Single(x => x.translation == label && (x.testMethod?.Invoke() ?? true)).actionMethod();
+
+        /// <summary>
+        /// Sprinting west as the keys would (the input for the server, the transform moved by the
+        /// client's own physics at 8 units a second): the server follows, the car at the spawn
+        /// vanishes once the player leaves the 8 sectors (of 20 units) each way around it, and
+        /// appears again on the way back.
+        /// </summary>
+        [Fact]
+        public void WalkingMovesThePlayerOnTheServerAndEntitiesBySector()
+        {
+            var server = ServerWithPlugin();
+            using var client = new GameClient();
+            var player = client.Join(server, "Walker");
+            var car = Entity<ShTransport>(client);
+            Assert.True(car.gameObject.activeSelf);
+
+            player.SetRotation(Quaternion.LookRotation(Vector3.left));
+            player.input = new Vector3(1, 0, 0);
+            player.mode = 2; // MoveMode.Sprint
+            void WalkTo(float x)
+            {
+                var clock = Stopwatch.StartNew();
+                Assert.True(client.RunUntil(() =>
+                {
+                    var step = Mathf.Clamp(x - player.GetPosition().x, -8f * (float)clock.Elapsed.TotalSeconds, 8f * (float)clock.Elapsed.TotalSeconds);
+                    clock.Restart();
+                    player.SetPosition(player.GetPosition() + new Vector3(step, 0, 0));
+                    return player.GetPosition().x == x;
+                }, 40));
+            }
+            WalkTo(-165f);
+            AssertServerHasPlayerWhereTheClientHas(client, server);
+            Assert.True(client.RunUntil(() => !car.gameObject.activeSelf, 5), client.Log + server.Output);
+            WalkTo(-155f);
+            Assert.True(client.RunUntil(() => car.gameObject.activeSelf, 5), client.Log + server.Output);
+        }
+
+        /// <summary>
+        /// The apartment door (previewed by a non-owner) leads into the interior linked to it,
+        /// another place, where the outside entities vanish; the interior door leads back.
+        /// </summary>
+        [Fact]
+        public void EnteringTheApartmentDoorLeadsInsideAndBack()
+        {
+            var server = new GameProcess().Start("-batchmode -singleplayer");
+            using var client = new GameClient();
+            var player = client.Join(server, "Visitor");
+            var apartment = Entity<ShApartment>(client);
+            var car = Entity<ShTransport>(client);
+
+            Act(apartment.clEntity, ClManager.apartmentButtons.preview);
+            Assert.True(client.RunUntil(() => player.GetPlaceIndex() == 1 && !car.gameObject.activeSelf, 10), client.Log + server.Output);
+            var inside = EntityCollections.Entities.OfType<ShDoor>().Single(x => x.GetPlaceIndex() == 1);
+            Assert.True(inside.gameObject.activeSelf);
+
+            Act(inside.clEntity, ClManager.doorButtons.enter);
+            Assert.True(client.RunUntil(() => player.GetPlaceIndex() == 0 && car.gameObject.activeSelf, 10), client.Log + server.Output);
+            Assert.True(player.Distance(apartment) < 2f);
+        }
+
+        /// <summary>
+        /// A car (not for sale here) is mounted in its driver seat; driving moves it for the server
+        /// too (the rider follows the seat there); dismounting leaves it.
+        /// </summary>
+        [Fact]
+        public void MountingDrivingAndDismountingACar()
+        {
+            var server = ServerWithPlugin(s => File.WriteAllText(s.Path_("Maps/Default.bpm"),
+                File.ReadAllText(s.Path_("Maps/Default.bpm")).Replace("\"forSale\":true", "\"forSale\":false")));
+            using var client = new GameClient();
+            var player = client.Join(server, "Driver");
+            var car = Entity<ShTransport>(client);
+
+            Act(car.clEntity, ClManager.mountableButtons.mount);
+            Assert.True(client.RunUntil(() => player.curMount == car && player.IsDriving(), 10), client.Log + server.Output);
+            car.SetPosition(car.GetPosition() + Vector3.left);
+            AssertServerHasPlayerWhereTheClientHas(client, server);
+
+            player.clPlayer.DismountAction();
+            Assert.True(client.RunUntil(() => !player.curMount, 10), client.Log + server.Output);
+        }
+
+        /// <summary>
+        /// A plugin's environment setter reaches the clients, and a client that joins later gets
+        /// it too; Reset returns them to the default cycle.
+        /// </summary>
+        [Fact]
+        public void EnvironmentSetByAPluginReachesClientsUntilReset()
+        {
+            var server = ServerWithPlugin();
+            using var client = new GameClient();
+            client.Join(server, "Weather");
+            // Keeps the single-player server up between the client's visits.
+            var raw = new RawPlayer(server.offlinePort);
+            Assert.True(client.RunUntil(() => raw.Service(ENet.EventType.Connect), 10));
+            static bool Custom() => !SceneManager.Instance.defaultEnvironment && SceneManager.Instance.dayFraction == 0.25f;
+
+            Chat(client, "/day 0.25");
+            Assert.True(client.RunUntil(Custom, 10), client.Log + server.Output);
+            client.Leave();
+            Assert.True(client.Connect(server.offlinePort) && client.Register("Later"), client.Log);
+            Assert.True(client.RunUntil(() => raw.Service(ENet.EventType.Connect) && Custom(), 10), client.Log + server.Output);
+
+            Chat(client, "/reset");
+            Assert.True(client.RunUntil(() => SceneManager.Instance.defaultEnvironment && SceneManager.Instance.dayFraction != 0.25f, 10), client.Log);
         }
     }
 }

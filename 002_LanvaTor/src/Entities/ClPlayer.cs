@@ -78,6 +78,51 @@ namespace LanvaTor.Entities
                     player.SetWearable(wearable);
                 }
             }
+
+            if (isMain)
+            {
+                StartCoroutine(SendUpdates());
+            }
+        }
+
+        /// <summary>
+        /// The main player's movement for the server, at the rate the server sends states
+        /// (sendRate): input and mode when they change; on foot its own position and rotation,
+        /// mounted the mount's while driving and its own look, each when it changed.
+        /// </summary>
+        private IEnumerator SendUpdates()
+        {
+            var delay = new WaitForSeconds(1f / player.sendRate);
+            var input = player.input;
+            var mode = player.mode;
+            var position = player.GetPosition();
+            var rotation = player.GetRotation();
+            var look = rotation;
+            while (true)
+            {
+                yield return delay;
+
+                if (player.input != input || player.mode != mode)
+                {
+                    input = player.input;
+                    mode = player.mode;
+                    clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.UpdateInput, input, mode);
+                }
+
+                var controlled = player.ActiveControlled();
+                if (controlled && (controlled.GetPosition() != position || controlled.GetRotation() != rotation))
+                {
+                    position = controlled.GetPosition();
+                    rotation = controlled.GetRotation();
+                    clManager.SendToServer(Channel.Unreliable, (byte)(player.curMount ? ReceiveOpcodes.UpdateTransport : ReceiveOpcodes.UpdatePlayer), position, rotation);
+                }
+
+                if (player.curMount && player.GetRotation() != look)
+                {
+                    look = player.GetRotation();
+                    clManager.SendToServer(Channel.Unreliable, (byte)ReceiveOpcodes.UpdateRotation, look);
+                }
+            }
         }
 
         public bool IsFirstPerson()

@@ -311,6 +311,7 @@ namespace LanvaTor.Entities
                 HasPermission(PermissionVoteStart), HasPermission(PermissionKick), HasPermission(PermissionBan),
                 HasPermission(PermissionRestrain), HasPermission(PermissionTeleport), HasPermission(PermissionRemoveJob));
             SendStats();
+            if (!sceneManager.defaultEnvironment) svManager.SvCustomEnvironmentPacket(player);
         }
 
         private static IEnumerable<byte[]> Chunks(byte[] data)

@@ -63,9 +63,9 @@ namespace LanvaTor.Client.Builder
             // dead target.
             if (sceneObject && value)
             {
-                // For component-typed fields the stored value is a Component, so the camera
-                // focuses on its GameObject.
-                if (IsComponent()) { MonoBehaviourSingleton<pb_SceneCamera>.Instance.Focus(((Component)(object)value).gameObject); }
+                // A stored Component (also from Object-typed getters, e.g. a door's other door)
+                // is focused on by its GameObject.
+                if (value is Component component) { MonoBehaviourSingleton<pb_SceneCamera>.Instance.Focus(component.gameObject); }
                 else MonoBehaviourSingleton<pb_SceneCamera>.Instance.Focus((GameObject)(object)value);
             }
         }

@@ -112,7 +112,7 @@ namespace LanvaTor.Client.Builder
             var instance = MonoBehaviourSingleton<SceneManager>.Instance.Instantiate(asset, MonoBehaviourSingleton<SceneManager>.Instance.currentInterior, point, Quaternion.identity);
             pb_Selection.SetSelection(instance);
 
-            if (pb_Selection.activeGameObject == null)
+            if (pb_Selection.activeGameObject == instance)
                 MonoBehaviourSingleton<pb_SceneCamera>.Instance.Focus(instance);
         }
     }
