@@ -144,8 +144,8 @@ namespace LanvaTor.Tests
             Assert.True(client.RunUntil(() => Heard(SendOpcodes.GlobalChatMessage, "to all") && Heard(SendOpcodes.LocalChatMessage, "to near"), 10), server.Output);
 
             other.Send(ReceiveOpcodes.EnterDoor, EntityCollections.Entities.OfType<ShApartment>().First().ID);
-            // moved inside (the world outside goes from its view)
-            Assert.True(client.RunUntil(() => other.Received(SendOpcodes.DeactivateEntity).Any() && listener.GetPlaceIndex() == 1, 10), server.Output);
+            // moved inside: the world outside goes from its view (and it from this client's, so its place is not seen here)
+            Assert.True(client.RunUntil(() => other.Received(SendOpcodes.DeactivateEntity).Any(), 10), server.Output);
             Say(ReceiveOpcodes.LocalChatMessage, "inside?");
             Say(ReceiveOpcodes.GlobalChatMessage, "everywhere");
             Assert.True(client.RunUntil(() => Heard(SendOpcodes.GlobalChatMessage, "everywhere"), 10), server.Output);
