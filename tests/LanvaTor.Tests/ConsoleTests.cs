@@ -136,6 +136,8 @@ namespace LanvaTor.Tests
             var other = new RawPlayer(server.offlinePort);
             var listener = other.Join(client, "Listener");
             Assert.True(listener, client.Log + server.Output);
+            // its packets flow once the server has its Loaded: the permissions come then
+            Assert.True(client.RunUntil(() => other.Received(SendOpcodes.Permissions).Any(), 10), server.Output);
 
             bool Heard(SendOpcodes opcode, string text) => other.Received(opcode).Any(r => r.ReadString() == "Talker: " + text);
             void Say(ReceiveOpcodes opcode, string text) => client.Cl.SendToServer(Channel.Reliable, (byte)opcode, text);
