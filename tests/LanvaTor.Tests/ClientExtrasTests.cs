@@ -66,6 +66,21 @@ namespace LanvaTor.Tests
             Assert.True(client.RunUntil(() => sent.Contains("return \"Tester Renamed\""), 5), string.Join("\n", sent));
         }
 
+        /// <summary>
+        /// The page's EXECUTE_SERVER (event name, JSON arguments) is the server's TriggerEvent:
+        /// the plugin's handler of that name answers.
+        /// </summary>
+        [Fact]
+        public void OverlayRaisesAServerEvent()
+        {
+            var server = PluginTests.WithEventPlugin(new GameProcess()).Start("-batchmode -singleplayer");
+            using var client = new GameClient();
+            client.Join(server, "Tester");
+            var page = Field<InputCommServer>(WebBrowser.Instance, "inCommServer");
+            page.Enqueue(new EventPacket { eventObject = new ClientEvent { eventType = ClientEventType.EXECUTE_SERVER, arg1 = "greet", arg2 = "{\"from\":\"page\"}" } });
+            Assert.True(client.RunUntil(() => client.Log.Contains("[CHAT] greeted with {\"from\":\"page\"}"), 10), client.Log + server.Output);
+        }
+
         [Fact]
         public void DiscordShowsMenuBuilderAndGame()
         {

@@ -64,6 +64,7 @@ namespace LanvaTor.Tests
             var output = new StringBuilder();
             var server = StartOnTerminal(game, output);
             using var client = new GameClient();
+            Assert.True(client.RunUntil(() => { lock (output) return output.ToString().Contains("[SRV] Ready to serve clients"); }, 60), output.ToString());
             Assert.True(client.Connect(game.offlinePort) && client.Register("Tester"), client.Log + "\nSERVER:\n" + output);
 
             var saved = DateTime.Now.AddSeconds(-1);
@@ -78,6 +79,25 @@ namespace LanvaTor.Tests
             using var db = new LiteDatabase($"Filename={file};ReadOnly=true");
             var user = db.GetCollection("users").FindAll().Single(x => x["Character"]["Username"] == "Tester");
             Assert.True(user["LastUpdated"].AsDateTime >= saved);
+        }
+
+        /// <summary>A line typed on the server terminal reaches the plugins' console handlers.</summary>
+        [Fact]
+        public void ConsoleLineReachesThePlugins()
+        {
+            var game = PluginTests.WithEventPlugin(new GameProcess());
+            var output = new StringBuilder();
+            var server = StartOnTerminal(game, output);
+            try
+            {
+                Assert.True(SpinWait.SpinUntil(() => { lock (output) return output.ToString().Contains("[SRV] Ready to serve clients"); }, 60000), output.ToString());
+                Type(server, "hello plugins\r");
+                Assert.True(SpinWait.SpinUntil(() => { lock (output) return output.ToString().Contains("[EVENTTEST] console: hello plugins"); }, 10000), output.ToString());
+            }
+            finally
+            {
+                server.Kill(true);
+            }
         }
 
         [Fact]

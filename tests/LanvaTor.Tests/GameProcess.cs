@@ -42,6 +42,19 @@ namespace LanvaTor.Tests
             File.WriteAllText(scene, root.ToString());
         }
 
+        /// <summary>This copy's world without NPCs (no pools), so nothing robs or shoots its players.</summary>
+        public GameProcess WithoutNpcs()
+        {
+            var scene = Path_("LanvaTor_Data/Resources/Scenes/Main.json");
+            var root = JObject.Parse(File.ReadAllText(scene));
+            foreach (var pool in root.SelectTokens("$..randomInfo[*]"))
+            {
+                pool["poolSize"] = 0;
+            }
+            File.WriteAllText(scene, root.ToString());
+            return this;
+        }
+
         private static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);

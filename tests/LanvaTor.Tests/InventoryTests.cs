@@ -6,6 +6,7 @@ using LanvaTor.Client.UI;
 using LanvaTor.Collections;
 using LanvaTor.Entities;
 using LanvaTor.Managers;
+using LanvaTor.Required;
 using LanvaTor.Utility;
 using LanvaTor.Utility.Networking;
 using UnityEngine;
@@ -28,7 +29,7 @@ namespace LanvaTor.Tests
         private static void ActOnItem(GameClient client, int itemIndex, Translation label, bool mine)
         {
             var button = ((InventoryMenu)client.Cl.currentMenu).GetComponentsInChildren<ClItemButton>()
-                .First(x => x.itemInfo.invItem.item.index == itemIndex && (x.itemInfo.type == ButtonType.Buyable) != mine);
+                .First(x => x.itemInfo.invItem.item.index == itemIndex && (x.itemInfo.type == ButtonType.Buyable || x.itemInfo.type == ButtonType.Others) != mine);
             button.ShowActionMenu();
             Act(client.Cl.GetComponentInChildren<ButtonActionMenu>().target, label);
         }
@@ -152,7 +153,7 @@ namespace LanvaTor.Tests
             Assert.True(client.RunUntil(() => player.MyItemCount(toolkit) == 1), client.Log);
             int money = client.manager.money.index;
 
-            client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.TradeRequest, buyer.ID);
+            Act(buyer.clEntity, ClManager.playerButtons.tradeRequest);
             Assert.True(client.RunUntil(() => other.Received(SendOpcodes.TradeRequest).Any(r => r.ReadInt32() == player.ID)), server.Output);
             other.Send(ReceiveOpcodes.TradeRequest, player.ID);
             Assert.True(client.RunUntil(() => client.Cl.currentMenu is TradeMenu), client.Log);
@@ -179,6 +180,170 @@ namespace LanvaTor.Tests
             client.Run(0.5f);
             Assert.Equal(1200, Money(client));
             Assert.Empty(player.tradeItems);
+        }
+
+        /// <summary>Opening a safe is a robbery; its money is taken from the view menu.</summary>
+        [Fact]
+        public void RobbingASafeIsARobberyAndItsMoneyIsTaken()
+        {
+            var server = new GameProcess().Start("-batchmode -singleplayer");
+            using var client = new GameClient();
+            var player = client.Join(server, "Robber");
+            var safe = Entity<ShSafe>(client);
+            int money = client.manager.money.index;
+
+            Act(safe.clEntity, ClManager.safeButtons.rob);
+            Assert.True(client.RunUntil(() => client.Cl.currentMenu is ViewMenu && safe.MyItemCount(money) > 0), client.Log);
+            Assert.Contains(player.offenses, x => x.crimeIndex == CrimeIndex.Robbery);
+            int stash = safe.MyItemCount(money);
+            ActOnItem(client, money, ClManager.itemButtons.takeAll, false);
+            Assert.True(client.RunUntil(() => safe.MyItemCount(money) == 0 && Money(client) == 1000 + stash), client.Log);
+        }
+
+        /// <summary>
+        /// Only a restrained player is searched (here restrained by an admin); what the searcher
+        /// takes is theft outside law enforcement.
+        /// </summary>
+        [Fact]
+        public void OnlyARestrainedPlayerIsSearchedAndTakingIsTheft()
+        {
+            var server = new GameProcess();
+            System.IO.File.WriteAllText(server.Path_("groups.json"), "[{\"Name\": \"Admin\", \"Users\": [\"OFF\"], \"Permissions\": [\"*\"]}]");
+            server.Start("-batchmode -singleplayer");
+            using var client = new GameClient();
+            var player = client.Join(server, "Searcher");
+            var raw = new RawPlayer(server.offlinePort);
+            var other = raw.Join(client, "Searched");
+            Assert.True(other, client.Log + server.Output);
+            bool Until(System.Func<bool> condition) => client.RunUntil(() => raw.Service(ENet.EventType.Connect) && condition());
+            int money = client.manager.money.index;
+
+            client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.Search, other.ID);
+            client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.Restrain, other.ID);
+            Assert.True(Until(() => other.IsRestrained()), client.Log + server.Output);
+            Act(other.clEntity, ClManager.playerButtons.search);
+            Assert.True(Until(() => client.Cl.currentMenu is SearchingMenu && other.MyItemCount(money) > 0
+                && raw.Received(SendOpcodes.Searched).Any()), client.Log + server.Output);
+            Assert.Equal(player.ID, Assert.Single(raw.Received(SendOpcodes.Searched)).ReadInt32());
+
+            int carried = other.MyItemCount(money);
+            ActOnItem(client, money, ClManager.itemButtons.takeAll, false);
+            Assert.True(Until(() => other.MyItemCount(money) == 0 && Money(client) == 1000 + carried
+                && player.offenses.Any(x => x.crimeIndex == CrimeIndex.Theft)), client.Log + server.Output);
+        }
+
+        /// <summary>The held item is dropped into the world, and the hands are held again.</summary>
+        [Fact]
+        public void DroppingTheHeldItemLeavesItInTheWorld()
+        {
+            var server = new GameProcess().Start("-batchmode -singleplayer");
+            using var client = new GameClient();
+            var player = client.Join(server, "Dropper");
+            Act(Entity<ShEntity>(client, x => x.shop).clEntity, ClManager.entityButtons.shop);
+            Assert.True(client.RunUntil(() => client.Cl.currentMenu is ShoppingMenu), client.Log);
+            ActOnItem(client, pistol, ClManager.itemButtons.buyOne, false);
+            Assert.True(client.RunUntil(() => player.MyItemCount(pistol) == 1), client.Log);
+            ((ShoppingMenu)client.Cl.currentMenu).CloseMenu();
+
+            // the server refuses a switch while the last one (the hands at the spawn) lasts: asked again as a player would
+            bool Holds() => player.curEquipable && player.curEquipable.index == pistol;
+            for (int i = 0; i < 10 && !Holds(); i++)
+            {
+                client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.TrySetEquipable, pistol);
+                client.RunUntil(Holds, 2);
+            }
+            Assert.True(Holds(), client.Log);
+            var held = player.curEquipable;
+            client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.Drop);
+            Entity<ShItem>(client, x => x.index == pistol && x.isWorldEntity && x != held);
+            Assert.True(client.RunUntil(() => player.MyItemCount(pistol) == 0 && player.curEquipable.index == client.manager.hands.index), client.Log);
+        }
+
+        /// <summary>A carried parachute is deployed from the player's own action menu and ridden.</summary>
+        [Fact]
+        public void DeployingACarriedParachuteMountsIt()
+        {
+            var server = new GameProcess().Start("-batchmode -singleplayer");
+            using var client = new GameClient();
+            var player = client.Join(server, "Jumper");
+            int parachute = "Parachute".GetPrefabIndex();
+            Act(Entity<ShItem>(client, x => x.index == parachute && x.isWorldEntity).clEntity, ClManager.entityButtons.collect);
+            Assert.True(client.RunUntil(() => player.MyItemCount(parachute) == 1), client.Log);
+
+            typeof(ClManager).GetMethod("ShowEntityActionMenu", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(client.Cl, null);
+            client.Cl.GetComponentsInChildren<ActionButton>().Select(x => x.GetComponentInChildren<Button>())
+                .Single(x => x.GetComponentInChildren<Text>().text == ClManager.actionMenuButtons.deploy.Text()).onClick.Invoke();
+            Assert.True(client.RunUntil(() => player.curMount is ShParachute && player.MyItemCount(parachute) == 0), client.Log);
+        }
+
+        /// <summary>
+        /// An apartment owner (the apartment made affordable in the map) invites a player, who
+        /// then enters the owner's own copy by the front door, kicks it out again, and sells the
+        /// apartment back for what it paid. Inviting needs an apartment.
+        /// </summary>
+        [Fact]
+        public void ApartmentOwnerInvitesAndKicksOutAGuestAndSellsItBack()
+        {
+            var server = new GameProcess();
+            var map = server.Path_("Maps/Default.bpm");
+            System.IO.File.WriteAllText(map, System.IO.File.ReadAllText(map).Replace("\"value\":5000", "\"value\":600"));
+            server.Start("-batchmode -singleplayer");
+            using var client = new GameClient();
+            var player = client.Join(server, "Landlord");
+            var raw = new RawPlayer(server.offlinePort);
+            var guest = raw.Join(client, "Guest");
+            Assert.True(guest, client.Log + server.Output);
+            bool Until(System.Func<bool> condition) => client.RunUntil(() => raw.Service(ENet.EventType.Connect) && condition());
+            bool Told(string message) => raw.Received(SendOpcodes.Notification).Any(r => r.ReadString() == message);
+            var apartment = Entity<ShApartment>(client);
+
+            client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.Invite, guest.ID);
+            WaitMessage(client, "You own no apartment");
+            Act(apartment.clEntity, ClManager.apartmentButtons.buy);
+            Assert.True(Until(() => player.ownedApartments.ContainsKey(apartment)), client.Log + server.Output);
+            var copy = player.ownedApartments[apartment];
+
+            Act(guest.clEntity, ClManager.playerButtons.invite);
+            Assert.True(Until(() => Told("Landlord invited you to their apartment")), client.Log + server.Output);
+            raw.Send(ReceiveOpcodes.EnterDoor, apartment.ID);
+            Assert.True(Until(() => guest.GetPlace() == copy), client.Log + server.Output);
+            Act(guest.clEntity, ClManager.playerButtons.kickOut);
+            Assert.True(Until(() => guest.GetPlaceIndex() == 0 && Told("Kicked out by Landlord")), client.Log + server.Output);
+
+            Act(apartment.clEntity, ClManager.apartmentButtons.sell);
+            Assert.True(Until(() => !player.ownedApartments.ContainsKey(apartment) && Money(client) == 1000), client.Log + server.Output);
+        }
+
+        /// <summary>
+        /// A delivery driver (hired by the NPC that a pool of this copy's scene holds) is told whom
+        /// to deliver to and is paid on delivery. With three humans the target is drawn from them:
+        /// the third is dead, so the customer is the one valid draw.
+        /// </summary>
+        [Fact]
+        public void ADeliveryDriverIsToldItsCustomerAndPaidOnDelivery()
+        {
+            var server = new GameProcess();
+            var scene = server.Path_("LanvaTor_Data/Resources/Scenes/Main.json");
+            System.IO.File.WriteAllText(scene, System.IO.File.ReadAllText(scene).Replace("\"jobIndex\": \"SpecOps\"", "\"jobIndex\": \"DeliveryDriver\""));
+            System.IO.File.WriteAllText(server.Path_("groups.json"), "[{\"Name\": \"Admin\", \"Users\": [\"OFF\"], \"Permissions\": [\"*\"]}]");
+            server.Start("-batchmode -singleplayer");
+            using var client = new GameClient();
+            var player = client.Join(server, "Driver");
+            RawPlayer raw = new RawPlayer(server.offlinePort), dead = new RawPlayer(server.offlinePort);
+            var customer = raw.Join(client, "Customer");
+            var bystander = dead.Join(client, "Bystander");
+            Assert.True(customer && bystander, client.Log + server.Output);
+            bool Until(System.Func<bool> condition) => client.RunUntil(() => raw.Service(ENet.EventType.Connect) && dead.Service(ENet.EventType.Connect) && condition());
+            dead.Send(ReceiveOpcodes.Suicide);
+            Assert.True(Until(() => bystander.IsDead()), client.Log + server.Output);
+
+            var employer = JobsTests.Npc(client, JobIndex.DeliveryDriver);
+            client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.Teleport, employer.ID);
+            Act(employer.clEntity, ClManager.playerButtons.getJob);
+            Assert.True(Until(() => player.job.jobIndex == JobIndex.DeliveryDriver && client.Log.Contains("[CLT] Deliver to Customer")), client.Log + server.Output);
+            client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.Teleport, customer.ID);
+            Act(customer.clEntity, ClManager.playerButtons.deliverItem);
+            Assert.True(Until(() => Money(client) == 1000 + client.manager.svManager.payScale[0]), client.Log + server.Output);
         }
     }
 }

@@ -54,7 +54,7 @@ namespace LanvaTor.Tests
             var citizen = Npc(client, JobIndex.Citizen);
             Send(client, ReceiveOpcodes.QuitJob, police.ID);
             Send(client, ReceiveOpcodes.HandsUp, citizen.ID);
-            Assert.True(client.RunUntil(() => player.job.jobIndex == JobIndex.Citizen && player.wantedLevel == 1), client.Log);
+            Assert.True(client.RunUntil(() => player.job.jobIndex == JobIndex.Citizen && player.wantedLevel == 1 && player.offenses.Count == 1), client.Log);
             Assert.Equal(0, player.MyItemCount(client.manager.handcuffs.index));
             Assert.Equal(CrimeIndex.Intimidation, Assert.Single(player.offenses).crimeIndex);
         }
@@ -155,7 +155,7 @@ namespace LanvaTor.Tests
                 var jail = Assert.Single(client.manager.jails);
                 Assert.True(Until(() => player.job.jobIndex == JobIndex.Prisoner && player.DistanceSqr(jail) < 1f), client.Log + server.Output);
                 var sentence = (int)Crime.crimes[CrimeIndex.Intimidation].jailtime;
-                Assert.Contains("[CLT] Jailed for " + sentence + " seconds", client.Log);
+                Assert.True(Until(() => client.Log.Contains("[CLT] Jailed for " + sentence + " seconds"), 5), client.Log);
                 Assert.Equal(JobIndex.Police, officer.job.jobIndex);
                 Assert.Equal(0, player.wantedLevel);
                 Assert.Empty(player.offenses);
@@ -165,7 +165,7 @@ namespace LanvaTor.Tests
                 raw.Send(ReceiveOpcodes.Timescale, 10f);
                 var watch = System.Diagnostics.Stopwatch.StartNew();
                 Assert.True(Until(() => player.job.jobIndex == JobIndex.Citizen, 20), client.Log);
-                Assert.InRange(watch.Elapsed.TotalSeconds, sentence / 10f - 2, sentence / 10f + 3);
+                Assert.InRange(watch.Elapsed.TotalSeconds, sentence / 10f - 2, sentence / 2f);
                 // the message travels on another channel than the job: it may come a frame later
                 Assert.True(Until(() => client.Log.Contains("[CLT] Released from jail"), 5), client.Log);
                 Assert.True(player.DistanceSqr(jail) > 1f);

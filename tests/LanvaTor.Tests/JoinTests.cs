@@ -122,7 +122,7 @@ namespace LanvaTor.Tests
             raw.Send(ReceiveOpcodes.Login, "0.9", "OFF", new byte[0]);
             Assert.True(client.RunUntil(() => raw.Service(ENet.EventType.Disconnect), 10));
             Assert.Equal(DisconnectTypes.Incompatible, raw.data);
-            Assert.Contains("[SVR] Incompatible version connecting from", server.Output);
+            Assert.True(client.RunUntil(() => server.Output.Contains("[SVR] Incompatible version connecting from"), 10), server.Output);
         }
 
         [Fact]

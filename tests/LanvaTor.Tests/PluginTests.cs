@@ -7,6 +7,8 @@ using LanvaTor.Entities;
 using LanvaTor.Utility;
 using LanvaTor.Utility.Networking;
 using LiteDB;
+using Microsoft.CodeAnalysis;
+using Microsoft.CodeAnalysis.CSharp;
 using UnityEngine;
 using Xunit;
 
@@ -97,6 +99,8 @@ namespace LanvaTor.Tests
             var file = server.Path_("persistent/LanvaTor/users.db");
             void PlayAndSave(bool login)
             {
+                // the first run's "Ready" must not count for the second
+                lock (server.output) server.output.Clear();
                 server.Start("-batchmode -singleplayer");
                 using var client = new GameClient();
                 if (login)
@@ -120,6 +124,59 @@ namespace LanvaTor.Tests
             PlayAndSave(true);
             using var saved = new LiteDatabase($"Filename={file};ReadOnly=true");
             Assert.Equal(3, saved.GetCollection("users").FindAll().Single()["Character"]["CustomData"]["Data"]["level"].AsInt32);
+        }
+
+        /// <summary>
+        /// A plugin of these tests: "greet" (a custom event) answers its sender with the JSON it
+        /// came with; each console line is logged.
+        /// </summary>
+        private const string eventPluginSource = @"
+using System;
+using LanvaTor.API;
+using LanvaTor.API.Types;
+using LanvaTor.Entities;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+
+public class EventTest : Plugin
+{
+    public EventTest() { Info = new PluginInfo(""EventTest"", ""eventtest""); }
+}
+
+public class EventTestHandlers : IScript
+{
+    public EventTestHandlers()
+    {
+        EventsHandler.Add(""greet"", new Action<ShPlayer, JToken>((p, args) => p.SendChatMessage(""greeted with "" + args.ToString(Formatting.None), true)));
+        GameSourceHandler.Add(LanvaTor.API.Events.General.OnConsoleInput, new Action<string>(line => Debug.Log(""[EVENTTEST] console: "" + line)));
+    }
+}";
+
+        /// <summary>The event plugin built from source into the game copy's Plugins/.</summary>
+        internal static GameProcess WithEventPlugin(GameProcess server)
+        {
+            var references = ((string)AppContext.GetData("TRUSTED_PLATFORM_ASSEMBLIES")).Split(Path.PathSeparator)
+                .Append(typeof(ShPlayer).Assembly.Location).Append(typeof(Vector3).Assembly.Location)
+                .GroupBy(Path.GetFileName).Select(x => MetadataReference.CreateFromFile(x.First()));
+            var result = CSharpCompilation.Create("EventTest", new[] { CSharpSyntaxTree.ParseText(eventPluginSource) }, references,
+                new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary)).Emit(server.Path_("Plugins/EventTest.dll"));
+            Assert.True(result.Success, string.Join("\n", result.Diagnostics));
+            return server;
+        }
+
+        /// <summary>
+        /// A client's TriggerEvent packet (event name, JSON arguments) reaches the plugin's handler
+        /// of that name with its sender and the parsed arguments.
+        /// </summary>
+        [Fact]
+        public void TriggerEventReachesThePluginsHandlerByName()
+        {
+            var server = WithEventPlugin(new GameProcess()).Start("-batchmode -singleplayer");
+            using var client = new GameClient();
+            client.Join(server, "Tester");
+            client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.TriggerEvent, "greet", "[\"there\", 2]");
+            Assert.True(client.RunUntil(() => client.Log.Contains("[CHAT] greeted with [\"there\",2]"), 10), client.Log + server.Output);
         }
 
         private static void Typed(ShPlayer player, int count, float scale, SvSendType type, bool flag = true, string text = "none") { }

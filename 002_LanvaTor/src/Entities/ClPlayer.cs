@@ -125,6 +125,77 @@ namespace LanvaTor.Entities
             }
         }
 
+        /// <summary>
+        /// The actions on another player; each test mirrors the server's own refusal.
+        /// </summary>
+        public override void RefreshActions()
+        {
+            actions.Add(new Utility.Action(ClManager.playerButtons.deliverItem, DeliverItemTest, () => Send(ReceiveOpcodes.DeliverItem)));
+            actions.Add(new Utility.Action(ClManager.playerButtons.invite, InviteTest, () => Send(ReceiveOpcodes.Invite)));
+            actions.Add(new Utility.Action(ClManager.playerButtons.kickOut, KickOutTest, () => Send(ReceiveOpcodes.KickOut)));
+            actions.Add(new Utility.Action(ClManager.playerButtons.getJob, GetJobTest, () => Send(ReceiveOpcodes.GetJob)));
+            actions.Add(new Utility.Action(ClManager.playerButtons.quitJob, QuitJobTest, () => Send(ReceiveOpcodes.QuitJob)));
+            actions.Add(new Utility.Action(ClManager.playerButtons.tradeRequest, TradeRequestTest, () => Send(ReceiveOpcodes.TradeRequest)));
+            actions.Add(new Utility.Action(ClManager.playerButtons.handsUp, HandsUpTest, () => Send(ReceiveOpcodes.HandsUp)));
+            actions.Add(new Utility.Action(ClManager.playerButtons.search, SearchTest, () => Send(ReceiveOpcodes.Search)));
+            actions.Add(new Utility.Action(ClManager.playerButtons.restrict, RestrictTest, () => Send(ReceiveOpcodes.Restrict)));
+            actions.Add(new Utility.Action(ClManager.playerButtons.unrestrict, UnrestrictTest, () => Send(ReceiveOpcodes.Unrestrict)));
+            actions.Add(new Utility.Action(ClManager.playerButtons.free, SearchTest, () => Send(ReceiveOpcodes.Free)));
+            actions.Add(new Utility.Action(ClManager.playerButtons.showCrimes, null, () => Send(ReceiveOpcodes.ShowCrimes)));
+            actions.Add(new Utility.Action(ClManager.playerButtons.embark, EmbarkTest, EmbarkAction));
+            actions.Add(new Utility.Action(ClManager.playerButtons.disembark, DisembarkTest, () => Send(ReceiveOpcodes.Disembark)));
+            actions.Add(new Utility.Action(ClManager.playerButtons.placeInJail, PlaceInJailTest, () => Send(ReceiveOpcodes.PlaceInJail)));
+            actions.Add(new Utility.Action(ClManager.playerButtons.drugTest, LawTest, () => Send(ReceiveOpcodes.DrugTest)));
+            base.RefreshActions();
+        }
+
+        /// <summary>
+        /// The opcode with this player's ID, as the server's handlers read it.
+        /// </summary>
+        protected void Send(ReceiveOpcodes opcode) => clManager.SendToServer(Channel.Reliable, (byte)opcode, entity.ID);
+
+        protected bool DeliverItemTest() => clManager.myPlayer.job is RandomTargetJob && player != clManager.myPlayer;
+
+        protected bool InviteTest() => player.isHuman && KickOutTest();
+
+        protected bool KickOutTest() => clManager.myPlayer.ownedApartments.Count > 0 && player != clManager.myPlayer;
+
+        protected bool GetJobTest() => !player.isHuman && player.job.jobIndex != clManager.myPlayer.job.jobIndex;
+
+        protected bool QuitJobTest() => !player.isHuman && player.job.jobIndex == clManager.myPlayer.job.jobIndex
+            && clManager.myPlayer.job.jobIndex != JobIndex.Citizen && !(clManager.myPlayer.job is Prisoner);
+
+        protected bool TradeRequestTest() => player != clManager.myPlayer && player.IsMobile() && clManager.myPlayer.IsMobile();
+
+        protected bool HandsUpTest() => player != clManager.myPlayer && player.IsMobile() && clManager.myPlayer.curEquipable is ShWeapon;
+
+        /// <summary>
+        /// Search and free: a restrained player, by a free one.
+        /// </summary>
+        protected bool SearchTest() => player.IsRestrained() && clManager.myPlayer.IsMobile();
+
+        /// <summary>
+        /// A restraint's own restrained item swaps to the restricted one, which has no restraint,
+        /// and back.
+        /// </summary>
+        protected bool RestrictTest() => player.curEquipable is ShRestrained restrained && restrained.otherRestrained && restrained.restraint;
+
+        protected bool UnrestrictTest() => player.curEquipable is ShRestrained restrained && restrained.otherRestrained && !restrained.restraint;
+
+        /// <summary>
+        /// A restrained player on foot is seated in a free back seat of the mount the local
+        /// player rides.
+        /// </summary>
+        protected bool EmbarkTest() => SearchTest() && !player.curMount && clManager.myPlayer.curMount
+            && Array.FindIndex(clManager.myPlayer.curMount.occupants, 1, x => !x) > 0;
+        protected void EmbarkAction() => clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.Embark, clManager.myPlayer.curMount.ID, entity.ID);
+
+        protected bool DisembarkTest() => player.curMount && SearchTest();
+
+        protected bool LawTest() => player != clManager.myPlayer && clManager.myPlayer.job.info.groupIndex == GroupIndex.LawEnforcement;
+
+        protected bool PlaceInJailTest() => player.IsRestrained() && LawTest();
+
         public bool IsFirstPerson()
         {
             return cameraMode == CameraMode.FirstPerson;

@@ -159,6 +159,7 @@ namespace LanvaTor.Entities
                 case JobIndex.GangsterGreen:
                 case JobIndex.GangsterBlue: return new Gangster();
                 case JobIndex.Mayor: return new Mayor();
+                case JobIndex.DeliveryDriver: return new DeliveryDriver();
                 default: return new Job();
             }
         }

@@ -81,6 +81,7 @@ namespace LanvaTor.Entities
             {
 				// Code 2 in TransferItem removes the single ammo item.
 				owner.TransferItem(2, ammoItem.index, 1, dispatch);
+				UpdateInfo(-1);
 			}
 		}
 

@@ -306,6 +306,9 @@ namespace LanvaTor.Entities
                 entity.svEntity.InitializeParameters(ref entityArgs, false);
                 Send(SvSendType.Self, Channel.Reliable, (byte)SendOpcodes.AddEntity, entityArgs);
             }
+            // Territories are seen by every player through their subscribers.
+            foreach (ShTerritory territory in svManager.territories)
+                territory.svEntity.AddSubscribedPlayer(player);
 
             Send(SvSendType.Self, Channel.Reliable, (byte)SendOpcodes.Permissions,
                 HasPermission(PermissionVoteStart), HasPermission(PermissionKick), HasPermission(PermissionBan),

@@ -51,6 +51,7 @@ namespace LanvaTor.Managers
         public static MissionButtonButtons missionButtonButtons;
         public static MountableButtons mountableButtons;
         public static PhoneCallButtonButtons phoneCallButtonButtons;
+        public static PlayerButtons playerButtons;
         public static PlayerButtonButtons playerButtonButtons;
         public static ProcessorButtons processorButtons;
         public static ResolutionButtonButtons resolutionButtonButtons;

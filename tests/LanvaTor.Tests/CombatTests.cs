@@ -1,0 +1,175 @@
+using System.IO;
+using System.Linq;
+using LanvaTor.Client.Buttons;
+using LanvaTor.Client.UI;
+using LanvaTor.Collections;
+using LanvaTor.Entities;
+using LanvaTor.Managers;
+using LanvaTor.Required;
+using LanvaTor.Utility;
+using LanvaTor.Utility.Networking;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace LanvaTor.Tests
+{
+    /// <summary>
+    /// The player's own actions (jump, stance, held and worn items, reload, fire) as the server
+    /// takes them from the game's client and hands them on to a second player, and back.
+    /// </summary>
+    public class CombatTests
+    {
+        private static readonly int pistol = "Pistol".GetPrefabIndex(), ammo = "PistolAmmo".GetPrefabIndex(),
+            handcuffs = "Handcuffs".GetPrefabIndex(), vest = "Vest".GetPrefabIndex();
+
+        private readonly GameProcess server = new GameProcess();
+
+        /// <summary>A world with no pooled NPCs: none robs or attacks the fresh player.</summary>
+        public CombatTests()
+        {
+            server.WithoutNpcs().Start("-batchmode -singleplayer");
+        }
+
+        /// <summary>The game's client joined as "Player" and a second player beside it: (its player, raw, the client's view of raw).</summary>
+        private (ShPlayer, RawPlayer, ShPlayer) Join(GameClient client)
+        {
+            var player = client.Join(server, "Player");
+            var raw = new RawPlayer(server.offlinePort);
+            var other = raw.Join(client, "Other");
+            Assert.True(other, client.Log + server.Output);
+            // the client's copies start their spawn switch after the server's: once over here, the server takes items
+            Assert.True(client.RunUntil(() => !player.switching && !other.switching), client.Log);
+            return (player, raw, other);
+        }
+
+        private static void Send(GameClient client, ReceiveOpcodes opcode, params object[] args) =>
+            client.Cl.SendToServer(Channel.Reliable, (byte)opcode, args);
+
+        /// <summary>True once the second player got that packet about the player (its ID first).</summary>
+        private static bool Got(RawPlayer raw, SendOpcodes opcode, ShPlayer about, int count = 1) =>
+            raw.Received(opcode).Count(r => r.ReadInt32() == about.ID) >= count;
+
+        private static void Act(ClActionable target, Translation label) =>
+            target.actions.Single(x => x.translation == label && (x.testMethod?.Invoke() ?? true)).actionMethod();
+
+        /// <summary>Buys from the shop through its menu, as its buy buttons do.</summary>
+        private static void Buy(GameClient client, int item, int amount)
+        {
+            var shop = EntityCollections.Entities.First(x => x.shop);
+            var had = client.Player.MyItemCount(item);
+            Act(shop.clEntity, ClManager.entityButtons.shop);
+            Assert.True(client.RunUntil(() => client.Cl.currentMenu is ShoppingMenu), client.Log);
+            ((ShoppingMenu)client.Cl.currentMenu).TakeAmount(item, amount);
+            Assert.True(client.RunUntil(() => client.Player.MyItemCount(item) == had + amount), client.Log);
+            client.Cl.currentMenu.CloseMenu();
+        }
+
+        /// <summary>A held item switched for another: the switch is over on both sides.</summary>
+        private static void Hold(GameClient client, int item)
+        {
+            Send(client, ReceiveOpcodes.TrySetEquipable, item);
+            Assert.True(client.RunUntil(() => client.Player.curEquipable.index == item && !client.Player.switching, 20), client.Log);
+        }
+
+        /// <summary>
+        /// Another player's shot reaches the client: its copy of the shooter uses the held item
+        /// (the fire animation, the use sound of the item's prefab).
+        /// </summary>
+        [Fact]
+        public void AnotherPlayersShotReachesTheClient()
+        {
+            using var client = new GameClient();
+            var (_, raw, other) = Join(client);
+            raw.Send(ReceiveOpcodes.Fire);
+            Assert.True(client.RunUntil(() => other.clPlayer.animator.GetBool("fire"), 20), client.Log + server.Output);
+            Assert.DoesNotContain("Exception:", client.Log.Replace("RequestException:", ""));
+        }
+
+        /// <summary>A jump is handed on to the others, and theirs reach the client.</summary>
+        [Fact]
+        public void JumpsAreSeenByTheOthers()
+        {
+            using var client = new GameClient();
+            var (player, raw, other) = Join(client);
+            Send(client, ReceiveOpcodes.Jump);
+            Assert.True(client.RunUntil(() => Got(raw, SendOpcodes.Jump, player), 20), client.Log + server.Output);
+            raw.Send(ReceiveOpcodes.Jump);
+            Assert.True(client.RunUntil(() => other.GetVelocity().y > 0f, 20), client.Log + server.Output);
+        }
+
+        /// <summary>Crouching reaches everyone; a stance only the game sets (dead) is refused.</summary>
+        [Fact]
+        public void CrouchingReachesEveryoneButNotAStanceOnlyTheGameSets()
+        {
+            using var client = new GameClient();
+            var (player, raw, _) = Join(client);
+            Send(client, ReceiveOpcodes.Stance, (byte)StanceIndex.Dead);
+            Send(client, ReceiveOpcodes.Stance, (byte)StanceIndex.Crouch);
+            Assert.True(client.RunUntil(() => player.GetStanceIndex() == StanceIndex.Crouch && Got(raw, SendOpcodes.Stance, player), 20), client.Log + server.Output);
+            Assert.All(raw.Received(SendOpcodes.Stance), r => { r.ReadInt32(); Assert.Equal((byte)StanceIndex.Crouch, r.ReadByte()); });
+        }
+
+        /// <summary>Switching to a carried item reaches everyone; one not carried is refused.</summary>
+        [Fact]
+        public void SwitchingToACarriedItemOnly()
+        {
+            using var client = new GameClient();
+            var (player, raw, _) = Join(client);
+            Buy(client, pistol, 1);
+            Send(client, ReceiveOpcodes.TrySetEquipable, handcuffs);
+            Hold(client, pistol);
+            Assert.True(client.RunUntil(() => Got(raw, SendOpcodes.SetEquipable, player)), client.Log + server.Output);
+            Assert.All(raw.Received(SendOpcodes.SetEquipable).Where(r => r.ReadInt32() == player.ID), r => Assert.Equal(pistol, r.ReadInt32()));
+        }
+
+        /// <summary>
+        /// A vest not carried cannot be worn; bought, it is put on from the equipment menu and
+        /// everyone sees it worn; taken off, the empty wearable of its type is worn.
+        /// </summary>
+        [Fact]
+        public void OnlyCarriedClothesArePutOn()
+        {
+            using var client = new GameClient();
+            var (player, raw, _) = Join(client);
+            player.clPlayer.SendWearable(vest);
+            Buy(client, vest, 1);
+            client.Cl.ShowEquipmentInventory();
+            Assert.True(client.RunUntil(() => client.Cl.currentMenu is InventoryMenu), client.Log);
+            client.Cl.currentMenu.GetComponentsInChildren<ClItemButton>().First(x => x.itemInfo.invItem.item.index == vest).ShowActionMenu();
+            Act(client.Cl.GetComponentInChildren<ButtonActionMenu>().target, ClManager.wearableButtons.putOn);
+            client.Cl.currentMenu.CloseMenu();
+            var type = (int)ShManager.GetEntity<ShWearable>(vest).type;
+            Assert.True(client.RunUntil(() => player.curWearables[type]?.index == vest && Got(raw, SendOpcodes.SetWearable, player)), client.Log + server.Output);
+            Assert.Single(raw.Received(SendOpcodes.SetWearable), r => r.ReadInt32() == player.ID);
+            Assert.Equal(0.3f, player.armor, 3);
+
+            // what the take-off action sends (no menu lists the worn items as Equipped buttons)
+            player.clPlayer.SendWearable(client.manager.nullWearable[type].index);
+            Assert.True(client.RunUntil(() => player.curWearables[type].index == client.manager.nullWearable[type].index), client.Log + server.Output);
+        }
+
+        /// <summary>
+        /// The client's own shot reaches the others; a reload needs rounds beyond those loaded,
+        /// and then the others see it.
+        /// </summary>
+        [Fact]
+        public void ReloadNeedsRoundsBeyondThoseLoaded()
+        {
+            using var client = new GameClient();
+            var (player, raw, _) = Join(client);
+            Buy(client, pistol, 1);
+            Buy(client, ammo, 12);
+            Hold(client, pistol);
+
+            player.Fire();
+            Assert.True(client.RunUntil(() => Got(raw, SendOpcodes.Fire, player), 20), client.Log + server.Output);
+            Assert.Equal(11, player.MyItemCount(ammo));
+            Send(client, ReceiveOpcodes.Reload); // 11 carried, 11 loaded
+            Buy(client, ammo, 1);
+            Send(client, ReceiveOpcodes.Reload);
+            Assert.True(client.RunUntil(() => Got(raw, SendOpcodes.Reload, player), 20), client.Log + server.Output);
+            client.Run(1);
+            Assert.False(Got(raw, SendOpcodes.Reload, player, 2));
+        }
+    }
+}
