@@ -12,9 +12,9 @@ namespace LanvaTor.Tests
     public class HttpTests
     {
         [Fact]
-        public void ServerServesTheWwwFolderUnderPublic()
+        public void ServerServesTheWwwFolderUnderPublicAndWhatPluginsAdd()
         {
-            var game = new GameProcess();
+            var game = PluginTests.WithEventPlugin(new GameProcess());
             File.WriteAllText(game.Path_("www/hello.txt"), "hello from www");
             game.Start("-batchmode -singleplayer");
             for (int i = 0; i < 300 && !game.Output.Contains("Ready to serve clients"); i++) Thread.Sleep(100);
@@ -22,6 +22,8 @@ namespace LanvaTor.Tests
             using var http = new HttpClient();
             var found = http.GetAsync($"http://127.0.0.1:{game.httpPort}/public/hello.txt").Result;
             var missing = http.GetAsync($"http://127.0.0.1:{game.httpPort}/public/nothing.txt").Result;
+            // a plugin's HttpServer.Setup extends the same server
+            Assert.Equal("hello from www", http.GetStringAsync($"http://127.0.0.1:{game.httpPort}/eventtest/hello.txt").Result);
 
             Assert.Equal("hello from www", found.Content.ReadAsStringAsync().Result);
             Assert.Equal(HttpStatusCode.NotFound, missing.StatusCode);

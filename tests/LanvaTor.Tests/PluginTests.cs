@@ -128,7 +128,7 @@ namespace LanvaTor.Tests
 
         /// <summary>
         /// A plugin of these tests: "greet" (a custom event) answers its sender with the JSON it
-        /// came with; each console line is logged.
+        /// came with; each console line is logged; the web server also serves www/ under /eventtest/.
         /// </summary>
         private const string eventPluginSource = @"
 using System;
@@ -150,6 +150,7 @@ public class EventTestHandlers : IScript
     {
         EventsHandler.Add(""greet"", new Action<ShPlayer, JToken>((p, args) => p.SendChatMessage(""greeted with "" + args.ToString(Formatting.None), true)));
         GameSourceHandler.Add(LanvaTor.API.Events.General.OnConsoleInput, new Action<string>(line => Debug.Log(""[EVENTTEST] console: "" + line)));
+        LanvaTor.Server.Http.HttpServer.Setup += (http, server) => EmbedIO.WebModuleContainerExtensions.WithStaticFolder(server, ""/eventtest/"", ""www"", true);
     }
 }";
 
