@@ -232,6 +232,22 @@ namespace LanvaTor.Tests
                 && player.offenses.Any(x => x.crimeIndex == CrimeIndex.Theft)), client.Log + server.Output);
         }
 
+        /// <summary>
+        /// Holds the item: the server refuses a switch while the last one (the hands at the spawn)
+        /// lasts, so it is asked again as a player would.
+        /// </summary>
+        private static ShEquipable Hold(GameClient client, ShPlayer player, int index)
+        {
+            bool Holds() => player.curEquipable && player.curEquipable.index == index;
+            for (int i = 0; i < 10 && !Holds(); i++)
+            {
+                client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.TrySetEquipable, index);
+                client.RunUntil(Holds, 2);
+            }
+            Assert.True(Holds(), client.Log);
+            return player.curEquipable;
+        }
+
         /// <summary>The held item is dropped into the world, and the hands are held again.</summary>
         [Fact]
         public void DroppingTheHeldItemLeavesItInTheWorld()
@@ -245,18 +261,18 @@ namespace LanvaTor.Tests
             Assert.True(client.RunUntil(() => player.MyItemCount(pistol) == 1), client.Log);
             ((ShoppingMenu)client.Cl.currentMenu).CloseMenu();
 
-            // the server refuses a switch while the last one (the hands at the spawn) lasts: asked again as a player would
-            bool Holds() => player.curEquipable && player.curEquipable.index == pistol;
-            for (int i = 0; i < 10 && !Holds(); i++)
-            {
-                client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.TrySetEquipable, pistol);
-                client.RunUntil(Holds, 2);
-            }
-            Assert.True(Holds(), client.Log);
-            var held = player.curEquipable;
+            var held = Hold(client, player, pistol);
             client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.Drop);
             Entity<ShItem>(client, x => x.index == pistol && x.isWorldEntity && x != held);
             Assert.True(client.RunUntil(() => player.MyItemCount(pistol) == 0 && player.curEquipable.index == client.manager.hands.index), client.Log);
+        }
+
+        /// <summary>Runs that entry of the player's own action menu.</summary>
+        private static void ActOnSelf(GameClient client, Translation label)
+        {
+            typeof(ClManager).GetMethod("ShowEntityActionMenu", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(client.Cl, null);
+            client.Cl.GetComponentsInChildren<ActionButton>().Select(x => x.GetComponentInChildren<Button>())
+                .Single(x => x.GetComponentInChildren<Text>().text == label.Text()).onClick.Invoke();
         }
 
         /// <summary>A carried parachute is deployed from the player's own action menu and ridden.</summary>
@@ -270,16 +286,15 @@ namespace LanvaTor.Tests
             Act(Entity<ShItem>(client, x => x.index == parachute && x.isWorldEntity).clEntity, ClManager.entityButtons.collect);
             Assert.True(client.RunUntil(() => player.MyItemCount(parachute) == 1), client.Log);
 
-            typeof(ClManager).GetMethod("ShowEntityActionMenu", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(client.Cl, null);
-            client.Cl.GetComponentsInChildren<ActionButton>().Select(x => x.GetComponentInChildren<Button>())
-                .Single(x => x.GetComponentInChildren<Text>().text == ClManager.actionMenuButtons.deploy.Text()).onClick.Invoke();
+            ActOnSelf(client, ClManager.actionMenuButtons.deploy);
             Assert.True(client.RunUntil(() => player.curMount is ShParachute && player.MyItemCount(parachute) == 0), client.Log);
         }
 
         /// <summary>
         /// An apartment owner (the apartment made affordable in the map) invites a player, who
-        /// then enters the owner's own copy by the front door, kicks it out again, and sells the
-        /// apartment back for what it paid. Inviting needs an apartment.
+        /// then enters the owner's own copy by the front door, kicks it out again; inside, the owner
+        /// buys furniture (only there), drops it and sells it, then sells the apartment back for
+        /// what it paid. Inviting needs an apartment.
         /// </summary>
         [Fact]
         public void ApartmentOwnerInvitesAndKicksOutAGuestAndSellsItBack()
@@ -310,12 +325,27 @@ namespace LanvaTor.Tests
             Act(guest.clEntity, ClManager.playerButtons.kickOut);
             Assert.True(Until(() => guest.GetPlaceIndex() == 0 && Told("Kicked out by Landlord")), client.Log + server.Output);
 
+            // in its copy (not outside) the owner buys a chair from its own action menu, drops it there and sells it
+            int chair = "Chair".GetPrefabIndex();
+            client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.BuyFurniture, chair);
+            Act(apartment.clEntity, ClManager.doorButtons.enter);
+            Assert.True(Until(() => player.GetPlace() == copy), client.Log + server.Output);
+            ActOnSelf(client, ClManager.actionMenuButtons.buyFurniture);
+            Assert.True(client.RunUntil(() => client.Cl.currentMenu is FurnitureMenu), client.Log);
+            ActOnItem(client, chair, ClManager.furnitureButtons.buy, true);
+            Assert.True(Until(() => player.MyItemCount(chair) == 1 && Money(client) == 400 - 150), client.Log + server.Output);
+            var held = Hold(client, player, chair);
+            client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.Drop);
+            var placed = Entity<ShFurniture>(client, x => x.isWorldEntity && x != held);
+            Act(placed.clEntity, ClManager.furnitureButtons.sell);
+            Assert.True(Until(() => !placed && player.MyItemCount(chair) == 0 && Money(client) == 400), client.Log + server.Output);
+
             Act(apartment.clEntity, ClManager.apartmentButtons.sell);
             Assert.True(Until(() => !player.ownedApartments.ContainsKey(apartment) && Money(client) == 1000), client.Log + server.Output);
         }
 
         /// <summary>
-        /// A delivery driver (hired by the NPC that a pool of this copy's scene holds) is told whom
+        /// A delivery driver (hired from the map's delivery-driver NPC) is told whom
         /// to deliver to and is paid on delivery. With three humans the target is drawn from them:
         /// the third is dead, so the customer is the one valid draw.
         /// </summary>
@@ -323,8 +353,6 @@ namespace LanvaTor.Tests
         public void ADeliveryDriverIsToldItsCustomerAndPaidOnDelivery()
         {
             var server = new GameProcess();
-            var scene = server.Path_("LanvaTor_Data/Resources/Scenes/Main.json");
-            System.IO.File.WriteAllText(scene, System.IO.File.ReadAllText(scene).Replace("\"jobIndex\": \"SpecOps\"", "\"jobIndex\": \"DeliveryDriver\""));
             System.IO.File.WriteAllText(server.Path_("groups.json"), "[{\"Name\": \"Admin\", \"Users\": [\"OFF\"], \"Permissions\": [\"*\"]}]");
             server.Start("-batchmode -singleplayer");
             using var client = new GameClient();

@@ -105,8 +105,9 @@ namespace LanvaTor.Tests
             Assert.True(other, client.Log + server.Output);
             ShWheeled[] cars = null;
             Assert.True(Until(client, raw, () => (cars = EntityCollections.Entities.OfType<ShWheeled>().Where(x => x.index == policeCar).ToArray()).Length == 2), client.Log);
-            cars[0].clEntity.actions.Single(x => x.translation == ClManager.mountableButtons.mount && (x.testMethod?.Invoke() ?? true)).actionMethod();
             raw.Send(ReceiveOpcodes.MountPrimary, cars[1].ID);
+            Assert.True(Until(client, raw, () => other.IsDriving()), client.Log + server.Output);
+            cars[0].clEntity.actions.Single(x => x.translation == ClManager.mountableButtons.mount && (x.testMethod?.Invoke() ?? true)).actionMethod();
             Assert.True(Until(client, raw, () => player.IsDriving() && other.IsDriving()), client.Log + server.Output);
 
             Vote(client, raw, "Race");
