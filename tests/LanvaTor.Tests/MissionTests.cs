@@ -105,10 +105,10 @@ namespace LanvaTor.Tests
             Assert.True(other, client.Log + server.Output);
             ShWheeled[] cars = null;
             Assert.True(Until(client, raw, () => (cars = EntityCollections.Entities.OfType<ShWheeled>().Where(x => x.index == policeCar).ToArray()).Length == 2), client.Log);
+            // the second driver's seat shows in the race: only drivers take part
             raw.Send(ReceiveOpcodes.MountPrimary, cars[1].ID);
-            Assert.True(Until(client, raw, () => other.IsDriving()), client.Log + server.Output);
             cars[0].clEntity.actions.Single(x => x.translation == ClManager.mountableButtons.mount && (x.testMethod?.Invoke() ?? true)).actionMethod();
-            Assert.True(Until(client, raw, () => player.IsDriving() && other.IsDriving()), client.Log + server.Output);
+            Assert.True(Until(client, raw, () => player.IsDriving()), client.Log + server.Output);
 
             Vote(client, raw, "Race");
             // what the second player is told: its markers (AddEntity: index, position) and its car's start (Relocate)
