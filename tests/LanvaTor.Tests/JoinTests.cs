@@ -34,7 +34,7 @@ namespace LanvaTor.Tests
             Assert.Equal("Hands", player.curEquipable.name);
             Assert.Equal(Vector3.zero, player.GetPosition()); // the map's SpawnLocation
             Assert.Contains(EntityCollections.Entities, e => e is ShTransport);
-            Assert.Contains("[SRV] Tester joined (OFF)", server.Output);
+            Assert.True(client.RunUntil(() => server.Output.Contains("[SRV] Tester joined (OFF)"), 10), server.Output);
         }
 
         [Fact]
