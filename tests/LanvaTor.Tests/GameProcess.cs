@@ -1,10 +1,14 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using Microsoft.CodeAnalysis;
+using Microsoft.CodeAnalysis.CSharp;
 using Newtonsoft.Json.Linq;
+using Xunit;
 
 namespace LanvaTor.Tests
 {
@@ -52,6 +56,18 @@ namespace LanvaTor.Tests
                 pool["poolSize"] = 0;
             }
             File.WriteAllText(scene, root.ToString());
+            return this;
+        }
+
+        /// <summary>A plugin built from C# source into this copy's Plugins/, against the game's assemblies.</summary>
+        public GameProcess WithPlugin(string name, string source)
+        {
+            var references = ((string)AppContext.GetData("TRUSTED_PLATFORM_ASSEMBLIES")).Split(Path.PathSeparator)
+                .Append(typeof(LanvaTor.Entities.ShPlayer).Assembly.Location).Append(typeof(UnityEngine.Vector3).Assembly.Location)
+                .GroupBy(Path.GetFileName).Select(x => MetadataReference.CreateFromFile(x.First()));
+            var result = CSharpCompilation.Create(name, new[] { CSharpSyntaxTree.ParseText(source) }, references,
+                new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary)).Emit(Path_("Plugins/" + name + ".dll"));
+            Assert.True(result.Success, string.Join("\n", result.Diagnostics));
             return this;
         }
 

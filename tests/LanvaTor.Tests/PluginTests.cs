@@ -7,8 +7,6 @@ using LanvaTor.Entities;
 using LanvaTor.Utility;
 using LanvaTor.Utility.Networking;
 using LiteDB;
-using Microsoft.CodeAnalysis;
-using Microsoft.CodeAnalysis.CSharp;
 using UnityEngine;
 using Xunit;
 
@@ -155,16 +153,7 @@ public class EventTestHandlers : IScript
 }";
 
         /// <summary>The event plugin built from source into the game copy's Plugins/.</summary>
-        internal static GameProcess WithEventPlugin(GameProcess server)
-        {
-            var references = ((string)AppContext.GetData("TRUSTED_PLATFORM_ASSEMBLIES")).Split(Path.PathSeparator)
-                .Append(typeof(ShPlayer).Assembly.Location).Append(typeof(Vector3).Assembly.Location)
-                .GroupBy(Path.GetFileName).Select(x => MetadataReference.CreateFromFile(x.First()));
-            var result = CSharpCompilation.Create("EventTest", new[] { CSharpSyntaxTree.ParseText(eventPluginSource) }, references,
-                new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary)).Emit(server.Path_("Plugins/EventTest.dll"));
-            Assert.True(result.Success, string.Join("\n", result.Diagnostics));
-            return server;
-        }
+        internal static GameProcess WithEventPlugin(GameProcess server) => server.WithPlugin("EventTest", eventPluginSource);
 
         /// <summary>
         /// A client's TriggerEvent packet (event name, JSON arguments) reaches the plugin's handler

@@ -8,8 +8,6 @@ using LanvaTor.Managers;
 using LanvaTor.Required;
 using LanvaTor.Utility;
 using LanvaTor.Utility.Networking;
-using Microsoft.CodeAnalysis;
-using Microsoft.CodeAnalysis.CSharp;
 using UnityEngine;
 using Xunit;
 
@@ -95,13 +93,7 @@ public class WorldTestCommands : IScript
         /// <summary>The single-player server with the test plugin, its commands granted to "OFF".</summary>
         private static GameProcess ServerWithPlugin(Action<GameProcess> setup = null)
         {
-            var server = new GameProcess();
-            var references = ((string)AppContext.GetData("TRUSTED_PLATFORM_ASSEMBLIES")).Split(Path.PathSeparator)
-                .Append(typeof(ShPlayer).Assembly.Location).Append(typeof(Vector3).Assembly.Location)
-                .GroupBy(Path.GetFileName).Select(x => MetadataReference.CreateFromFile(x.First()));
-            var result = CSharpCompilation.Create("WorldTest", new[] { CSharpSyntaxTree.ParseText(pluginSource) }, references,
-                new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary)).Emit(server.Path_("Plugins/WorldTest.dll"));
-            Assert.True(result.Success, string.Join("\n", result.Diagnostics));
+            var server = new GameProcess().WithPlugin("WorldTest", pluginSource);
             File.WriteAllText(server.Path_("groups.json"), "[{\"Name\":\"Test\",\"Users\":[\"OFF\"],\"Permissions\":[\"*\"]}]");
             setup?.Invoke(server);
             return server.Start("-batchmode -singleplayer");
