@@ -151,6 +151,15 @@ namespace LanvaTor.Tests
                 ClientDriver.Click(dialog, "Confirm");
                 Assert.True(File.Exists(path));
 
+                // a file that does not exist leaves the open map as it is
+                ClientDriver.Click(Find<pb_EditorManager>(), "Open");
+                Frames(1);
+                dialog = Find<pb_ModalWindow>().GetComponentInChildren<pb_FileDialog>();
+                ClientDriver.Field<InputField>(dialog, "fileInput").text = "Missing.bpm";
+                ClientDriver.Click(dialog, "Confirm");
+                Frames(2);
+                Assert.True(doorB);
+
                 ClientDriver.Click(Find<pb_EditorManager>(), "Open");
                 Frames(1);
                 dialog = Find<pb_ModalWindow>().GetComponentInChildren<pb_FileDialog>();

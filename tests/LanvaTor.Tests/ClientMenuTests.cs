@@ -108,36 +108,66 @@ namespace LanvaTor.Tests
         [Fact]
         public void ServerBrowserListsTheMastersServersWithAPingAndJoins()
         {
-            var http = FreePort();
-            using var services = Process.Start(new ProcessStartInfo("dotnet", $"LanvaTor.Services.dll --http-port {http}")
+            int http = FreePort(), masterPort = FreePort();
+            using var services = Process.Start(new ProcessStartInfo("dotnet", $"LanvaTor.Services.dll --http-port {http} --master-port {masterPort}")
             {
                 WorkingDirectory = AppContext.BaseDirectory,
                 RedirectStandardOutput = true,
             });
+            // "[WEB] Listening ..." then "[MASTER] Listening ..."
+            services.StandardOutput.ReadLine();
             services.StandardOutput.ReadLine();
             Environment.SetEnvironmentVariable("LANVATOR_WEBSITE", $"http://127.0.0.1:{http}/");
             try
             {
-                // a public server, its operator having accepted the EULA; it registers with the master
-                var server = new GameProcess();
-                var settings = JObject.Parse(File.ReadAllText(server.Path_("settings.json")));
-                settings["eula"] = true;
-                settings["steam"]["spoofID"] = true;
-                File.WriteAllText(server.Path_("settings.json"), settings.ToString());
-                server.Start("-batchmode");
+                var server = new GameProcess().Start("-batchmode -singleplayer");
+                // the list as the stand-in gives it: one server registered with its master (opcode 0, its data),
+                // here at the single-player server's address
+                ENet.Library.Initialize();
+                using var lister = new ENet.Host();
+                lister.Create(null, 1);
+                var address = new ENet.Address { Port = (ushort)masterPort };
+                address.SetHost("127.0.0.1");
+                var master = lister.Connect(address);
+                var stream = new MemoryStream();
+                using (var writer = new BinaryWriter(stream))
+                {
+                    writer.Write(LanvaTor.Utility.Networking.MasterPacket.Info);
+                    writer.Write(Newtonsoft.Json.JsonConvert.SerializeObject(new LanvaTor.Utility.Networking.ServerData
+                    {
+                        Name = "Listed Server", Port = (ushort)server.offlinePort, Map = new LanvaTor.Utility.Networking.FileDetails("Default", "", 0),
+                    }));
+                }
+                var listing = stream.ToArray();
+                var sent = false;
+                bool Service()
+                {
+                    while (lister.Service(0, out var e) > 0)
+                    {
+                        if (e.Type == ENet.EventType.Connect && !sent)
+                        {
+                            var packet = default(ENet.Packet);
+                            packet.Create(listing, listing.Length, ENet.PacketFlags.Reliable);
+                            master.Send(0, ref packet);
+                            sent = true;
+                        }
+                    }
+                    return sent;
+                }
 
                 using var client = new GameClient();
+                Assert.True(client.WaitReady(server), server.Output);
                 ClientDriver.Click(client.Cl.currentMenu, "Online");
                 var menu = (ServersMenu)client.Cl.currentMenu;
                 Component button = null;
                 for (int i = 0; i < 15 && !button; i++)
                 {
-                    client.Run(2);
+                    client.RunUntil(() => !Service() && false, 2);
                     button = ClientDriver.Field<RectTransform>(menu, "contentPanel").GetComponentInChildren<LanvaTor.Client.Buttons.ClServerButton>();
                     if (!button) ClientDriver.Click(menu, "Refresh");
                 }
                 Assert.True(button, server.Output);
-                Assert.Equal("Unconfigured Server", ClientDriver.Field<Text>(button, "serverNameLabel").text);
+                Assert.Equal("Listed Server", ClientDriver.Field<Text>(button, "serverNameLabel").text);
                 Assert.True(int.TryParse(ClientDriver.Field<Text>(button, "pingLabel").text, out _));
 
                 // its action menu: Join, Server Info

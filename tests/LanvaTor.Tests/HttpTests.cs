@@ -22,11 +22,14 @@ namespace LanvaTor.Tests
             using var http = new HttpClient();
             var found = http.GetAsync($"http://127.0.0.1:{game.httpPort}/public/hello.txt").Result;
             var missing = http.GetAsync($"http://127.0.0.1:{game.httpPort}/public/nothing.txt").Result;
+            // the overlay's page (Paths.publicHttpCef)
+            var overlay = http.GetAsync($"http://127.0.0.1:{game.httpPort}/public/cef/").Result;
             // a plugin's HttpServer.Setup extends the same server
             Assert.Equal("hello from www", http.GetStringAsync($"http://127.0.0.1:{game.httpPort}/eventtest/hello.txt").Result);
 
             Assert.Equal("hello from www", found.Content.ReadAsStringAsync().Result);
             Assert.Equal(HttpStatusCode.NotFound, missing.StatusCode);
+            Assert.Equal(HttpStatusCode.OK, overlay.StatusCode);
             Assert.True(game.WaitForExit(60), game.Output);
         }
     }

@@ -49,7 +49,7 @@ namespace LanvaTor.Entities
                 // its active controller.
                 if (insider && insider.isHuman && !insider.IsDead() && insider.job is Prisoner)
                 {
-                    insider.svPlayer.SvAddCrime(CrimeIndex.Escaping, null);
+                    insider.svPlayer.SvAddCrime(CrimeIndex.PrisonBreak, null);
                     // The crime is added before the job is reset, and the client is then told to
                     // reset its character.
                     insider.svPlayer.SvResetJob(false);

@@ -456,6 +456,7 @@ namespace LanvaTor.Managers
                 if (server.HasExited || Time.time > endTime)
                 {
                     ShowGameMessage("Offline server failed to start");
+                    if (!server.HasExited) server.Kill();
                     ShowMainMenu();
                     yield break;
                 }

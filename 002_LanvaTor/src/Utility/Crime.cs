@@ -37,8 +37,7 @@ namespace LanvaTor.Utility
             new Crime("Robbery", 1000, 180, 600),
             new Crime("Murder", 2500, 300, 900),
             new Crime("No License", 200, 30, 180),
-            new Crime("Trespassing", 100, 30, 120),
-            new Crime("Escaping", 1000, 180, 600)
+            new Crime("Trespassing", 100, 30, 120)
         };
     }
 }

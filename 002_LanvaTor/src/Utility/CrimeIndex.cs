@@ -22,6 +22,5 @@ namespace LanvaTor.Utility
         public const byte Murder = 13;
         public const byte NoLicense = 14;
         public const byte Trespassing = 15;
-        public const byte Escaping = 16;
     }
 }

@@ -171,12 +171,15 @@ namespace LanvaTor.Client.Builder
         }
 
         /// <summary>
-        /// The open map is cleared first: the file's objects replace it.
+        /// The open map is cleared only when the file exists: the file's objects replace it.
         /// </summary>
         private void LoadMap(string path)
         {
-            pb_Selection.SetSelection(null);
-            MonoBehaviourSingleton<SceneManager>.Instance.Clear();
+            if (File.Exists(path))
+            {
+                pb_Selection.SetSelection(null);
+                MonoBehaviourSingleton<SceneManager>.Instance.Clear();
+            }
             MonoBehaviourSingleton<SceneManager>.Instance.ReadLevel(path);
         }
     }
