@@ -1,6 +1,8 @@
 // Stands in for Unity: Physics, Rigidbody, colliders, Collision, ContactPoint, RaycastHit, WheelHit.
-// There is no physics world: casts and overlaps hit nothing, no collision is ever reported, and bodies
-// only keep their values (a force changes velocity as one physics step would; nothing integrates it).
+// There is no collision world: casts and overlaps hit nothing and no collision is ever reported. Each
+// physics step (Host's fixed step) moves every non-kinematic body by its velocity and angular velocity,
+// slowed by its drag, with gravity when useGravity; the plane y = 0 is the ground: a body falling onto it
+// stops there, one below it does not fall. A body that moved is awake for PhysX's wake time (0.4 s).
 using System;
 using System.Collections.Generic;
 
@@ -69,6 +71,18 @@ namespace UnityEngine
 
         // No broadphase exists here, so there is nothing to rebuild.
         public static void RebuildBroadphaseRegions(Bounds worldBounds, int subdivisions) { }
+
+        internal static readonly List<Rigidbody> s_Bodies = new List<Rigidbody>();
+
+        // One physics step of the active bodies, after FixedUpdate as in Unity.
+        internal static void Step(float dt)
+        {
+            s_Bodies.RemoveAll(b => b.m_Destroyed);
+            foreach (Rigidbody body in s_Bodies.ToArray())
+            {
+                if (body.gameObject.activeInHierarchy) body.Step(dt);
+            }
+        }
     }
 
     public struct RaycastHit
@@ -108,10 +122,45 @@ namespace UnityEngine
         public void MovePosition(Vector3 position) { transform.position = position; }
         public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
 
-        // A body is asleep when it is kinematic or its mass-normalised kinetic energy is under the threshold.
+        // Steps a body stays awake after it last moved (PhysX's wake counter: 0.4 s of 0.02 s steps).
+        const int k_WakeSteps = 20;
+        Vector3 m_LastPosition;
+        Quaternion m_LastRotation;
+        int m_StillSteps;
+
+        float Energy { get { return 0.5f * (velocity.sqrMagnitude + angularVelocity.sqrMagnitude); } }
+        bool Moved { get { return transform.position != m_LastPosition || transform.rotation != m_LastRotation; } }
+
+        // A body is asleep when it is kinematic, or has not moved for the wake time and its mass-normalised
+        // kinetic energy is under the threshold.
         public bool IsSleeping()
         {
-            return isKinematic || 0.5f * (velocity.sqrMagnitude + angularVelocity.sqrMagnitude) < sleepThreshold;
+            return isKinematic || !Moved && m_StillSteps >= k_WakeSteps && Energy < sleepThreshold;
+        }
+
+        internal void Step(float dt)
+        {
+            if (!isKinematic)
+            {
+                Vector3 position = transform.position;
+                Vector3 v = velocity;
+                if (useGravity && position.y > 0f) v += Physics.gravity * dt;
+                v *= Mathf.Clamp01(1f - drag * dt);
+                Vector3 w = angularVelocity * Mathf.Clamp01(1f - angularDrag * dt);
+                Vector3 next = position + v * dt;
+                if (position.y >= 0f && next.y < 0f)
+                {
+                    next.y = 0f;
+                    v.y = 0f;
+                }
+                velocity = v;
+                angularVelocity = w;
+                if (next != position) transform.position = next;
+                if (w != Vector3.zero) transform.rotation = Quaternion.AngleAxis(w.magnitude * dt * Mathf.Rad2Deg, w.normalized) * transform.rotation;
+            }
+            m_StillSteps = Moved || Energy >= sleepThreshold ? 0 : m_StillSteps + 1;
+            m_LastPosition = transform.position;
+            m_LastRotation = transform.rotation;
         }
 
         // The change one physics step of this force makes.

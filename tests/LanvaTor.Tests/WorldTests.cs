@@ -122,10 +122,9 @@ public class WorldTestCommands : IScript
             target.actions.Single(x => x.translation == label && (x.testMethod?.Invoke() ?? true)).actionMethod();
 
         /// <summary>
-        /// Sprinting west as the keys would (the input for the server, the transform moved by the
-        /// client's own physics at 8 units a second): the server follows, the car at the spawn
-        /// vanishes once the player leaves the 8 sectors (of 20 units) each way around it, and
-        /// appears again on the way back.
+        /// Sprinting west as the keys would (the input, which moves the player on its own client and
+        /// goes to the server): the server follows, the car at the spawn vanishes once the player
+        /// leaves the 8 sectors (of 20 units) each way around it, and appears again on the way back.
         /// </summary>
         [Fact]
         public void WalkingMovesThePlayerOnTheServerAndEntitiesBySector()
@@ -136,25 +135,55 @@ public class WorldTestCommands : IScript
             var car = Entity<ShTransport>(client);
             Assert.True(car.gameObject.activeSelf);
 
-            player.SetRotation(Quaternion.LookRotation(Vector3.left));
-            player.input = new Vector3(1, 0, 0);
             player.mode = 2; // MoveMode.Sprint
             void WalkTo(float x)
             {
-                var clock = Stopwatch.StartNew();
-                Assert.True(client.RunUntil(() =>
-                {
-                    var step = Mathf.Clamp(x - player.GetPosition().x, -8f * (float)clock.Elapsed.TotalSeconds, 8f * (float)clock.Elapsed.TotalSeconds);
-                    clock.Restart();
-                    player.SetPosition(player.GetPosition() + new Vector3(step, 0, 0));
-                    return player.GetPosition().x == x;
-                }, 40));
+                var direction = Mathf.Sign(x - player.GetPosition().x);
+                player.SetRotation(Quaternion.LookRotation(Vector3.right * direction));
+                player.input = new Vector3(1, 0, 0);
+                Assert.True(client.RunUntil(() => (player.GetPosition().x - x) * direction >= 0f, 40));
+                player.input = Vector3.zero;
             }
             WalkTo(-165f);
             AssertServerHasPlayerWhereTheClientHas(client, server);
             Assert.True(client.RunUntil(() => !car.gameObject.activeSelf, 5), client.Log + server.Output);
             WalkTo(-155f);
             Assert.True(client.RunUntil(() => car.gameObject.activeSelf, 5), client.Log + server.Output);
+        }
+
+        /// <summary>
+        /// A second player's client sees the first one where the server has him: after he walks 4 m
+        /// (8 reports a second, as his client sends them), after a jump (up, then landed again) and
+        /// after a teleport beside the watcher.
+        /// </summary>
+        [Fact]
+        public void OthersSeeAPlayerWalkJumpAndTeleport()
+        {
+            var server = new GameProcess().WithoutNpcs();
+            File.WriteAllText(server.Path_("groups.json"), "[{\"Name\": \"Admin\", \"Users\": [\"OFF\"], \"Permissions\": [\"*\"]}]");
+            server.Start("-batchmode -singleplayer");
+            using var client = new GameClient();
+            var player = client.Join(server, "Watcher");
+            var raw = new RawPlayer(server.offlinePort);
+            var walker = raw.Join(client, "Walker");
+            Assert.True(walker, client.Log + server.Output);
+            bool Until(Func<bool> condition) => client.RunUntil(() => raw.Service(ENet.EventType.Connect) && condition(), 10);
+
+            var start = walker.GetPosition();
+            for (int i = 1; i <= 8; i++)
+            {
+                raw.Send(ReceiveOpcodes.UpdatePlayer, start + Vector3.forward * (i * 0.5f), walker.GetRotation());
+                var clock = Stopwatch.StartNew();
+                Until(() => clock.ElapsedMilliseconds >= 125);
+            }
+            Assert.True(Until(() => (walker.GetPosition() - start - Vector3.forward * 4f).sqrMagnitude < 0.01f), $"{walker.GetPosition()}\n{client.Log}{server.Output}");
+
+            raw.Send(ReceiveOpcodes.Jump);
+            Assert.True(Until(() => walker.GetPosition().y > 0.2f), $"{walker.GetPosition()}");
+            Assert.True(Until(() => Mathf.Abs(walker.GetPosition().y) < 0.01f), $"{walker.GetPosition()}");
+
+            raw.Send(ReceiveOpcodes.Teleport, player.ID);
+            Assert.True(Until(() => (walker.GetPosition() - player.GetPosition() - player.GetPositionT().right).sqrMagnitude < 0.01f), $"{walker.GetPosition()}");
         }
 
         /// <summary>

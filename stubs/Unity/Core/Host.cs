@@ -1,4 +1,4 @@
-// Stands in for Unity: the player's frame loop (messages, coroutines, deferred destroys, scene loads).
+// Stands in for Unity: the player's frame loop (messages, physics steps, coroutines, deferred destroys, scene loads).
 // Not a Unity type: the start program and the tests drive the game with it.
 //   Host.Run()          runs frames at 60 per second until Application.Quit.
 //   Host.Frame()        runs exactly one frame.
@@ -83,6 +83,7 @@ namespace UnityEngine
                 try
                 {
                     Broadcast(Msg.FixedUpdate);
+                    Physics.Step(Time.fixedDeltaTime);
                     Resume(typeof(WaitForFixedUpdate));
                 }
                 finally { Time.s_InFixed = false; }
@@ -130,6 +131,7 @@ namespace UnityEngine
 
         static void Track(Component c)
         {
+            if (c is Rigidbody rb && !Physics.s_Bodies.Contains(rb)) Physics.s_Bodies.Add(rb);
             if (c is MonoBehaviour mb)
             {
                 mb.m_Messages = MessagesOf(mb.GetType());
