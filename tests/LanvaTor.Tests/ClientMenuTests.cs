@@ -69,20 +69,15 @@ namespace LanvaTor.Tests
         {
             using (var client = new GameClient())
             {
-                foreach (var (button, menu) in new[] { ("Online", typeof(ServersMenu)), ("Offline", typeof(OfflineMenu)), ("Controls", typeof(ControlsMenu)), ("Settings", typeof(SettingsMenu)), ("Credits", typeof(Menu)) })
+                foreach (var (button, menu) in new[] { ("Online", typeof(ServersMenu)), ("Offline", typeof(OfflineMenu)), ("Controls", typeof(ControlsMenu)), ("Workshop", typeof(WorkshopMenu)), ("Upload", typeof(UploadMenu)), ("Settings", typeof(SettingsMenu)), ("Credits", typeof(Menu)) })
                 {
                     ClientDriver.Click(client.Cl.currentMenu, button);
                     Assert.IsType(menu, client.Cl.currentMenu);
                     ClientDriver.Click(client.Cl.currentMenu, "Back");
                     Assert.IsType<MainMenu>(client.Cl.currentMenu);
                 }
-                // Steam is not initialised (stand-in): Workshop and Upload are ignored
-                var main = client.Cl.currentMenu;
-                ClientDriver.Click(main, "Workshop");
-                ClientDriver.Click(main, "Upload");
-                Assert.Same(main, client.Cl.currentMenu);
 
-                ClientDriver.Click(main, "Quit");
+                ClientDriver.Click(client.Cl.currentMenu, "Quit");
                 Host.Frame();
                 Assert.False(client.manager);
             }
@@ -94,6 +89,47 @@ namespace LanvaTor.Tests
                 Assert.False(client.manager);
                 Assert.True(MonoBehaviourSingleton<pb_EditorManager>.Instance);
             }
+        }
+
+        [Fact]
+        public void WorkshopUploadsAMapFolderListsItAndSubscribingInstallsItsMap()
+        {
+            using var client = new GameClient();
+            // a map folder in the Workshop folder beside the game: info.json and the map
+            var folder = Path.Combine(Paths.absoluteWorkshopPath, "TestMap");
+            if (Directory.Exists(folder)) Directory.Delete(folder, true);
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, Paths.workshopInfo), "{\"title\": \"Test Map\", \"description\": \"A map\"}");
+            File.Copy(Path.Combine(Paths.absoluteMapsPath, "Default.bpm"), Path.Combine(folder, "TestMap.bpm"));
+
+            ClientDriver.Click(client.Cl.currentMenu, "Upload");
+            var upload = client.Cl.currentMenu;
+            var folders = ClientDriver.Field<Dropdown>(upload, "folderDropdown");
+            folders.value = folders.options.FindIndex(o => o.text == "TestMap");
+            ClientDriver.Click(upload, "Upload");
+            Assert.True(client.RunUntil(() => client.Log.Contains("[CLT] Uploaded Test Map")), client.Log);
+            ClientDriver.Click(upload, "Back");
+
+            ClientDriver.Click(client.Cl.currentMenu, "Workshop");
+            var workshop = client.Cl.currentMenu;
+            WorkshopItemNode node = null;
+            string Label(string name) => ClientDriver.Field<Text>(node, name).text;
+            Assert.True(client.RunUntil(() => node = workshop.GetComponentInChildren<WorkshopItemNode>()), client.Log);
+            Assert.Equal(("Test Map", "A map", "0", "0", "0"), (Label("textName"), Label("textDescription"), Label("textVotesUp"), Label("textFavorites"), Label("textSubscriptions")));
+
+            // subscribed: installed, its map among the subscribed items' files the game loads
+            ClientDriver.Click(node, "btnSubscriptions");
+            Assert.Equal("1", Label("textSubscriptions"));
+            Assert.Contains(MonoBehaviourSingleton<LanvaTor.Steam.SteamMain>.Instance.SteamFileArray(), f => Path.GetFileName(f) == "TestMap.bpm");
+
+            ClientDriver.Click(node, "btnVotesUp");
+            ClientDriver.Click(node, "btnFavorites");
+            // the favourites list, as the workshop now counts them
+            var listed = node;
+            ClientDriver.Click(workshop, "Favorite");
+            Assert.True(client.RunUntil(() => (node = workshop.GetComponentInChildren<WorkshopItemNode>()) != listed && node), client.Log);
+            Assert.Equal(("Test Map", "1", "1", "1"), (Label("textName"), Label("textVotesUp"), Label("textFavorites"), Label("textSubscriptions")));
+            Directory.Delete(folder, true);
         }
 
         private static int FreePort()
