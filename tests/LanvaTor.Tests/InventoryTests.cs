@@ -31,7 +31,7 @@ namespace LanvaTor.Tests
             var button = ((InventoryMenu)client.Cl.currentMenu).GetComponentsInChildren<ClItemButton>()
                 .First(x => x.itemInfo.invItem.item.index == itemIndex && (x.itemInfo.type == ButtonType.Buyable || x.itemInfo.type == ButtonType.Others) != mine);
             button.ShowActionMenu();
-            Act(client.Cl.GetComponentInChildren<ButtonActionMenu>().target, label);
+            Act(ClientDriver.Field<ActionMenu>(client.Cl, "actionMenu").target, label);
         }
 
         [Fact]
@@ -372,6 +372,47 @@ namespace LanvaTor.Tests
             client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.Teleport, customer.ID);
             Act(customer.clEntity, ClManager.playerButtons.deliverItem);
             Assert.True(Until(() => Money(client) == 1000 + client.manager.svManager.payScale[0]), client.Log + server.Output);
+        }
+
+        /// <summary>
+        /// Items asked of the mayor from the menu on it: an NPC mayor gives at once; a human mayor
+        /// (hired at that NPC) accepts one request, whose item arrives, and denies the next.
+        /// </summary>
+        [Fact]
+        public void TheMayorAnswersItemRequestsFromItsRequestsMenu()
+        {
+            var server = new GameProcess();
+            var scene = server.Path_("LanvaTor_Data/Resources/Scenes/Main.json");
+            System.IO.File.WriteAllText(scene, System.IO.File.ReadAllText(scene).Replace("\"randomInfo\": [", "\"randomInfo\": [{\"jobIndex\": \"Mayor\", \"poolSize\": 1, \"transportArray\": []},"));
+            server.Start("-batchmode -singleplayer");
+            using var client = new GameClient();
+            var player = client.Join(server, "Mayor");
+            var mayor = JobsTests.Npc(client, JobIndex.Mayor);
+            void ActOnFirst(string button, Translation label)
+            {
+                ClientDriver.Click(client.Cl.currentMenu, button);
+                Act(ClientDriver.Field<ActionMenu>(client.Cl, "actionMenu").target, label);
+            }
+
+            // the first requestable item is the pistol
+            Act(mayor.clEntity, ClManager.playerButtons.requestItemsMenu);
+            ActOnFirst("RequestItemButton(Clone)", ClManager.requestItemButtonButtons.request);
+            Assert.True(client.RunUntil(() => player.MyItemCount(pistol) == 1), client.Log + server.Output);
+
+            var raw = new RawPlayer(server.offlinePort);
+            Assert.True(raw.Join(client, "Requester"), client.Log + server.Output);
+            Act(mayor.clEntity, ClManager.playerButtons.getJob);
+            Assert.True(client.RunUntil(() => player.job.jobIndex == JobIndex.Mayor), client.Log);
+            foreach (var answer in new[] { ClManager.requestButtonButtons.accept, ClManager.requestButtonButtons.deny })
+            {
+                raw.Send(ReceiveOpcodes.RequestAdd, 0);
+                Assert.True(client.RunUntil(() => player.requests.Count == 1), client.Log + server.Output);
+                client.Cl.ShowRequestsMenu();
+                ActOnFirst("RequestButton(Clone)", answer);
+                Assert.True(client.RunUntil(() => player.requests.Count == 0), client.Log + server.Output);
+            }
+            Assert.True(client.RunUntil(() => raw.Received(SendOpcodes.TransferItem).Any(r => r.ReadByte() == DeltaInv.AddToMe && r.ReadInt32() == pistol && r.ReadInt32() == 1)
+                && raw.Received(SendOpcodes.Notification).Any(r => r.ReadString() == "Request for Pistol denied")), client.Log + server.Output);
         }
     }
 }

@@ -131,6 +131,7 @@ namespace LanvaTor.Entities
         public override void RefreshActions()
         {
             actions.Add(new Utility.Action(ClManager.playerButtons.deliverItem, DeliverItemTest, () => Send(ReceiveOpcodes.DeliverItem)));
+            actions.Add(new Utility.Action(ClManager.playerButtons.requestItemsMenu, RequestItemsMenuTest, () => clManager.ShowRequestItemsMenu()));
             actions.Add(new Utility.Action(ClManager.playerButtons.invite, InviteTest, () => Send(ReceiveOpcodes.Invite)));
             actions.Add(new Utility.Action(ClManager.playerButtons.kickOut, KickOutTest, () => Send(ReceiveOpcodes.KickOut)));
             actions.Add(new Utility.Action(ClManager.playerButtons.getJob, GetJobTest, () => Send(ReceiveOpcodes.GetJob)));
@@ -155,6 +156,8 @@ namespace LanvaTor.Entities
         protected void Send(ReceiveOpcodes opcode) => clManager.SendToServer(Channel.Reliable, (byte)opcode, entity.ID);
 
         protected bool DeliverItemTest() => clManager.myPlayer.job is RandomTargetJob && player != clManager.myPlayer;
+
+        protected bool RequestItemsMenuTest() => player.job is Mayor && player != clManager.myPlayer;
 
         protected bool InviteTest() => player.isHuman && KickOutTest();
 

@@ -54,6 +54,8 @@ namespace LanvaTor.Managers
         public static PlayerButtons playerButtons;
         public static PlayerButtonButtons playerButtonButtons;
         public static ProcessorButtons processorButtons;
+        public static RequestButtonButtons requestButtonButtons;
+        public static RequestItemButtonButtons requestItemButtonButtons;
         public static ResolutionButtonButtons resolutionButtonButtons;
         public static SafeButtons safeButtons;
         public static ServerButtonButtons serverButtonButtons;
@@ -88,6 +90,7 @@ namespace LanvaTor.Managers
         [SerializeField] private InventoryMenu equipmentMenu;
         [SerializeField] private FurnitureMenu furnitureMenu;
         [SerializeField] private RequestsMenu requestsMenu;
+        [SerializeField] private RequestItemsMenu requestItemsMenu;
         [SerializeField] private PhoneMenu phoneMenu;
         [SerializeField] private ViewMenu viewMenu;
         [SerializeField] private SearchingMenu searchingMenu;
@@ -1601,6 +1604,11 @@ namespace LanvaTor.Managers
         public void ShowRequestsMenu()
         {
             ShowMenu(requestsMenu);
+        }
+
+        public void ShowRequestItemsMenu()
+        {
+            ShowMenu(requestItemsMenu);
         }
 
         public void ShowPhoneMenu()

@@ -153,6 +153,12 @@ namespace LanvaTor.Managers
                 new Race(this, 4, "Race")
             };
 
+            // One request per requestable item, at its index
+            for (var i = 0; i < requestableItems.Length; i++)
+            {
+                requestItems.Add(new RequestItem(this, i));
+            }
+
             // Shots pick their spread from this table by ammo count, so every peer must build the
             // same one: a fixed seed.
             var random = new System.Random(randomVectorSeed);
