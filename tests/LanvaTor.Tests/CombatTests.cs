@@ -143,7 +143,7 @@ namespace LanvaTor.Tests
             Assert.Single(raw.Received(SendOpcodes.SetWearable), r => r.ReadInt32() == player.ID);
             Assert.Equal(0.3f, player.armor, 3);
 
-            // what the take-off action sends (no menu lists the worn items as Equipped buttons)
+            // what the take-off action sends
             player.clPlayer.SendWearable(client.manager.nullWearable[type].index);
             Assert.True(client.RunUntil(() => player.curWearables[type].index == client.manager.nullWearable[type].index), client.Log + server.Output);
         }

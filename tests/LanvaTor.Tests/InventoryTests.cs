@@ -414,5 +414,35 @@ namespace LanvaTor.Tests
             Assert.True(client.RunUntil(() => raw.Received(SendOpcodes.TransferItem).Any(r => r.ReadByte() == DeltaInv.AddToMe && r.ReadInt32() == pistol && r.ReadInt32() == 1)
                 && raw.Received(SendOpcodes.Notification).Any(r => r.ReadString() == "Request for Pistol denied")), client.Log + server.Output);
         }
+
+        /// <summary>
+        /// The equipment menu lists the bound and worn items as Equipped (before the carried ones):
+        /// the police pistol is bound then unbound, the police shirt put on then taken off.
+        /// </summary>
+        [Fact]
+        public void TheEquipmentMenuBindsAndWearsAndListsWhatIsEquipped()
+        {
+            var server = new GameProcess().Start("-batchmode -singleplayer");
+            using var client = new GameClient();
+            var player = client.Join(server, "Officer");
+            int shirt = "PoliceShirt".GetPrefabIndex();
+            Act(JobsTests.Npc(client, JobIndex.Police).clEntity, ClManager.playerButtons.getJob);
+            Assert.True(client.RunUntil(() => player.MyItemCount(pistol) == 1 && player.MyItemCount(shirt) == 1), client.Log);
+            bool Equipped(int index) => client.Cl.currentMenu.GetComponentsInChildren<ClItemButton>().Any(x => x.itemInfo.type == ButtonType.Equipped && x.itemInfo.invItem.item.index == index);
+
+            client.Cl.ShowEquipmentInventory();
+            ActOnItem(client, pistol, ClManager.equipableButtons.bind, true);
+            Assert.True(client.RunUntil(() => Equipped(pistol)), client.Log);
+            ActOnItem(client, pistol, ClManager.equipableButtons.unbind, true);
+            Assert.True(client.RunUntil(() => !Equipped(pistol)), client.Log);
+            Assert.All(player.clPlayer.equipable, x => Assert.Equal(client.manager.hands.index, x.index));
+
+            ActOnItem(client, shirt, ClManager.wearableButtons.putOn, true);
+            Assert.True(client.RunUntil(() => player.curWearables.Any(x => x && x.index == shirt)), client.Log);
+            client.Cl.ShowEquipmentInventory();
+            Assert.True(Equipped(shirt));
+            ActOnItem(client, shirt, ClManager.wearableButtons.takeOff, true);
+            Assert.True(client.RunUntil(() => !player.curWearables.Any(x => x && x.index == shirt)), client.Log);
+        }
     }
 }
