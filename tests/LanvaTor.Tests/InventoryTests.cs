@@ -381,10 +381,7 @@ namespace LanvaTor.Tests
         [Fact]
         public void TheMayorAnswersItemRequestsFromItsRequestsMenu()
         {
-            var server = new GameProcess();
-            var scene = server.Path_("LanvaTor_Data/Resources/Scenes/Main.json");
-            System.IO.File.WriteAllText(scene, System.IO.File.ReadAllText(scene).Replace("\"randomInfo\": [", "\"randomInfo\": [{\"jobIndex\": \"Mayor\", \"poolSize\": 1, \"transportArray\": []},"));
-            server.Start("-batchmode -singleplayer");
+            var server = new GameProcess().Start("-batchmode -singleplayer");
             using var client = new GameClient();
             var player = client.Join(server, "Mayor");
             var mayor = JobsTests.Npc(client, JobIndex.Mayor);
