@@ -1,22 +1,34 @@
 // Stands in for Unity: Input, KeyCode, Screen, Resolution, Cursor. There is no keyboard, mouse or
-// display here: Input reports no input, Screen and Cursor keep the values set on them.
+// display here: Input reports only the keys a caller presses with SetKey (not Unity's: for tests), Screen
+// and Cursor keep the values set on them.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public static class Input
     {
-        public static bool anyKey { get { return false; } }
-        public static bool anyKeyDown { get { return false; } }
+        public static bool anyKey { get { return s_Held.Count > 0; } }
+        public static bool anyKeyDown { get { return s_Down.ContainsValue(Time.s_FrameCount); } }
         public static string inputString { get { return ""; } }
         public static Vector3 mousePosition { get { return Vector3.zero; } }
 
-        public static bool GetKey(KeyCode key) { return false; }
-        public static bool GetKeyDown(KeyCode key) { return false; }
-        public static bool GetKeyUp(KeyCode key) { return false; }
-        public static bool GetMouseButton(int button) { return false; }
-        public static bool GetMouseButtonDown(int button) { return false; }
-        public static bool GetMouseButtonUp(int button) { return false; }
+        static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
+        static readonly Dictionary<KeyCode, int> s_Down = new Dictionary<KeyCode, int>(), s_Up = new Dictionary<KeyCode, int>();
+
+        // Not Unity's: presses or releases a key; GetKeyDown or GetKeyUp report it in the next frame only.
+        public static void SetKey(KeyCode key, bool pressed)
+        {
+            if (pressed ? !s_Held.Add(key) : !s_Held.Remove(key)) return;
+            (pressed ? s_Down : s_Up)[key] = Time.s_FrameCount + 1;
+        }
+
+        public static bool GetKey(KeyCode key) { return s_Held.Contains(key); }
+        public static bool GetKeyDown(KeyCode key) { return s_Down.TryGetValue(key, out int frame) && frame == Time.s_FrameCount; }
+        public static bool GetKeyUp(KeyCode key) { return s_Up.TryGetValue(key, out int frame) && frame == Time.s_FrameCount; }
+        public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
+        public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
+        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
         public static float GetAxis(string axisName) { return 0f; }
         public static float GetAxisRaw(string axisName) { return 0f; }
         public static bool GetButton(string buttonName) { return false; }

@@ -85,31 +85,37 @@ namespace LanvaTor.Tests
             Assert.DoesNotContain("Exception:", client.Log.Replace("RequestException:", ""));
         }
 
-        /// <summary>A jump is handed on to the others, and theirs reach the client.</summary>
+        /// <summary>The jump key lifts the own body and is handed on to the others, and their jumps reach the client.</summary>
         [Fact]
         public void JumpsAreSeenByTheOthers()
         {
             using var client = new GameClient();
             var (player, raw, other) = Join(client);
-            Send(client, ReceiveOpcodes.Jump);
+            client.Press(InputType.Jump);
+            Assert.True(client.RunUntil(() => player.GetPosition().y > 0f, 5));
             Assert.True(client.RunUntil(() => Got(raw, SendOpcodes.Jump, player), 20), client.Log + server.Output);
             raw.Send(ReceiveOpcodes.Jump);
             Assert.True(client.RunUntil(() => other.GetVelocity().y > 0f, 20), client.Log + server.Output);
         }
 
-        /// <summary>Crouching reaches everyone; a stance only the game sets (dead) is refused.</summary>
+        /// <summary>The crouch key crouches and stands again, for everyone; a stance only the game sets (dead) is refused.</summary>
         [Fact]
         public void CrouchingReachesEveryoneButNotAStanceOnlyTheGameSets()
         {
             using var client = new GameClient();
             var (player, raw, _) = Join(client);
             Send(client, ReceiveOpcodes.Stance, (byte)StanceIndex.Dead);
-            Send(client, ReceiveOpcodes.Stance, (byte)StanceIndex.Crouch);
+            client.Press(InputType.Crouch);
             Assert.True(client.RunUntil(() => player.GetStanceIndex() == StanceIndex.Crouch && Got(raw, SendOpcodes.Stance, player), 20), client.Log + server.Output);
             Assert.All(raw.Received(SendOpcodes.Stance), r => { r.ReadInt32(); Assert.Equal((byte)StanceIndex.Crouch, r.ReadByte()); });
+            client.Press(InputType.Crouch);
+            Assert.True(client.RunUntil(() => player.GetStanceIndex() == StanceIndex.Stand, 20), client.Log + server.Output);
         }
 
-        /// <summary>Switching to a carried item reaches everyone; one not carried is refused.</summary>
+        /// <summary>
+        /// A carried item bound in the equipment menu is taken by its slot's key, and everyone sees
+        /// it; the surrender and hands keys take those; an item not carried is refused.
+        /// </summary>
         [Fact]
         public void SwitchingToACarriedItemOnly()
         {
@@ -117,9 +123,17 @@ namespace LanvaTor.Tests
             var (player, raw, _) = Join(client);
             Buy(client, pistol, 1);
             Send(client, ReceiveOpcodes.TrySetEquipable, handcuffs);
-            Hold(client, pistol);
-            Assert.True(client.RunUntil(() => Got(raw, SendOpcodes.SetEquipable, player)), client.Log + server.Output);
-            Assert.All(raw.Received(SendOpcodes.SetEquipable).Where(r => r.ReadInt32() == player.ID), r => Assert.Equal(pistol, r.ReadInt32()));
+            client.Cl.ShowEquipmentInventory();
+            client.Cl.currentMenu.GetComponentsInChildren<ClItemButton>().First(x => x.itemInfo.invItem.item.index == pistol).ShowActionMenu();
+            Act(client.Cl.GetComponentInChildren<ButtonActionMenu>().target, ClManager.equipableButtons.bind);
+            client.Cl.currentMenu.CloseMenu();
+            foreach (var (key, item) in new[] { (InputType.Equipment1, pistol), (InputType.Surrender, client.manager.surrender.index), (InputType.Hands, client.manager.hands.index) })
+            {
+                client.Press(key);
+                Assert.True(client.RunUntil(() => player.curEquipable.index == item && !player.switching, 20), client.Log + server.Output);
+            }
+            Assert.True(client.RunUntil(() => Got(raw, SendOpcodes.SetEquipable, player, 3)), client.Log + server.Output);
+            Assert.Equal(pistol, raw.Received(SendOpcodes.SetEquipable).First(r => r.ReadInt32() == player.ID).ReadInt32());
         }
 
         /// <summary>
@@ -149,7 +163,7 @@ namespace LanvaTor.Tests
         }
 
         /// <summary>
-        /// The client's own shot reaches the others; a reload needs rounds beyond those loaded,
+        /// The client's own shot (the fire key) reaches the others; the reload key: a reload needs rounds beyond those loaded,
         /// and then the others see it.
         /// </summary>
         [Fact]
@@ -161,12 +175,12 @@ namespace LanvaTor.Tests
             Buy(client, ammo, 12);
             Hold(client, pistol);
 
-            player.Fire();
+            client.Press(InputType.Fire);
             Assert.True(client.RunUntil(() => Got(raw, SendOpcodes.Fire, player), 20), client.Log + server.Output);
             Assert.Equal(11, player.MyItemCount(ammo));
-            Send(client, ReceiveOpcodes.Reload); // 11 carried, 11 loaded
+            client.Press(InputType.Reload); // 11 carried, 11 loaded
             Buy(client, ammo, 1);
-            Send(client, ReceiveOpcodes.Reload);
+            client.Press(InputType.Reload);
             Assert.True(client.RunUntil(() => Got(raw, SendOpcodes.Reload, player), 20), client.Log + server.Output);
             client.Run(1);
             Assert.False(Got(raw, SendOpcodes.Reload, player, 2));

@@ -8,6 +8,7 @@ using System.Threading;
 using LanvaTor.Client.UI;
 using LanvaTor.Collections;
 using LanvaTor.Entities;
+using LanvaTor.Utility;
 using LanvaTor.Utility.Networking;
 using LiteDB;
 using UnityEngine.UI;
@@ -121,16 +122,26 @@ namespace LanvaTor.Tests
             Assert.Equal("Edited while running", Field<Text>(client.Cl.currentMenu, "infoText").text);
         }
 
+        /// <summary>
+        /// Lines typed on the HUD's chat line (the global and local chat keys, then submit; cancel drops
+        /// the line) are shown sanitized, and limited.
+        /// </summary>
         [Fact]
         public void ChatIsShownSanitizedAndLimited()
         {
             var server = new GameProcess().Start("-batchmode -singleplayer");
             using var client = new GameClient();
             client.Join(server, "Tester");
-            client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.GlobalChatMessage, "<b>all</b>");
-            client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.LocalChatMessage, "near");
+            foreach (var (key, line, end) in new[] { (InputType.GlobalChat, "<b>all</b>", InputType.Submit), (InputType.LocalChat, "dropped", InputType.Cancel), (InputType.LocalChat, "near", InputType.Submit) })
+            {
+                client.Press(key);
+                client.Cl.HUD.chatInput.text = line;
+                client.Press(end);
+            }
             var chat = Field<Text>(client.Cl.HUD, "chatText");
             Assert.True(client.RunUntil(() => chat.text.Contains("Tester: near") && chat.text.Contains("Tester: <<b></b>b>all<<b></b>/b>"), 10), client.Log);
+            Assert.DoesNotContain("dropped", chat.text);
+            Assert.Null(client.Cl.currentMenu);
 
             // eight lines in 20 s: the ninth is refused
             for (var i = 3; i <= 9; i++)

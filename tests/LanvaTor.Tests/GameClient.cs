@@ -59,6 +59,18 @@ namespace LanvaTor.Tests
 
         public void Run(float seconds) => RunUntil(() => false, (int)Math.Ceiling(seconds));
 
+        /// <summary>The key bound to that input pressed or released, as a user does.</summary>
+        public void Key(LanvaTor.Utility.InputType type, bool pressed) => Input.SetKey(Cl.inputButtons[(int)type].key, pressed);
+
+        /// <summary>The key bound to that input pressed for one frame.</summary>
+        public void Press(LanvaTor.Utility.InputType type)
+        {
+            Key(type, true);
+            Host.Frame();
+            Key(type, false);
+            Host.Frame();
+        }
+
         /// <summary>The main menu; the feedback prompt after a game is left by its way back.</summary>
         private void ToMainMenu()
         {

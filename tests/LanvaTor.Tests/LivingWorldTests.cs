@@ -64,25 +64,22 @@ namespace LanvaTor.Tests
             }, 10), client.Log);
         }
 
-        /// <summary>Sprints (8 units a second, as WorldTests) until within reach of where the target is.</summary>
+        /// <summary>Sprints (the forward and fast keys, as WorldTests) toward the target until within reach.</summary>
         private static void WalkTo(GameClient client, System.Func<Vector3> target, float reach)
         {
             var player = client.Player;
-            player.input = new Vector3(1, 0, 0);
-            player.mode = 2; // MoveMode.Sprint
-            var clock = Stopwatch.StartNew();
+            client.Key(InputType.Forward, true);
+            client.Key(InputType.Fast, true);
             Assert.True(client.RunUntil(() =>
             {
                 var to = target() - player.GetPosition();
                 to.y = 0;
                 if (to.magnitude <= reach) return true;
                 player.SetRotation(Quaternion.LookRotation(to));
-                player.SetPosition(player.GetPosition() + Vector3.ClampMagnitude(to, 8f * (float)clock.Elapsed.TotalSeconds));
-                clock.Restart();
                 return false;
             }, 40), client.Log);
-            player.input = Vector3.zero;
-            player.mode = 0;
+            client.Key(InputType.Forward, false);
+            client.Key(InputType.Fast, false);
             client.Run(1);
         }
 

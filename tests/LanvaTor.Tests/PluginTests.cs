@@ -126,7 +126,7 @@ namespace LanvaTor.Tests
 
         /// <summary>
         /// A plugin of these tests: "greet" (a custom event) answers its sender with the JSON it
-        /// came with; each console line is logged; the web server also serves www/ under /eventtest/.
+        /// came with, and a function key with its number; each console line is logged; the web server also serves www/ under /eventtest/.
         /// </summary>
         private const string eventPluginSource = @"
 using System;
@@ -148,6 +148,7 @@ public class EventTestHandlers : IScript
     {
         EventsHandler.Add(""greet"", new Action<ShPlayer, JToken>((p, args) => p.SendChatMessage(""greeted with "" + args.ToString(Formatting.None), true)));
         GameSourceHandler.Add(LanvaTor.API.Events.General.OnConsoleInput, new Action<string>(line => Debug.Log(""[EVENTTEST] console: "" + line)));
+        GameSourceHandler.Add(LanvaTor.API.Events.Player.OnFunctionKey, new Action<ShPlayer, byte>((p, key) => p.SendChatMessage(""function key "" + key, true)));
         LanvaTor.Server.Http.HttpServer.Setup += (http, server) => EmbedIO.WebModuleContainerExtensions.WithStaticFolder(server, ""/eventtest/"", ""www"", true);
     }
 }";
@@ -157,7 +158,7 @@ public class EventTestHandlers : IScript
 
         /// <summary>
         /// A client's TriggerEvent packet (event name, JSON arguments) reaches the plugin's handler
-        /// of that name with its sender and the parsed arguments.
+        /// of that name with its sender and the parsed arguments; a function key, its OnFunctionKey.
         /// </summary>
         [Fact]
         public void TriggerEventReachesThePluginsHandlerByName()
@@ -167,6 +168,11 @@ public class EventTestHandlers : IScript
             client.Join(server, "Tester");
             client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.TriggerEvent, "greet", "[\"there\", 2]");
             Assert.True(client.RunUntil(() => client.Log.Contains("[CHAT] greeted with [\"there\",2]"), 10), client.Log + server.Output);
+            // F7 goes to the plugins' OnFunctionKey
+            Input.SetKey(KeyCode.F7, true);
+            client.RunUntil(() => true);
+            Input.SetKey(KeyCode.F7, false);
+            Assert.True(client.RunUntil(() => client.Log.Contains("[CHAT] function key 7"), 10), client.Log + server.Output);
         }
 
         private static void Typed(ShPlayer player, int count, float scale, SvSendType type, bool flag = true, string text = "none") { }

@@ -153,7 +153,7 @@ namespace LanvaTor.Tests
             Assert.True(Until(client, raw, () => !police.siren && !lights.activeSelf), client.Log);
         }
 
-        /// <summary>The driver's horn (what the alert key plays) is heard by the others near by.</summary>
+        /// <summary>The driver's horn (the alert key) is heard by the others near by.</summary>
         [Fact]
         public void TheDriversHornReachesOthers()
         {
@@ -161,7 +161,7 @@ namespace LanvaTor.Tests
             using var client = new GameClient();
             var police = DrivePoliceCar(client, server, out var raw);
 
-            police.clMountable.PlayAlert();
+            client.Press(InputType.Alert);
             Assert.True(Until(client, raw, () => raw.Received(SendOpcodes.Horn).Any(r => r.ReadInt32() == police.ID)), client.Log + server.Output);
         }
     }

@@ -99,8 +99,13 @@ public class WorldTestCommands : IScript
             return server.Start("-batchmode -singleplayer");
         }
 
-        private static void Chat(GameClient client, string line) =>
-            client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.GlobalChatMessage, line);
+        /// <summary>A line typed on the HUD's global chat line and submitted.</summary>
+        private static void Chat(GameClient client, string line)
+        {
+            client.Press(InputType.GlobalChat);
+            client.Cl.HUD.chatInput.text = line;
+            client.Press(InputType.Submit);
+        }
 
         /// <summary>The server's answer to /where is the client's own place.</summary>
         private static void AssertServerHasPlayerWhereTheClientHas(GameClient client, GameProcess server)
@@ -122,8 +127,8 @@ public class WorldTestCommands : IScript
             target.actions.Single(x => x.translation == label && (x.testMethod?.Invoke() ?? true)).actionMethod();
 
         /// <summary>
-        /// Sprinting west as the keys would (the input, which moves the player on its own client and
-        /// goes to the server): the server follows, the car at the spawn vanishes once the player
+        /// Sprinting west with the forward and fast keys (the input, which moves the player on its own
+        /// client and goes to the server): the server follows, the car at the spawn vanishes once the player
         /// leaves the 8 sectors (of 20 units) each way around it, and appears again on the way back.
         /// </summary>
         [Fact]
@@ -135,14 +140,15 @@ public class WorldTestCommands : IScript
             var car = Entity<ShTransport>(client);
             Assert.True(car.gameObject.activeSelf);
 
-            player.mode = 2; // MoveMode.Sprint
             void WalkTo(float x)
             {
                 var direction = Mathf.Sign(x - player.GetPosition().x);
                 player.SetRotation(Quaternion.LookRotation(Vector3.right * direction));
-                player.input = new Vector3(1, 0, 0);
+                client.Key(InputType.Forward, true);
+                client.Key(InputType.Fast, true);
                 Assert.True(client.RunUntil(() => (player.GetPosition().x - x) * direction >= 0f, 40));
-                player.input = Vector3.zero;
+                client.Key(InputType.Forward, false);
+                client.Key(InputType.Fast, false);
             }
             WalkTo(-165f);
             AssertServerHasPlayerWhereTheClientHas(client, server);

@@ -126,6 +126,83 @@ namespace LanvaTor.Entities
         }
 
         /// <summary>
+        /// The main player's keys, each frame in game (ClManager.Update): the input and mode, which
+        /// SendUpdates hands on, none while a menu is open or the player types; then the key presses.
+        /// </summary>
+        public void ReadKeys(bool playing)
+        {
+            player.TrySetInput(Axis(playing, InputType.Forward, InputType.Backward), Axis(playing, InputType.YawRight, InputType.YawLeft), Axis(playing, InputType.Right, InputType.Left));
+            if (player.mode != MoveMode.Swim)
+            {
+                player.mode = Held(playing, InputType.Zoom) ? MoveMode.Zoom : Held(playing, InputType.Slow) ? MoveMode.Negative
+                    : Held(playing, InputType.Fast) ? MoveMode.Positive : MoveMode.Normal;
+            }
+
+            if (!playing)
+            {
+                return;
+            }
+
+            if (clManager.GetButtonDown(InputType.Fire))
+            {
+                player.Fire();
+            }
+
+            // The own body jumps as the server's SvJump makes it
+            if (clManager.GetButtonDown(InputType.Jump) && !player.curMount && player.IsMobile())
+            {
+                player.SetVelocity(player.GetVelocity() + Vector3.up * ClManager.jumpVelocity);
+                clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.Jump);
+            }
+
+            if (clManager.GetButtonDown(InputType.Crouch))
+            {
+                clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.Stance, (byte)(player.GetStanceIndex() == StanceIndex.Crouch ? StanceIndex.Stand : StanceIndex.Crouch));
+            }
+
+            if (clManager.GetButtonDown(InputType.Reload))
+            {
+                clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.Reload);
+            }
+
+            for (var slot = 0; slot < equipable.Length; slot++)
+            {
+                if (clManager.GetButtonDown(InputType.Equipment1 + slot))
+                {
+                    clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.TrySetEquipable, equipable[slot].index);
+                }
+            }
+
+            if (clManager.GetButtonDown(InputType.Hands))
+            {
+                clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.TrySetEquipable, player.manager.hands.index);
+            }
+
+            if (clManager.GetButtonDown(InputType.Surrender))
+            {
+                clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.TrySetEquipable, player.manager.surrender.index);
+            }
+
+            if (clManager.GetButtonDown(InputType.Alert) && player.curMount)
+            {
+                player.curMount.clMountable.PlayAlert();
+            }
+
+            // F1 to F12, by their number
+            for (var key = 0; key < 12; key++)
+            {
+                if (Input.GetKeyDown(KeyCode.F1 + key))
+                {
+                    clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.FunctionKey, (byte)(key + 1));
+                }
+            }
+        }
+
+        private bool Held(bool playing, InputType type) => playing && Input.GetKey(clManager.inputButtons[(int)type].key);
+
+        private float Axis(bool playing, InputType positive, InputType negative) => (Held(playing, positive) ? 1f : 0f) - (Held(playing, negative) ? 1f : 0f);
+
+        /// <summary>
         /// The actions on another player; each test mirrors the server's own refusal.
         /// </summary>
         public override void RefreshActions()

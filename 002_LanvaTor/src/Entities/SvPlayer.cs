@@ -439,7 +439,7 @@ namespace LanvaTor.Entities
         {
             if (player.IsRestrained() || !player.IsUp() || player.switching)
                 return;
-            if (index != player.manager.hands.index && !player.HasItem(index))
+            if (index != player.manager.hands.index && index != player.manager.surrender.index && !player.HasItem(index))
                 return;
 
             SvSetEquipable(index);

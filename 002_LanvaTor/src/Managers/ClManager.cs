@@ -160,7 +160,7 @@ namespace LanvaTor.Managers
             { InputType.Submit, KeyCode.Return }, { InputType.Cancel, KeyCode.Escape }
         };
 
-        private const float jumpVelocity = 6f;
+        public const float jumpVelocity = 6f;
 
         private readonly Dictionary<byte, Action<MyReader>> handler = new Dictionary<byte, Action<MyReader>>();
         private readonly Dictionary<string, MemoryStream> transfers = new Dictionary<string, MemoryStream>();
@@ -291,9 +291,13 @@ namespace LanvaTor.Managers
         {
             if (GetButtonDown(InputType.Cancel))
             {
-                // In game Escape closes what is open or pauses; in the menus it leads back to the
-                // main menu, except while joining a server.
-                if (actionMenu)
+                // In game Escape leaves the chat line unsent, closes what is open or pauses; in the
+                // menus it leads back to the main menu, except while joining a server.
+                if (IsChatting())
+                {
+                    StopChat();
+                }
+                else if (actionMenu)
                 {
                     DestroyActionMenu();
                 }
@@ -313,6 +317,18 @@ namespace LanvaTor.Managers
                     currentMenu.ShowMainMenu();
                 }
             }
+            else if (IsChatting())
+            {
+                if (GetButtonDown(InputType.Submit))
+                {
+                    var opcode = typingState == TypingState.Global ? ReceiveOpcodes.GlobalChatMessage : ReceiveOpcodes.LocalChatMessage;
+                    var message = StopChat();
+                    if (!string.IsNullOrWhiteSpace(message))
+                    {
+                        SendToServer(Channel.Reliable, (byte)opcode, message);
+                    }
+                }
+            }
             else if (ShManager.gameStarted && !currentMenu && typingState == TypingState.None)
             {
                 if (GetButtonDown(InputType.PlayerList))
@@ -323,7 +339,40 @@ namespace LanvaTor.Managers
                 {
                     ShowEntityActionMenu();
                 }
+                else if (GetButtonDown(InputType.GlobalChat))
+                {
+                    StartChat(TypingState.Global);
+                }
+                else if (GetButtonDown(InputType.LocalChat))
+                {
+                    StartChat(TypingState.Local);
+                }
             }
+
+            if (ShManager.gameStarted && myPlayer)
+            {
+                myPlayer.clPlayer.ReadKeys(!currentMenu && typingState == TypingState.None);
+            }
+        }
+
+        private bool IsChatting() => ShManager.gameStarted && HUD && (typingState == TypingState.Local || typingState == TypingState.Global);
+
+        /// <summary>
+        /// The HUD's chat line takes the typed text until Submit sends it or Cancel drops it.
+        /// </summary>
+        private void StartChat(TypingState state)
+        {
+            typingState = state;
+            HUD.chatInput.text = string.Empty;
+            HUD.chatInput.gameObject.SetActive(true);
+            HUD.chatInput.ActivateInputField();
+        }
+
+        private string StopChat()
+        {
+            typingState = TypingState.None;
+            HUD.chatInput.gameObject.SetActive(false);
+            return HUD.chatInput.text;
         }
 
         public bool GetButtonDown(InputType type)

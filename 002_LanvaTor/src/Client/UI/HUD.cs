@@ -8,7 +8,7 @@ namespace LanvaTor.Client.UI
 {
     /// <summary>
     /// The in-game overlay of the local player: health, money, ammo, the mount's health and ammo,
-    /// the crosshairs and the last chat lines. ClManager creates it when the game starts.
+    /// the crosshairs, the last chat lines and the chat line. ClManager creates it when the game starts.
     /// </summary>
     public class HUD : MonoBehaviour
     {
@@ -21,6 +21,10 @@ namespace LanvaTor.Client.UI
         [SerializeField] private RectTransform crosshairs;
         public Text mountHealth;
         public Text mountAmmo;
+        /// <summary>
+        /// The chat line, shown while the player types a chat message (ClManager).
+        /// </summary>
+        public InputField chatInput;
 
         private const int chatSize = 8;
         private readonly Queue<string> chatLines = new Queue<string>();
