@@ -151,7 +151,7 @@ namespace LanvaTor.Entities
             // The own body jumps as the server's SvJump makes it
             if (clManager.GetButtonDown(InputType.Jump) && !player.curMount && player.IsMobile())
             {
-                player.SetVelocity(player.GetVelocity() + Vector3.up * ClManager.jumpVelocity);
+                player.Jump();
                 clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.Jump);
             }
 
@@ -167,21 +167,10 @@ namespace LanvaTor.Entities
 
             for (var slot = 0; slot < equipable.Length; slot++)
             {
-                if (clManager.GetButtonDown(InputType.Equipment1 + slot))
-                {
-                    clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.TrySetEquipable, equipable[slot].index);
-                }
+                TrySetEquipable(InputType.Equipment1 + slot, equipable[slot]);
             }
-
-            if (clManager.GetButtonDown(InputType.Hands))
-            {
-                clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.TrySetEquipable, player.manager.hands.index);
-            }
-
-            if (clManager.GetButtonDown(InputType.Surrender))
-            {
-                clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.TrySetEquipable, player.manager.surrender.index);
-            }
+            TrySetEquipable(InputType.Hands, player.manager.hands);
+            TrySetEquipable(InputType.Surrender, player.manager.surrender);
 
             if (clManager.GetButtonDown(InputType.Alert) && player.curMount)
             {
@@ -195,6 +184,14 @@ namespace LanvaTor.Entities
                 {
                     clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.FunctionKey, (byte)(key + 1));
                 }
+            }
+        }
+
+        private void TrySetEquipable(InputType key, ShEquipable item)
+        {
+            if (clManager.GetButtonDown(key))
+            {
+                clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.TrySetEquipable, item.index);
             }
         }
 

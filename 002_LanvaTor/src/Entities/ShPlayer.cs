@@ -98,6 +98,7 @@ namespace LanvaTor.Entities
         [NonSerialized] public bool switching;
 
         // Movement
+        private const float jumpVelocity = 6f;
         [NonSerialized] public Vector3 input;
         [NonSerialized] public byte mode;
         [NonSerialized] public StanceType stance = stances[(int)StanceIndex.Stand];
@@ -407,6 +408,14 @@ namespace LanvaTor.Entities
             curWearables[type] = Instantiate(prefab, mainT, false);
             curWearables[type].name = prefab.name;
             curWearables[type].InitializeOnPlayer(this);
+        }
+
+        /// <summary>
+        /// The jump's lift, the same on the server and every client.
+        /// </summary>
+        public void Jump()
+        {
+            SetVelocity(GetVelocity() + Vector3.up * jumpVelocity);
         }
 
         public void CancelZoom()

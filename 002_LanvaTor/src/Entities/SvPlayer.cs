@@ -37,7 +37,6 @@ namespace LanvaTor.Entities
         private const string PermissionVoteStart = "lanvator.votestart";
 
         const float actionRange = 8f;
-        const float jumpVelocity = 6f;
         const int chunkSize = 1 << 19;
 
         public ShPlayer player;
@@ -409,7 +408,7 @@ namespace LanvaTor.Entities
             if (player.curMount || !player.IsMobile())
                 return;
 
-            player.SetVelocity(player.GetVelocity() + Vector3.up * jumpVelocity);
+            player.Jump();
             Send(SvSendType.LocalOthers, Channel.Reliable, (byte)SendOpcodes.Jump, player.ID);
         }
 

@@ -160,8 +160,6 @@ namespace LanvaTor.Managers
             { InputType.Submit, KeyCode.Return }, { InputType.Cancel, KeyCode.Escape }
         };
 
-        public const float jumpVelocity = 6f;
-
         private readonly Dictionary<byte, Action<MyReader>> handler = new Dictionary<byte, Action<MyReader>>();
         private readonly Dictionary<string, MemoryStream> transfers = new Dictionary<string, MemoryStream>();
         private ActionMenu actionMenu;
@@ -1223,7 +1221,7 @@ namespace LanvaTor.Managers
             var player = EntityCollections.FindByID<ShPlayer>(reader.ReadInt32());
             if (player)
             {
-                player.SetVelocity(player.GetVelocity() + Vector3.up * jumpVelocity);
+                player.Jump();
             }
         }
 

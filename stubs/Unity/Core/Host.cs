@@ -131,7 +131,7 @@ namespace UnityEngine
 
         static void Track(Component c)
         {
-            if (c is Rigidbody rb && !Physics.s_Bodies.Contains(rb)) Physics.s_Bodies.Add(rb);
+            if (c is Rigidbody rb) Physics.s_Bodies.Add(rb);
             if (c is MonoBehaviour mb)
             {
                 mb.m_Messages = MessagesOf(mb.GetType());
