@@ -59,6 +59,13 @@ namespace LanvaTor.Tests
             return this;
         }
 
+        /// <summary>This copy's single-player account (steamID "OFF") in a group with every permission.</summary>
+        public GameProcess WithAdmin()
+        {
+            File.WriteAllText(Path_("groups.json"), "[{\"Name\": \"Admin\", \"Users\": [\"OFF\"], \"Permissions\": [\"*\"]}]");
+            return this;
+        }
+
         /// <summary>A plugin built from C# source into this copy's Plugins/, against the game's assemblies.</summary>
         public GameProcess WithPlugin(string name, string source)
         {

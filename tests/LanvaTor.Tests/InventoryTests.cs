@@ -207,9 +207,7 @@ namespace LanvaTor.Tests
         [Fact]
         public void OnlyARestrainedPlayerIsSearchedAndTakingIsTheft()
         {
-            var server = new GameProcess();
-            System.IO.File.WriteAllText(server.Path_("groups.json"), "[{\"Name\": \"Admin\", \"Users\": [\"OFF\"], \"Permissions\": [\"*\"]}]");
-            server.Start("-batchmode -singleplayer");
+            var server = new GameProcess().WithAdmin().Start("-batchmode -singleplayer");
             using var client = new GameClient();
             var player = client.Join(server, "Searcher");
             var raw = new RawPlayer(server.offlinePort);
@@ -352,9 +350,7 @@ namespace LanvaTor.Tests
         [Fact]
         public void ADeliveryDriverIsToldItsCustomerAndPaidOnDelivery()
         {
-            var server = new GameProcess();
-            System.IO.File.WriteAllText(server.Path_("groups.json"), "[{\"Name\": \"Admin\", \"Users\": [\"OFF\"], \"Permissions\": [\"*\"]}]");
-            server.Start("-batchmode -singleplayer");
+            var server = new GameProcess().WithAdmin().Start("-batchmode -singleplayer");
             using var client = new GameClient();
             var player = client.Join(server, "Driver");
             RawPlayer raw = new RawPlayer(server.offlinePort), dead = new RawPlayer(server.offlinePort);

@@ -132,9 +132,7 @@ namespace LanvaTor.Tests
         [Fact]
         public void APlayerWithCrimesIsJailedAsPrisonerForItsSentenceAndReleased()
         {
-            var server = new GameProcess();
-            File.WriteAllText(server.Path_("groups.json"), "[{\"Name\": \"Admin\", \"Users\": [\"OFF\"], \"Permissions\": [\"*\"]}]");
-            server.Start("-batchmode -singleplayer");
+            var server = new GameProcess().WithAdmin().Start("-batchmode -singleplayer");
             using var client = new GameClient();
             var player = client.Join(server, "Suspect");
             var raw = new RawPlayer(server.offlinePort);

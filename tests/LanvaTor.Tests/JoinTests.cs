@@ -45,8 +45,7 @@ namespace LanvaTor.Tests
             var map = File.ReadAllLines(server.Path_("Maps/Default.bpm"));
             map[0] = map[0].Replace("\"position\":{\"x\":0,\"y\":0,\"z\":0}", "\"position\":{\"x\":10,\"y\":0,\"z\":-3}");
             File.WriteAllLines(server.Path_("Maps/Default.bpm"), map);
-            File.WriteAllText(server.Path_("groups.json"), "[{\"Name\": \"Admin\", \"Users\": [\"OFF\"], \"Permissions\": [\"*\"]}]");
-            server.Start("-batchmode -singleplayer");
+            server.WithAdmin().Start("-batchmode -singleplayer");
             using (var client = new GameClient())
             {
                 client.Join(server, "Saver");

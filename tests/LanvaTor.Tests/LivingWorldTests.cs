@@ -26,8 +26,7 @@ namespace LanvaTor.Tests
         /// </summary>
         private static GameProcess Server(params string[] placed)
         {
-            var server = new GameProcess();
-            File.WriteAllText(server.Path_("groups.json"), "[{\"Name\":\"Test\",\"Users\":[\"OFF\"],\"Permissions\":[\"*\"]}]");
+            var server = new GameProcess().WithAdmin();
             File.AppendAllLines(server.Path_("Maps/Default.bpm"), placed.Select(x =>
                 "{\"index\":" + x.Split(' ')[0].GetPrefabIndex() + ",\"placeIndex\":0,\"position\":{\"x\":" + x.Split(' ')[1] + ",\"y\":0,\"z\":" + x.Split(' ')[2] + "},\"rotation\":{\"x\":0,\"y\":0,\"z\":0,\"w\":1}}"));
             return server;

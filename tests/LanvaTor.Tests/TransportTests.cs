@@ -29,7 +29,7 @@ namespace LanvaTor.Tests
             var server = new GameProcess();
             File.AppendAllText(server.Path_("Maps/Default.bpm"), "{\"index\":" + policeCar +
                 ",\"placeIndex\":0,\"position\":{\"x\":-5,\"y\":0,\"z\":-5},\"rotation\":{\"x\":0,\"y\":0,\"z\":0,\"w\":1}}\n");
-            File.WriteAllText(server.Path_("groups.json"), "[{\"Name\":\"Admin\",\"Users\":[\"OFF\"],\"Permissions\":[\"*\"]}]");
+            server.WithAdmin();
             setup?.Invoke(server);
             return server.Start("-batchmode -singleplayer");
         }

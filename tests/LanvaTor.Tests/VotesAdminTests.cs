@@ -127,9 +127,7 @@ namespace LanvaTor.Tests
         [Fact]
         public void AdminKickFromThePlayersMenuRefusesTheIP()
         {
-            var server = new GameProcess();
-            File.WriteAllText(server.Path_("groups.json"), "[{\"Name\": \"Admin\", \"Users\": [\"OFF\"], \"Permissions\": [\"*\"]}]");
-            server.Start("-batchmode -singleplayer");
+            var server = new GameProcess().WithAdmin().Start("-batchmode -singleplayer");
             using var client = new GameClient();
             client.Join(server, "Admin");
             var target = new RawPlayer(server.offlinePort);
@@ -183,7 +181,7 @@ namespace LanvaTor.Tests
                 Assert.Equal(1f, Time.timeScale);
 
                 // the single-player account (steamID "OFF") made an admin in groups.json, read again by the server
-                File.WriteAllText(server.Path_("groups.json"), "[{\"Name\": \"Admin\", \"Users\": [\"OFF\"], \"Permissions\": [\"*\"]}]");
+                server.WithAdmin();
                 for (int i = 0; i < 10 && Time.timeScale != 4f; i++)
                 {
                     SendTimescale();

@@ -93,8 +93,7 @@ public class WorldTestCommands : IScript
         /// <summary>The single-player server with the test plugin, its commands granted to "OFF".</summary>
         private static GameProcess ServerWithPlugin(Action<GameProcess> setup = null)
         {
-            var server = new GameProcess().WithPlugin("WorldTest", pluginSource);
-            File.WriteAllText(server.Path_("groups.json"), "[{\"Name\":\"Test\",\"Users\":[\"OFF\"],\"Permissions\":[\"*\"]}]");
+            var server = new GameProcess().WithPlugin("WorldTest", pluginSource).WithAdmin();
             setup?.Invoke(server);
             return server.Start("-batchmode -singleplayer");
         }
@@ -165,9 +164,7 @@ public class WorldTestCommands : IScript
         [Fact]
         public void OthersSeeAPlayerWalkJumpAndTeleport()
         {
-            var server = new GameProcess().WithoutNpcs();
-            File.WriteAllText(server.Path_("groups.json"), "[{\"Name\": \"Admin\", \"Users\": [\"OFF\"], \"Permissions\": [\"*\"]}]");
-            server.Start("-batchmode -singleplayer");
+            var server = new GameProcess().WithoutNpcs().WithAdmin().Start("-batchmode -singleplayer");
             using var client = new GameClient();
             var player = client.Join(server, "Watcher");
             var raw = new RawPlayer(server.offlinePort);
