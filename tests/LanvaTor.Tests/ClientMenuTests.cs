@@ -132,19 +132,10 @@ namespace LanvaTor.Tests
             Directory.Delete(folder, true);
         }
 
-        private static int FreePort()
-        {
-            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         [Fact]
         public void ServerBrowserListsTheMastersServersWithAPingAndJoins()
         {
-            int http = FreePort(), masterPort = FreePort();
+            int http = GameProcess.FreePort(), masterPort = GameProcess.FreePort();
             using var services = Process.Start(new ProcessStartInfo("dotnet", $"LanvaTor.Services.dll --http-port {http} --master-port {masterPort}")
             {
                 WorkingDirectory = AppContext.BaseDirectory,

@@ -78,13 +78,24 @@ namespace LanvaTor.Tests
             return this;
         }
 
-        private static int FreePort()
+        private static int nextPort = 20000 + Environment.ProcessId % 1000 * 10;
+
+        /// <summary>A port free for both TCP and UDP, below the ephemeral range that clients' own sockets take.</summary>
+        public static int FreePort()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var free = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return free;
+            while (true)
+            {
+                var port = System.Threading.Interlocked.Increment(ref nextPort);
+                try
+                {
+                    var listener = new TcpListener(IPAddress.Any, port);
+                    listener.Start();
+                    listener.Stop();
+                    new UdpClient(new IPEndPoint(IPAddress.Any, port)).Dispose();
+                    return port;
+                }
+                catch (SocketException) { }
+            }
         }
 
         public string Path_(string relative) => Path.Combine(folder, relative);
