@@ -431,9 +431,7 @@ namespace LanvaTor.Tests
             Assert.All(player.clPlayer.equipable, x => Assert.Equal(client.manager.hands.index, x.index));
 
             ActOnItem(client, shirt, ClManager.wearableButtons.putOn, true);
-            Assert.True(client.RunUntil(() => player.curWearables.Any(x => x && x.index == shirt)), client.Log);
-            client.Cl.ShowEquipmentInventory();
-            Assert.True(Equipped(shirt));
+            Assert.True(client.RunUntil(() => Equipped(shirt)), client.Log);
             ActOnItem(client, shirt, ClManager.wearableButtons.takeOff, true);
             Assert.True(client.RunUntil(() => !player.curWearables.Any(x => x && x.index == shirt)), client.Log);
         }
