@@ -12,9 +12,6 @@ namespace LanvaTor.Tests
 {
     public class ClientExtrasTests
     {
-        private static T Field<T>(object target, string name) =>
-            (T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
-
         [Fact]
         public void EvaluatorRunsExpressionsOverTheClient()
         {
@@ -57,10 +54,10 @@ namespace LanvaTor.Tests
             using var client = new GameClient();
             client.Join(server, "Tester");
             var browser = WebBrowser.Instance;
-            var sent = Field<OutputCommServer>(browser, "outCommServer").Sent;
+            var sent = ClientDriver.Field<OutputCommServer>(browser, "outCommServer").Sent;
             Assert.True(client.RunUntil(() => sent.Contains($"navigate http://127.0.0.1:{server.httpPort}/public/cef/"), 5), string.Join("\n", sent) + client.Log);
 
-            var page = Field<InputCommServer>(browser, "inCommServer");
+            var page = ClientDriver.Field<InputCommServer>(browser, "inCommServer");
             page.Enqueue(new EventPacket { eventObject = new ClientEvent { eventType = ClientEventType.EXECUTE_LOCAL, arg1 = "player.name = \"Renamed\"" } });
             page.Enqueue(new EventPacket { eventObject = new ClientEvent { eventType = ClientEventType.RETURN_RESULT, arg1 = "player.username + \" \" + player.name" } });
             Assert.True(client.RunUntil(() => sent.Contains("return \"Tester Renamed\""), 5), string.Join("\n", sent));
@@ -76,7 +73,7 @@ namespace LanvaTor.Tests
             var server = PluginTests.WithEventPlugin(new GameProcess()).Start("-batchmode -singleplayer");
             using var client = new GameClient();
             client.Join(server, "Tester");
-            var page = Field<InputCommServer>(WebBrowser.Instance, "inCommServer");
+            var page = ClientDriver.Field<InputCommServer>(WebBrowser.Instance, "inCommServer");
             page.Enqueue(new EventPacket { eventObject = new ClientEvent { eventType = ClientEventType.EXECUTE_SERVER, arg1 = "greet", arg2 = "{\"from\":\"page\"}" } });
             Assert.True(client.RunUntil(() => client.Log.Contains("[CHAT] greeted with {\"from\":\"page\"}"), 10), client.Log + server.Output);
         }
@@ -86,7 +83,7 @@ namespace LanvaTor.Tests
         {
             var server = new GameProcess().Start("-batchmode -singleplayer");
             using var client = new GameClient();
-            Func<global::Discord.Activity> activity = () => Field<global::Discord.ActivityManager>(DiscordController.Instance, "activityManager").LastActivity;
+            Func<global::Discord.Activity> activity = () => ClientDriver.Field<global::Discord.ActivityManager>(DiscordController.Instance, "activityManager").LastActivity;
             Assert.Equal("In Main Menu", activity().Details);
 
             client.Join(server, "Tester");

@@ -119,7 +119,7 @@ namespace LanvaTor.Tests
             Assert.True(client.RunUntil(() => client.Log.Contains("[CLT] Saving server status..."), 10), server.Output);
             client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.RequestServerInfo);
             Assert.True(client.RunUntil(() => client.Cl.currentMenu is ServerInfoMenu, 10));
-            Assert.Equal("Edited while running", Field<Text>(client.Cl.currentMenu, "infoText").text);
+            Assert.Equal("Edited while running", ClientDriver.Field<Text>(client.Cl.currentMenu, "infoText").text);
         }
 
         /// <summary>
@@ -138,7 +138,7 @@ namespace LanvaTor.Tests
                 client.Cl.HUD.chatInput.text = line;
                 client.Press(end);
             }
-            var chat = Field<Text>(client.Cl.HUD, "chatText");
+            var chat = ClientDriver.Field<Text>(client.Cl.HUD, "chatText");
             Assert.True(client.RunUntil(() => chat.text.Contains("Tester: near") && chat.text.Contains("Tester: <<b></b>b>all<<b></b>/b>"), 10), client.Log);
             Assert.DoesNotContain("dropped", chat.text);
             Assert.Null(client.Cl.currentMenu);
@@ -185,8 +185,5 @@ namespace LanvaTor.Tests
             client.Run(1);
             Assert.False(Heard(SendOpcodes.LocalChatMessage, "inside?"));
         }
-
-        private static T Field<T>(object target, string name) =>
-            (T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
     }
 }

@@ -1,13 +1,16 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Threading;
 using LanvaTor.Client.UI;
+using LanvaTor.Collections;
 using LanvaTor.Entities;
 using LanvaTor.Managers;
 using UnityEngine;
 using UnityEngine.UI;
+using Xunit;
 
 namespace LanvaTor.Tests
 {
@@ -59,6 +62,14 @@ namespace LanvaTor.Tests
 
         public void Run(float seconds) => RunUntil(() => false, (int)Math.Ceiling(seconds));
 
+        /// <summary>The first live entity of that kind (that matches) once this client has it.</summary>
+        public T Entity<T>(Func<T, bool> which = null) where T : ShEntity
+        {
+            T found = null;
+            Assert.True(RunUntil(() => (found = EntityCollections.Entities.OfType<T>().FirstOrDefault(x => x && (which == null || which(x)))) != null), Log);
+            return found;
+        }
+
         /// <summary>The key bound to that input pressed or released, as a user does.</summary>
         public void Key(LanvaTor.Utility.InputType type, bool pressed) => Input.SetKey(Cl.inputButtons[(int)type].key, pressed);
 
@@ -81,9 +92,6 @@ namespace LanvaTor.Tests
             (Cl.currentMenu as FeedbackMenu)?.ShowMainMenu();
         }
 
-        private static T Field<T>(object menu, string name) =>
-            (T)menu.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(menu);
-
         /// <summary>
         /// Main menu → Online → Direct Connect → host and port → Connect, then frames until the
         /// register menu shows (true) or the connection is refused or lost (false).
@@ -93,8 +101,8 @@ namespace LanvaTor.Tests
             ((MainMenu)Cl.currentMenu).Online();
             ((ServersMenu)Cl.currentMenu).DirectConnectMenu();
             var menu = (DirectConnectMenu)Cl.currentMenu;
-            Field<InputField>(menu, "hostInput").text = host;
-            Field<InputField>(menu, "portInput").text = port.ToString();
+            ClientDriver.Field<InputField>(menu, "hostInput").text = host;
+            ClientDriver.Field<InputField>(menu, "portInput").text = port.ToString();
             menu.Connect();
             return RunUntil(() => Cl.currentMenu is RegisterMenu || Cl.currentMenu is MainMenu || Cl.currentMenu is FeedbackMenu)
                 && Cl.currentMenu is RegisterMenu;
@@ -104,7 +112,7 @@ namespace LanvaTor.Tests
         public bool Register(string username, int seconds = 30)
         {
             var menu = (RegisterMenu)Cl.currentMenu;
-            Field<InputField>(menu, "usernameInput").text = username;
+            ClientDriver.Field<InputField>(menu, "usernameInput").text = username;
             menu.Register();
             return WaitInGame(seconds);
         }

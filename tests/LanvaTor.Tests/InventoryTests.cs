@@ -40,7 +40,7 @@ namespace LanvaTor.Tests
             var server = new GameProcess().Start("-batchmode -singleplayer");
             using var client = new GameClient();
             var player = client.Join(server, "Buyer");
-            var shop = Entity<ShEntity>(client, x => x.shop);
+            var shop = client.Entity<ShEntity>(x => x.shop);
 
             Act(shop.clEntity, ClManager.entityButtons.shop);
             Assert.True(client.RunUntil(() => client.Cl.currentMenu is ShoppingMenu), client.Log);
@@ -69,13 +69,6 @@ namespace LanvaTor.Tests
             client.Player.MyMoneyCount() + Regex.Matches(client.Log, @"\[CLT\] Robbed of \$(\d+)").Sum(m => int.Parse(m.Groups[1].Value));
 
         /// <summary>The first entity of the kind once the server has sent it.</summary>
-        private static T Entity<T>(GameClient client, System.Func<T, bool> which = null) where T : ShEntity
-        {
-            T found = null;
-            Assert.True(client.RunUntil(() => (found = EntityCollections.Entities.OfType<T>().FirstOrDefault(x => which == null || which(x))) != null), client.Log);
-            return found;
-        }
-
         private static void Type(ATMMenu menu, int amount) =>
             ((InputField)typeof(ATMMenu).GetField("amountInput", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(menu)).text = amount.ToString();
 
@@ -88,7 +81,7 @@ namespace LanvaTor.Tests
             var server = new GameProcess().Start("-batchmode -singleplayer");
             using var client = new GameClient();
             var player = client.Join(server, "Saver");
-            var shop = Entity<ShEntity>(client, x => x.shop);
+            var shop = client.Entity<ShEntity>(x => x.shop);
 
             // all the pistols cost more than the 1000 a new player has
             Act(shop.clEntity, ClManager.entityButtons.shop);
@@ -99,7 +92,7 @@ namespace LanvaTor.Tests
             ((ShoppingMenu)client.Cl.currentMenu).CloseMenu();
 
             // the bank takes what is carried and gives back what the account holds
-            Act(Entity<ShATM>(client).clEntity, ClManager.atmButtons.access);
+            Act(client.Entity<ShATM>().clEntity, ClManager.atmButtons.access);
             Assert.True(client.RunUntil(() => client.Cl.currentMenu is ATMMenu), client.Log);
             var atm = (ATMMenu)client.Cl.currentMenu;
             var balance = (Text)typeof(ATMMenu).GetField("balanceText", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(atm);
@@ -123,15 +116,15 @@ namespace LanvaTor.Tests
             using var client = new GameClient();
             var player = client.Join(server, "Owner");
 
-            Act(Entity<ShTransport>(client).clEntity, ClManager.transportButtons.buy);
-            Act(Entity<ShApartment>(client).clEntity, ClManager.apartmentButtons.buy);
+            Act(client.Entity<ShTransport>().clEntity, ClManager.transportButtons.buy);
+            Act(client.Entity<ShApartment>().clEntity, ClManager.apartmentButtons.buy);
             WaitMessage(client, "Not enough funds", 2);
             client.Run(0.5f);
             Assert.Equal(1000, Money(client));
             Assert.Empty(player.ownedApartments);
-            Assert.Equal(EntityState.ForSale, Entity<ShTransport>(client).state);
+            Assert.Equal(EntityState.ForSale, client.Entity<ShTransport>().state);
 
-            var item = Entity<ShItem>(client, x => x.index == toolkit && x.isWorldEntity);
+            var item = client.Entity<ShItem>(x => x.index == toolkit && x.isWorldEntity);
             Act(item.clEntity, ClManager.entityButtons.collect);
             Assert.True(client.RunUntil(() => player.MyItemCount(toolkit) == 1 && !item), client.Log);
         }
@@ -149,7 +142,7 @@ namespace LanvaTor.Tests
             var other = new RawPlayer(server.offlinePort);
             var buyer = other.Join(client, "Buyer");
             Assert.True(buyer, client.Log + server.Output);
-            Act(Entity<ShItem>(client, x => x.index == toolkit && x.isWorldEntity).clEntity, ClManager.entityButtons.collect);
+            Act(client.Entity<ShItem>(x => x.index == toolkit && x.isWorldEntity).clEntity, ClManager.entityButtons.collect);
             Assert.True(client.RunUntil(() => player.MyItemCount(toolkit) == 1), client.Log);
             int money = client.manager.money.index;
 
@@ -189,7 +182,7 @@ namespace LanvaTor.Tests
             var server = new GameProcess().Start("-batchmode -singleplayer");
             using var client = new GameClient();
             var player = client.Join(server, "Robber");
-            var safe = Entity<ShSafe>(client);
+            var safe = client.Entity<ShSafe>();
             int money = client.manager.money.index;
 
             Act(safe.clEntity, ClManager.safeButtons.rob);
@@ -253,7 +246,7 @@ namespace LanvaTor.Tests
             var server = new GameProcess().Start("-batchmode -singleplayer");
             using var client = new GameClient();
             var player = client.Join(server, "Dropper");
-            Act(Entity<ShEntity>(client, x => x.shop).clEntity, ClManager.entityButtons.shop);
+            Act(client.Entity<ShEntity>(x => x.shop).clEntity, ClManager.entityButtons.shop);
             Assert.True(client.RunUntil(() => client.Cl.currentMenu is ShoppingMenu), client.Log);
             ActOnItem(client, pistol, ClManager.itemButtons.buyOne, false);
             Assert.True(client.RunUntil(() => player.MyItemCount(pistol) == 1), client.Log);
@@ -261,7 +254,7 @@ namespace LanvaTor.Tests
 
             var held = Hold(client, player, pistol);
             client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.Drop);
-            Entity<ShItem>(client, x => x.index == pistol && x.isWorldEntity && x != held);
+            client.Entity<ShItem>(x => x.index == pistol && x.isWorldEntity && x != held);
             Assert.True(client.RunUntil(() => player.MyItemCount(pistol) == 0 && player.curEquipable.index == client.manager.hands.index), client.Log);
         }
 
@@ -281,7 +274,7 @@ namespace LanvaTor.Tests
             using var client = new GameClient();
             var player = client.Join(server, "Jumper");
             int parachute = "Parachute".GetPrefabIndex();
-            Act(Entity<ShItem>(client, x => x.index == parachute && x.isWorldEntity).clEntity, ClManager.entityButtons.collect);
+            Act(client.Entity<ShItem>(x => x.index == parachute && x.isWorldEntity).clEntity, ClManager.entityButtons.collect);
             Assert.True(client.RunUntil(() => player.MyItemCount(parachute) == 1), client.Log);
 
             ActOnSelf(client, ClManager.actionMenuButtons.deploy);
@@ -308,7 +301,7 @@ namespace LanvaTor.Tests
             Assert.True(guest, client.Log + server.Output);
             bool Until(System.Func<bool> condition) => client.RunUntil(() => raw.Service(ENet.EventType.Connect) && condition());
             bool Told(string message) => raw.Received(SendOpcodes.Notification).Any(r => r.ReadString() == message);
-            var apartment = Entity<ShApartment>(client);
+            var apartment = client.Entity<ShApartment>();
 
             client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.Invite, guest.ID);
             WaitMessage(client, "You own no apartment");
@@ -334,7 +327,7 @@ namespace LanvaTor.Tests
             Assert.True(Until(() => player.MyItemCount(chair) == 1 && Money(client) == 400 - 150), client.Log + server.Output);
             var held = Hold(client, player, chair);
             client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.Drop);
-            var placed = Entity<ShFurniture>(client, x => x.isWorldEntity && x != held);
+            var placed = client.Entity<ShFurniture>(x => x.isWorldEntity && x != held);
             Act(placed.clEntity, ClManager.furnitureButtons.sell);
             Assert.True(Until(() => !placed && player.MyItemCount(chair) == 0 && Money(client) == 400), client.Log + server.Output);
 

@@ -32,13 +32,6 @@ namespace LanvaTor.Tests
             return server;
         }
 
-        private static T Entity<T>(GameClient client, System.Func<T, bool> which = null) where T : ShEntity
-        {
-            T found = null;
-            Assert.True(client.RunUntil(() => (found = EntityCollections.Entities.OfType<T>().FirstOrDefault(x => x && x.isWorldEntity && (which == null || which(x)))) != null, 10), client.Log);
-            return found;
-        }
-
         private static void Act(LanvaTor.Client.Buttons.ClActionable target, Translation label) =>
             target.actions.Single(x => x.translation == label && (x.testMethod?.Invoke() ?? true)).actionMethod();
 
@@ -46,7 +39,7 @@ namespace LanvaTor.Tests
         private static int Collect(GameClient client, string name)
         {
             var index = name.GetPrefabIndex();
-            Act(Entity<ShItem>(client, x => x.index == index).clEntity, ClManager.entityButtons.collect);
+            Act(client.Entity<ShItem>(x => x.isWorldEntity && x.index == index).clEntity, ClManager.entityButtons.collect);
             Assert.True(client.RunUntil(() => client.Player.HasItem(index), 10), client.Log);
             return index;
         }
@@ -97,7 +90,7 @@ namespace LanvaTor.Tests
             var server = Server("Fire -20 -20", "Extinguisher -2 2").Start("-batchmode -singleplayer");
             using var client = new GameClient();
             var player = client.Join(server, "Fireman");
-            var fire = Entity<ShFire>(client);
+            var fire = client.Entity<ShFire>();
             Hold(client, "Extinguisher");
 
             WalkTo(client, fire.GetPosition, 2f);
@@ -116,7 +109,7 @@ namespace LanvaTor.Tests
             var server = Server("Vault 0 -7", "Bomb -2 -2").Start("-batchmode -singleplayer");
             using var client = new GameClient();
             var player = client.Join(server, "Bomber");
-            var vault = Entity<ShVault>(client);
+            var vault = client.Entity<ShVault>();
             var bomb = Collect(client, "Bomb");
 
             Act(vault.clEntity, ClManager.vaultButtons.bomb);
@@ -140,7 +133,7 @@ namespace LanvaTor.Tests
             try
             {
                 var player = client.Join(server, "Sapper");
-                var mine = Entity<ShMineAP>(client);
+                var mine = client.Entity<ShMineAP>();
                 var where = mine.GetPosition();
                 Hold(client, "Pistol");
 
@@ -172,7 +165,7 @@ namespace LanvaTor.Tests
             server.Start("-batchmode -singleplayer");
             using var client = new GameClient();
             var player = client.Join(server, "Greenie");
-            var territory = Entity<ShTerritory>(client);
+            var territory = client.Entity<ShTerritory>();
             Assert.Equal(JobIndex.GangsterRed, territory.ownerIndex);
 
             var green = JobsTests.Npc(client, JobIndex.GangsterGreen);

@@ -20,9 +20,6 @@ namespace LanvaTor.Tests
     /// </summary>
     public class MissionTests
     {
-        private static T Field<T>(object target, string name) =>
-            (T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
-
         /// <summary>Frames (the second player's peer serviced) until the condition holds.</summary>
         private static bool Until(GameClient client, RawPlayer raw, Func<bool> condition, int seconds = 30) =>
             client.RunUntil(() => raw.Service(ENet.EventType.Connect) && condition(), seconds);
@@ -32,16 +29,16 @@ namespace LanvaTor.Tests
         {
             client.manager.missions.Single(x => x.name == mission).StartVote();
             VoteMissionPanel panel = null;
-            Assert.True(Until(client, raw, () => (panel = client.Cl.uiRect.GetComponentInChildren<VoteMissionPanel>()) && Field<Text>(panel, "yesResult").text.StartsWith("1")), client.Log);
+            Assert.True(Until(client, raw, () => (panel = client.Cl.uiRect.GetComponentInChildren<VoteMissionPanel>()) && ClientDriver.Field<Text>(panel, "yesResult").text.StartsWith("1")), client.Log);
             raw.Send(ReceiveOpcodes.VoteYes);
-            Assert.True(Until(client, raw, () => Field<Text>(panel, "yesResult").text.StartsWith("2")), client.Log);
+            Assert.True(Until(client, raw, () => ClientDriver.Field<Text>(panel, "yesResult").text.StartsWith("2")), client.Log);
         }
 
         /// <summary>The players-left count the client shows, null when none.</summary>
         private static string Count(GameClient client)
         {
             var counter = client.Cl.uiRect.GetComponentInChildren<Counter>();
-            return counter ? Field<Text>(counter, "counterText").text : null;
+            return counter ? ClientDriver.Field<Text>(counter, "counterText").text : null;
         }
 
         /// <summary>What the second player was paid: the money item added to its own inventory.</summary>

@@ -89,9 +89,6 @@ namespace LanvaTor.Tests
             button.actions.First(a => a.translation == translation && (a.testMethod == null || a.testMethod())).actionMethod();
         }
 
-        private static T Field<T>(object target, string name) =>
-            (T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
-
         [Fact]
         public void MissionVoteOfAJoinedClientStartsBattleRoyaleAfterTenSecondsUntilItsLastPlayerDies()
         {
@@ -100,15 +97,15 @@ namespace LanvaTor.Tests
             client.Join(server, "Voter");
 
             // Players list → Missions → Battle Royale's start-vote action
-            client.Cl.ShowMenu(Field<PlayersMenu>(client.Cl, "playersMenu"));
+            client.Cl.ShowMenu(ClientDriver.Field<PlayersMenu>(client.Cl, "playersMenu"));
             ((PlayersMenu)client.Cl.currentMenu).MissionsMenu();
             void StartVote() => Act(client.Cl.currentMenu.GetComponentsInChildren<ClMissionButton>()[1], ClManager.missionButtonButtons.startVote);
             StartVote();
 
             VoteMissionPanel panel = null;
-            Assert.True(client.RunUntil(() => (panel = client.Cl.uiRect.GetComponentInChildren<VoteMissionPanel>()) && Field<Text>(panel, "yesResult").text.StartsWith("1")), client.Log);
+            Assert.True(client.RunUntil(() => (panel = client.Cl.uiRect.GetComponentInChildren<VoteMissionPanel>()) && ClientDriver.Field<Text>(panel, "yesResult").text.StartsWith("1")), client.Log);
             var watch = Stopwatch.StartNew();
-            Assert.Equal("Battle Royale", Field<Text>(panel, "voteText").text);
+            Assert.Equal("Battle Royale", ClientDriver.Field<Text>(panel, "voteText").text);
 
             // one yes, no no: the mission starts when the 10 s are up, with its death zone
             Assert.True(client.RunUntil(() => client.Cl.uiRect.GetComponentInChildren<Counter>() && EntityCollections.Entities.OfType<ShDeathZone>().Any(), 20), client.Log + server.Output);
@@ -140,13 +137,13 @@ namespace LanvaTor.Tests
             Assert.True(client.RunUntil(() =>
             {
                 target.Service(ENet.EventType.Connect);
-                client.Cl.ShowMenu(Field<PlayersMenu>(client.Cl, "playersMenu"));
+                client.Cl.ShowMenu(ClientDriver.Field<PlayersMenu>(client.Cl, "playersMenu"));
                 button = client.Cl.currentMenu.GetComponentsInChildren<ClPlayerButton>().FirstOrDefault(b => b.playerInfo.player.username == "Target");
                 return button && client.Cl.hasKickPermission;
             }, 20), client.Log + server.Output);
             Act(button, ClManager.playerButtonButtons.kick);
             var menu = (PlayerKickMenu)client.Cl.currentMenu;
-            Field<InputField>(menu, "reasonInput").text = "test";
+            ClientDriver.Field<InputField>(menu, "reasonInput").text = "test";
             menu.Kick();
             Assert.True(client.RunUntil(() => target.Service(ENet.EventType.Disconnect), 10), server.Output);
             Assert.Equal(DisconnectTypes.Kicked, target.data);

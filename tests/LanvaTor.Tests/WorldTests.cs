@@ -116,12 +116,6 @@ public class WorldTestCommands : IScript
         }
 
         /// <summary>The first entity of that type, once the world has reached the client.</summary>
-        private static T Entity<T>(GameClient client) where T : ShEntity
-        {
-            Assert.True(client.RunUntil(() => EntityCollections.Entities.OfType<T>().Any(), 10));
-            return EntityCollections.Entities.OfType<T>().First();
-        }
-
         private static void Act(LanvaTor.Client.Buttons.ClActionable target, Translation label) =>
             target.actions.Single(x => x.translation == label && (x.testMethod?.Invoke() ?? true)).actionMethod();
 
@@ -136,7 +130,7 @@ public class WorldTestCommands : IScript
             var server = ServerWithPlugin();
             using var client = new GameClient();
             var player = client.Join(server, "Walker");
-            var car = Entity<ShTransport>(client);
+            var car = client.Entity<ShTransport>();
             Assert.True(car.gameObject.activeSelf);
 
             void WalkTo(float x)
@@ -199,8 +193,8 @@ public class WorldTestCommands : IScript
             var server = new GameProcess().Start("-batchmode -singleplayer");
             using var client = new GameClient();
             var player = client.Join(server, "Visitor");
-            var apartment = Entity<ShApartment>(client);
-            var car = Entity<ShTransport>(client);
+            var apartment = client.Entity<ShApartment>();
+            var car = client.Entity<ShTransport>();
 
             Act(apartment.clEntity, ClManager.apartmentButtons.preview);
             Assert.True(client.RunUntil(() => player.GetPlaceIndex() == 1 && !car.gameObject.activeSelf, 10), client.Log + server.Output);
@@ -223,7 +217,7 @@ public class WorldTestCommands : IScript
                 File.ReadAllText(s.Path_("Maps/Default.bpm")).Replace("\"forSale\":true", "\"forSale\":false")));
             using var client = new GameClient();
             var player = client.Join(server, "Driver");
-            var car = Entity<ShTransport>(client);
+            var car = client.Entity<ShTransport>();
 
             Act(car.clEntity, ClManager.mountableButtons.mount);
             Assert.True(client.RunUntil(() => player.curMount == car && player.IsDriving(), 10), client.Log + server.Output);
