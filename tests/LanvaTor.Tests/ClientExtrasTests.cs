@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using System.Security;
 using LanvaTor.Client.CEF;
 using LanvaTor.Client.DiscordSDK;

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using LanvaTor.Client.UI;
@@ -63,10 +62,10 @@ namespace LanvaTor.Tests
         public void Run(float seconds) => RunUntil(() => false, (int)Math.Ceiling(seconds));
 
         /// <summary>The first live entity of that kind (that matches) once this client has it.</summary>
-        public T Entity<T>(Func<T, bool> which = null) where T : ShEntity
+        public T Entity<T>(Func<T, bool> which = null, int seconds = 30) where T : ShEntity
         {
             T found = null;
-            Assert.True(RunUntil(() => (found = EntityCollections.Entities.OfType<T>().FirstOrDefault(x => x && (which == null || which(x)))) != null), Log);
+            Assert.True(RunUntil(() => (found = EntityCollections.Entities.OfType<T>().FirstOrDefault(x => x && (which == null || which(x)))) != null, seconds), Log);
             return found;
         }
 

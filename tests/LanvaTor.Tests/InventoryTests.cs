@@ -3,7 +3,6 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using LanvaTor.Client.Buttons;
 using LanvaTor.Client.UI;
-using LanvaTor.Collections;
 using LanvaTor.Entities;
 using LanvaTor.Managers;
 using LanvaTor.Required;
@@ -68,7 +67,6 @@ namespace LanvaTor.Tests
         private static int Money(GameClient client) =>
             client.Player.MyMoneyCount() + Regex.Matches(client.Log, @"\[CLT\] Robbed of \$(\d+)").Sum(m => int.Parse(m.Groups[1].Value));
 
-        /// <summary>The first entity of the kind once the server has sent it.</summary>
         private static void Type(ATMMenu menu, int amount) =>
             ((InputField)typeof(ATMMenu).GetField("amountInput", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(menu)).text = amount.ToString();
 
@@ -387,7 +385,7 @@ namespace LanvaTor.Tests
 
             var raw = new RawPlayer(server.offlinePort);
             Assert.True(raw.Join(client, "Requester"), client.Log + server.Output);
-            Act(mayor.clEntity, ClManager.playerButtons.getJob);
+            LivingWorldTests.WalkTo(client, mayor.GetPosition, 2f, () => Act(mayor.clEntity, ClManager.playerButtons.getJob));
             Assert.True(client.RunUntil(() => player.job.jobIndex == JobIndex.Mayor), client.Log);
             foreach (var answer in new[] { ClManager.requestButtonButtons.accept, ClManager.requestButtonButtons.deny })
             {
@@ -412,7 +410,8 @@ namespace LanvaTor.Tests
             using var client = new GameClient();
             var player = client.Join(server, "Officer");
             int shirt = "PoliceShirt".GetPrefabIndex();
-            Act(JobsTests.Npc(client, JobIndex.Police).clEntity, ClManager.playerButtons.getJob);
+            var police = JobsTests.Npc(client, JobIndex.Police);
+            LivingWorldTests.WalkTo(client, police.GetPosition, 2f, () => Act(police.clEntity, ClManager.playerButtons.getJob));
             Assert.True(client.RunUntil(() => player.MyItemCount(pistol) == 1 && player.MyItemCount(shirt) == 1), client.Log);
             bool Equipped(int index) => client.Cl.currentMenu.GetComponentsInChildren<ClItemButton>().Any(x => x.itemInfo.type == ButtonType.Equipped && x.itemInfo.invItem.item.index == index);
 

@@ -46,7 +46,7 @@ namespace LanvaTor.Tests
             var player = client.Join(server, "Officer");
             var police = Npc(client, JobIndex.Police);
 
-            Send(client, ReceiveOpcodes.GetJob, police.ID);
+            LivingWorldTests.WalkTo(client, police.GetPosition, 2f, () => Send(client, ReceiveOpcodes.GetJob, police.ID));
             var items = client.manager.jobInfo[(int)JobIndex.Police].rankItems[0].items;
             Assert.True(client.RunUntil(() => player.job.jobIndex == JobIndex.Police
                 && items.All(x => player.MyItemCount(x.item.index) >= x.count)), client.Log);
@@ -94,7 +94,9 @@ namespace LanvaTor.Tests
             Assert.Contains("$" + crime.fine, texts);
             Assert.Contains(string.Format(Util.timeFormat, (int)crime.jailtime / 60, (int)crime.jailtime % 60), texts);
 
-            Send(client, ReceiveOpcodes.GetJob, Npc(client, JobIndex.Police).ID);
+            client.Cl.currentMenu.CloseMenu();
+            var police = Npc(client, JobIndex.Police);
+            LivingWorldTests.WalkTo(client, police.GetPosition, 2f, () => Send(client, ReceiveOpcodes.GetJob, police.ID));
             Assert.True(client.RunUntil(() => client.Log.Contains("Wanted players cannot join law enforcement")), client.Log);
             Assert.Equal(JobIndex.Citizen, player.job.jobIndex);
         }
@@ -109,11 +111,15 @@ namespace LanvaTor.Tests
             var player = client.Join(server, "Sheriff");
             var citizen = Npc(client, JobIndex.Citizen);
             Send(client, ReceiveOpcodes.DrugTest, citizen.ID);
-            Send(client, ReceiveOpcodes.GetJob, Npc(client, JobIndex.Police).ID);
+            // the NPCs walk off along their waypoints: the employer is asked on reaching it (8 m), and the
+            // restrained suspect, who stands, is walked up to for the rest (freeing needs 3 m)
+            var police = Npc(client, JobIndex.Police);
+            LivingWorldTests.WalkTo(client, police.GetPosition, 2f, () => Send(client, ReceiveOpcodes.GetJob, police.ID));
             bool Holds(string item) => citizen.curEquipable && citizen.curEquipable.index == item.GetPrefabIndex();
 
             Send(client, ReceiveOpcodes.Restrain, citizen.ID);
             Assert.True(client.RunUntil(() => player.job.jobIndex == JobIndex.Police && Holds("Restrained")), client.Log);
+            LivingWorldTests.WalkTo(client, citizen.GetPosition, 2f);
             Send(client, ReceiveOpcodes.Restrict, citizen.ID);
             Assert.True(client.RunUntil(() => Holds("Restricted")), client.Log);
             Send(client, ReceiveOpcodes.Unrestrict, citizen.ID);

@@ -32,6 +32,9 @@ namespace LanvaTor.Tests
             return server;
         }
 
+        private static T WorldEntity<T>(GameClient client, System.Func<T, bool> which = null) where T : ShEntity =>
+            client.Entity<T>(x => x.isWorldEntity && (which == null || which(x)), 10);
+
         private static void Act(LanvaTor.Client.Buttons.ClActionable target, Translation label) =>
             target.actions.Single(x => x.translation == label && (x.testMethod?.Invoke() ?? true)).actionMethod();
 
@@ -39,7 +42,7 @@ namespace LanvaTor.Tests
         private static int Collect(GameClient client, string name)
         {
             var index = name.GetPrefabIndex();
-            Act(client.Entity<ShItem>(x => x.isWorldEntity && x.index == index).clEntity, ClManager.entityButtons.collect);
+            Act(WorldEntity<ShItem>(client, x => x.index == index).clEntity, ClManager.entityButtons.collect);
             Assert.True(client.RunUntil(() => client.Player.HasItem(index), 10), client.Log);
             return index;
         }
@@ -56,8 +59,8 @@ namespace LanvaTor.Tests
             }, 10), client.Log);
         }
 
-        /// <summary>Sprints (the forward and fast keys, as WorldTests) toward the target until within reach.</summary>
-        private static void WalkTo(GameClient client, System.Func<Vector3> target, float reach)
+        /// <summary>Sprints (the forward and fast keys, as WorldTests) toward the target until within reach, and does there (if given) before stopping.</summary>
+        internal static void WalkTo(GameClient client, System.Func<Vector3> target, float reach, System.Action there = null)
         {
             var player = client.Player;
             client.Key(InputType.Forward, true);
@@ -70,6 +73,7 @@ namespace LanvaTor.Tests
                 player.SetRotation(Quaternion.LookRotation(to));
                 return false;
             }, 40), client.Log);
+            there?.Invoke();
             client.Key(InputType.Forward, false);
             client.Key(InputType.Fast, false);
             client.Run(1);
@@ -90,7 +94,7 @@ namespace LanvaTor.Tests
             var server = Server("Fire -20 -20", "Extinguisher -2 2").Start("-batchmode -singleplayer");
             using var client = new GameClient();
             var player = client.Join(server, "Fireman");
-            var fire = client.Entity<ShFire>();
+            var fire = WorldEntity<ShFire>(client);
             Hold(client, "Extinguisher");
 
             WalkTo(client, fire.GetPosition, 2f);
@@ -109,7 +113,7 @@ namespace LanvaTor.Tests
             var server = Server("Vault 0 -7", "Bomb -2 -2").Start("-batchmode -singleplayer");
             using var client = new GameClient();
             var player = client.Join(server, "Bomber");
-            var vault = client.Entity<ShVault>();
+            var vault = WorldEntity<ShVault>(client);
             var bomb = Collect(client, "Bomb");
 
             Act(vault.clEntity, ClManager.vaultButtons.bomb);
@@ -133,7 +137,7 @@ namespace LanvaTor.Tests
             try
             {
                 var player = client.Join(server, "Sapper");
-                var mine = client.Entity<ShMineAP>();
+                var mine = WorldEntity<ShMineAP>(client);
                 var where = mine.GetPosition();
                 Hold(client, "Pistol");
 
@@ -165,12 +169,11 @@ namespace LanvaTor.Tests
             server.Start("-batchmode -singleplayer");
             using var client = new GameClient();
             var player = client.Join(server, "Greenie");
-            var territory = client.Entity<ShTerritory>();
+            var territory = WorldEntity<ShTerritory>(client);
             Assert.Equal(JobIndex.GangsterRed, territory.ownerIndex);
 
             var green = JobsTests.Npc(client, JobIndex.GangsterGreen);
-            WalkTo(client, green.GetPosition, 5f);
-            client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.GetJob, green.ID);
+            WalkTo(client, green.GetPosition, 5f, () => client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.GetJob, green.ID));
             Assert.True(client.RunUntil(() => player.job.jobIndex == JobIndex.GangsterGreen, 10), client.Log + server.Output);
             Hold(client, "Pistol");
 

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using ENet;
 using LanvaTor.Client.Buttons;
 using LanvaTor.Client.UI;

@@ -115,7 +115,6 @@ public class WorldTestCommands : IScript
             Assert.True(client.RunUntil(() => client.Log.Contains($"[CHAT] at {x} in {client.Player.GetPlaceIndex()}"), 10), x + client.Log + server.Output);
         }
 
-        /// <summary>The first entity of that type, once the world has reached the client.</summary>
         private static void Act(LanvaTor.Client.Buttons.ClActionable target, Translation label) =>
             target.actions.Single(x => x.translation == label && (x.testMethod?.Invoke() ?? true)).actionMethod();
 
@@ -130,7 +129,7 @@ public class WorldTestCommands : IScript
             var server = ServerWithPlugin();
             using var client = new GameClient();
             var player = client.Join(server, "Walker");
-            var car = client.Entity<ShTransport>();
+            var car = client.Entity<ShTransport>(seconds: 10);
             Assert.True(car.gameObject.activeSelf);
 
             void WalkTo(float x)
@@ -193,8 +192,8 @@ public class WorldTestCommands : IScript
             var server = new GameProcess().Start("-batchmode -singleplayer");
             using var client = new GameClient();
             var player = client.Join(server, "Visitor");
-            var apartment = client.Entity<ShApartment>();
-            var car = client.Entity<ShTransport>();
+            var apartment = client.Entity<ShApartment>(seconds: 10);
+            var car = client.Entity<ShTransport>(seconds: 10);
 
             Act(apartment.clEntity, ClManager.apartmentButtons.preview);
             Assert.True(client.RunUntil(() => player.GetPlaceIndex() == 1 && !car.gameObject.activeSelf, 10), client.Log + server.Output);
@@ -217,7 +216,7 @@ public class WorldTestCommands : IScript
                 File.ReadAllText(s.Path_("Maps/Default.bpm")).Replace("\"forSale\":true", "\"forSale\":false")));
             using var client = new GameClient();
             var player = client.Join(server, "Driver");
-            var car = client.Entity<ShTransport>();
+            var car = client.Entity<ShTransport>(seconds: 10);
 
             Act(car.clEntity, ClManager.mountableButtons.mount);
             Assert.True(client.RunUntil(() => player.curMount == car && player.IsDriving(), 10), client.Log + server.Output);
