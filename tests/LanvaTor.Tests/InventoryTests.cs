@@ -385,6 +385,7 @@ namespace LanvaTor.Tests
 
             var raw = new RawPlayer(server.offlinePort);
             Assert.True(raw.Join(client, "Requester"), client.Log + server.Output);
+            client.Cl.currentMenu?.CloseMenu();
             LivingWorldTests.WalkTo(client, mayor.GetPosition, 2f, () => Act(mayor.clEntity, ClManager.playerButtons.getJob));
             Assert.True(client.RunUntil(() => player.job.jobIndex == JobIndex.Mayor), client.Log);
             foreach (var answer in new[] { ClManager.requestButtonButtons.accept, ClManager.requestButtonButtons.deny })
