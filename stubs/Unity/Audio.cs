@@ -1,5 +1,6 @@
-// Stands in for Unity: AudioSource, AudioClip and UnityEngine.Audio. Nothing is heard; a source keeps
-// its settings and counts as playing from Play until Stop.
+// Stands in for Unity: AudioSource, AudioClip, Microphone and UnityEngine.Audio. Nothing is heard; a source keeps
+// its settings and counts as playing from Play until Stop; a clip keeps its samples. There is no sound card: the
+// microphone records silence.
 namespace UnityEngine.Audio
 {
     public class AudioMixerGroup : Object { }
@@ -7,7 +8,55 @@ namespace UnityEngine.Audio
 
 namespace UnityEngine
 {
-    public sealed class AudioClip : Object { }
+    public sealed class AudioClip : Object
+    {
+        float[] m_Data = new float[0];
+
+        public int samples { get; private set; }
+        public int channels { get; private set; }
+        public int frequency { get; private set; }
+
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+        {
+            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, m_Data = new float[lengthSamples * channels] };
+        }
+
+        // Both read and write from offsetSamples on and wrap round to the clip's start, as in Unity.
+        public bool GetData(float[] data, int offsetSamples)
+        {
+            if (m_Data.Length == 0) return false;
+            for (int i = 0; i < data.Length; i++) data[i] = m_Data[(offsetSamples * channels + i) % m_Data.Length];
+            return true;
+        }
+
+        public bool SetData(float[] data, int offsetSamples)
+        {
+            if (m_Data.Length == 0) return false;
+            for (int i = 0; i < data.Length; i++) m_Data[(offsetSamples * channels + i) % m_Data.Length] = data[i];
+            return true;
+        }
+    }
+
+    // One device (any name): from Start it records silence into a looping clip at the asked frequency, its
+    // position moving on in real time, until End.
+    public static class Microphone
+    {
+        static AudioClip s_Clip;
+        static float s_Start;
+
+        public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency)
+        {
+            s_Start = Time.realtimeSinceStartup;
+            return s_Clip = AudioClip.Create("Microphone", lengthSec * frequency, 1, frequency, false);
+        }
+
+        public static int GetPosition(string deviceName)
+        {
+            return s_Clip == null ? 0 : (int)((long)((Time.realtimeSinceStartup - s_Start) * s_Clip.frequency) % s_Clip.samples);
+        }
+
+        public static void End(string deviceName) { s_Clip = null; }
+    }
 
     public sealed class AudioSource : Behaviour
     {

@@ -184,5 +184,40 @@ namespace LanvaTor.Tests
             client.Run(1);
             Assert.False(Heard(SendOpcodes.LocalChatMessage, "inside?"));
         }
+
+        /// <summary>
+        /// While the voice key is held the client sends what its microphone records, 16-bit samples,
+        /// to the players near; released, nothing more. What a near player says plays from him, and
+        /// the HUD shows him speaking.
+        /// </summary>
+        [Fact]
+        public void VoiceIsSentWhileTheKeyIsHeldAndPlayedFromTheSpeaker()
+        {
+            var server = new GameProcess().Start("-batchmode -singleplayer");
+            using var client = new GameClient();
+            var player = client.Join(server, "Speaker");
+            var other = new RawPlayer(server.offlinePort);
+            var listener = other.Join(client, "Listener");
+            Assert.True(listener, client.Log + server.Output);
+            Assert.True(client.RunUntil(() => other.Received(SendOpcodes.Permissions).Any(), 10), server.Output);
+
+            // the speaker, then the data's size: 2 bytes a sample
+            int Heard() => other.Received(SendOpcodes.VoiceChat).Count(r => r.ReadInt32() == player.ID && r.ReadInt32() % 2 == 0);
+            client.Key(InputType.VoiceChat, true);
+            Assert.True(client.RunUntil(() => Heard() >= 3, 10), client.Log + server.Output);
+            client.Key(InputType.VoiceChat, false);
+            client.Run(1);
+            var heard = Heard();
+            client.Run(1);
+            Assert.Equal(heard, Heard());
+
+            var said = new short[] { 0, 1000, -2000, short.MaxValue, -short.MaxValue };
+            other.Send(ReceiveOpcodes.VoiceChat, said.SelectMany(BitConverter.GetBytes).ToArray());
+            Assert.True(client.RunUntil(() => ClientDriver.Field<Text>(client.Cl.HUD, "speakerText").text == "Listener", 10), client.Log + server.Output);
+            var source = listener.clPlayer.voiceSource;
+            var played = new float[said.Length];
+            Assert.True(source.isPlaying && source.clip.samples == said.Length && source.clip.GetData(played, 0));
+            Assert.Equal(said.Select(x => x / (float)short.MaxValue), played);
+        }
     }
 }

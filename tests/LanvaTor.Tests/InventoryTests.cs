@@ -325,7 +325,7 @@ namespace LanvaTor.Tests
             Assert.True(Until(() => player.MyItemCount(chair) == 1 && Money(client) == 400 - 150), client.Log + server.Output);
             var held = Hold(client, player, chair);
             client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.Drop);
-            var placed = client.Entity<ShFurniture>(x => x.isWorldEntity && x != held);
+            var placed = client.Entity<ShFurniture>(x => x.isWorldEntity && x.index == chair && x != held);
             Act(placed.clEntity, ClManager.furnitureButtons.sell);
             Assert.True(Until(() => !placed && player.MyItemCount(chair) == 0 && Money(client) == 400), client.Log + server.Output);
 
@@ -427,6 +427,80 @@ namespace LanvaTor.Tests
             Assert.True(client.RunUntil(() => Equipped(shirt)), client.Log);
             ActOnItem(client, shirt, ClManager.wearableButtons.takeOff, true);
             Assert.True(client.RunUntil(() => !player.curWearables.Any(x => x && x.index == shirt)), client.Log);
+        }
+
+        /// <summary>
+        /// A phone bought, bound and held, then used, lists a call per job. With no police player the
+        /// call to the police has none to answer; once the caller is police, another's call reaches him.
+        /// </summary>
+        [Fact]
+        public void APhoneCallsThePlayersOfAJob()
+        {
+            var server = new GameProcess().Start("-batchmode -singleplayer");
+            using var client = new GameClient();
+            var player = client.Join(server, "Caller");
+            int phone = "Phone".GetPrefabIndex();
+            Act(client.Entity<ShEntity>(x => x.shop).clEntity, ClManager.entityButtons.shop);
+            Assert.True(client.RunUntil(() => client.Cl.currentMenu is ShoppingMenu), client.Log);
+            ActOnItem(client, phone, ClManager.itemButtons.buyOne, false);
+            Assert.True(client.RunUntil(() => player.MyItemCount(phone) == 1), client.Log);
+            client.Cl.ShowEquipmentInventory();
+            ActOnItem(client, phone, ClManager.equipableButtons.bind, true);
+            client.Cl.currentMenu.CloseMenu();
+            // keys are read with no menu open; a switch is refused while the spawn's runs
+            Assert.True(client.RunUntil(() => !client.Cl.currentMenu && !player.switching), client.Log);
+            client.Press(InputType.Equipment1);
+            Assert.True(client.RunUntil(() => player.curEquipable.index == phone && player.curEquipable.CanUse()), client.Log);
+
+            client.Press(InputType.Fire);
+            Assert.True(client.RunUntil(() => client.Cl.currentMenu is PhoneMenu), client.Log);
+            var calls = client.Cl.currentMenu.GetComponentsInChildren<ClPhoneCallButton>();
+            Assert.Equal(client.manager.jobInfo.Select(x => x.jobName), calls.Select(x => ClientDriver.Field<Text>(x, "phoneCallLabel").text));
+            calls.Single(x => x.phoneCallInfo.phoneCall.jobIndex == JobIndex.Police).ShowActionMenu();
+            Act(ClientDriver.Field<ActionMenu>(client.Cl, "actionMenu").target, ClManager.phoneCallButtonButtons.call);
+            WaitMessage(client, "No Police to answer");
+
+            var police = JobsTests.Npc(client, JobIndex.Police);
+            LivingWorldTests.WalkTo(client, police.GetPosition, 2f, () => Act(police.clEntity, ClManager.playerButtons.getJob));
+            Assert.True(client.RunUntil(() => player.job.jobIndex == JobIndex.Police), client.Log);
+            var raw = new RawPlayer(server.offlinePort);
+            Assert.True(raw.Join(client, "Dialer"), client.Log + server.Output);
+            raw.Send(ReceiveOpcodes.SendCall, (byte)JobIndex.Police);
+            Assert.True(client.RunUntil(() => client.Log.Contains("[CLT] Dialer calls for Police at (")), client.Log + server.Output);
+        }
+
+        /// <summary>
+        /// Process on the map's processor: refused without its input, a toolkit; walking away
+        /// interrupts it; staying until the progress ends turns the toolkit into two lockpicks.
+        /// </summary>
+        [Fact]
+        public void TheProcessorTurnsItsInputIntoItsOutput()
+        {
+            var server = new GameProcess().WithoutNpcs().Start("-batchmode -singleplayer");
+            using var client = new GameClient();
+            var player = client.Join(server, "Maker");
+            int lockpick = "Lockpick".GetPrefabIndex();
+            var processor = client.Entity<ShProcessor>(x => x.isWorldEntity);
+            Act(processor.clEntity, ClManager.processorButtons.process);
+            WaitMessage(client, "Don't have enough Toolkit");
+
+            Act(client.Entity<ShEntity>(x => x.shop).clEntity, ClManager.entityButtons.shop);
+            Assert.True(client.RunUntil(() => client.Cl.currentMenu is ShoppingMenu), client.Log);
+            ActOnItem(client, toolkit, ClManager.itemButtons.buyOne, false);
+            Assert.True(client.RunUntil(() => player.MyItemCount(toolkit) == 1), client.Log);
+            client.Cl.currentMenu.CloseMenu();
+            bool Progressing() => ClientDriver.Field<ProgressBar>(client.Cl, "progressBar");
+
+            Act(processor.clEntity, ClManager.processorButtons.process);
+            Assert.True(client.RunUntil(() => Progressing()), client.Log);
+            LivingWorldTests.WalkTo(client, () => processor.GetPosition() + (player.GetPosition() - processor.GetPosition()).normalized * 20f, 1f);
+            WaitMessage(client, "Interrupted");
+            Assert.Equal(1, player.MyItemCount(toolkit));
+
+            LivingWorldTests.WalkTo(client, processor.GetPosition, 2f);
+            Act(processor.clEntity, ClManager.processorButtons.process);
+            Assert.True(client.RunUntil(() => Progressing()), client.Log);
+            Assert.True(client.RunUntil(() => !Progressing() && player.MyItemCount(lockpick) == 2 && player.MyItemCount(toolkit) == 0), client.Log);
         }
     }
 }

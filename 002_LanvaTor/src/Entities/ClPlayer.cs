@@ -24,6 +24,10 @@ namespace LanvaTor.Entities
         /// The body mesh whose bones worn clothes are bound to.
         /// </summary>
         public SkinnedMeshRenderer skinnedMesh;
+        /// <summary>
+        /// Plays what this player says in voice chat.
+        /// </summary>
+        public AudioSource voiceSource;
 
         [NonSerialized] public bool isMain;
         [NonSerialized] public CameraMode cameraMode;
@@ -36,6 +40,11 @@ namespace LanvaTor.Entities
         private int jobIndex;
         private int equipableIndex;
         private byte[] wearableIndices;
+
+        // Voice chat: 16-bit samples at this rate; the main player's recording and how far it was sent
+        public const int voiceFrequency = 16000;
+        private AudioClip voiceClip;
+        private int voicePosition;
 
         /// <summary>
         /// The player slots of SvPlayer.InitializeParameters, in its order.
@@ -138,6 +147,8 @@ namespace LanvaTor.Entities
                     : Held(playing, InputType.Fast) ? MoveMode.Positive : MoveMode.Normal;
             }
 
+            RecordVoice(Held(playing, InputType.VoiceChat));
+
             if (!playing)
             {
                 return;
@@ -185,6 +196,63 @@ namespace LanvaTor.Entities
                     clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.FunctionKey, (byte)(key + 1));
                 }
             }
+        }
+
+        /// <summary>
+        /// While speaking, sends what the microphone recorded since the last send as 16-bit samples.
+        /// </summary>
+        private void RecordVoice(bool speaking)
+        {
+            if (!speaking)
+            {
+                if (voiceClip)
+                {
+                    Microphone.End(null);
+                    voiceClip = null;
+                }
+                return;
+            }
+
+            if (!voiceClip)
+            {
+                voiceClip = Microphone.Start(null, true, 1, voiceFrequency);
+                voicePosition = 0;
+            }
+
+            var position = Microphone.GetPosition(null);
+            var samples = new float[(position - voicePosition + voiceClip.samples) % voiceClip.samples];
+            if (samples.Length == 0)
+            {
+                return;
+            }
+            voiceClip.GetData(samples, voicePosition);
+            voicePosition = position;
+
+            var data = new byte[samples.Length * 2];
+            for (var i = 0; i < samples.Length; i++)
+            {
+                var sample = (short)(Mathf.Clamp(samples[i], -1f, 1f) * short.MaxValue);
+                data[2 * i] = (byte)sample;
+                data[2 * i + 1] = (byte)(sample >> 8);
+            }
+            clManager.SendToServer(Channel.Unreliable, (byte)ReceiveOpcodes.VoiceChat, data);
+        }
+
+        /// <summary>
+        /// Plays a voice packet's 16-bit samples from this player.
+        /// </summary>
+        public void PlayVoice(byte[] data, float volume)
+        {
+            var samples = new float[data.Length / 2];
+            for (var i = 0; i < samples.Length; i++)
+            {
+                samples[i] = (short)(data[2 * i] | data[2 * i + 1] << 8) / (float)short.MaxValue;
+            }
+            var clip = AudioClip.Create("Voice", samples.Length, 1, voiceFrequency, false);
+            clip.SetData(samples, 0);
+            voiceSource.clip = clip;
+            voiceSource.volume = volume;
+            voiceSource.Play();
         }
 
         private void TrySetEquipable(InputType key, ShEquipable item)

@@ -1314,7 +1314,7 @@ namespace LanvaTor.Managers
         }
 
         /// <summary>
-        /// No voice is played here (no decoder); the HUD shows who speaks.
+        /// A player's voice, played from that player; the HUD shows who speaks.
         /// </summary>
         private void VoiceChat(MyReader reader)
         {
@@ -1322,6 +1322,7 @@ namespace LanvaTor.Managers
             var data = reader.ReadBytesAndSize();
             if (player && data != null && VoiceVolume > 0)
             {
+                player.clPlayer.PlayVoice(data, VoiceVolume);
                 HUD.ShowSpeaker(player.username);
             }
         }

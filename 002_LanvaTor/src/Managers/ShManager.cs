@@ -159,6 +159,12 @@ namespace LanvaTor.Managers
                 requestItems.Add(new RequestItem(this, i));
             }
 
+            // One phone call per job, at its index
+            for (var i = 0; i < jobInfo.Length; i++)
+            {
+                phoneCalls.Add(new PhoneCall(this, (byte)i, (Required.JobIndex)i));
+            }
+
             // Shots pick their spread from this table by ammo count, so every peer must build the
             // same one: a fixed seed.
             var random = new System.Random(randomVectorSeed);
