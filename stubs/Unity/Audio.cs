@@ -11,28 +11,28 @@ namespace UnityEngine
     public sealed class AudioClip : Object
     {
         float[] m_Data = new float[0];
+        int m_Channels;
+        internal int m_Frequency;
 
         public int samples { get; private set; }
-        public int channels { get; private set; }
-        public int frequency { get; private set; }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, m_Data = new float[lengthSamples * channels] };
+            return new AudioClip { name = name, samples = lengthSamples, m_Channels = channels, m_Frequency = frequency, m_Data = new float[lengthSamples * channels] };
         }
 
         // Both read and write from offsetSamples on and wrap round to the clip's start, as in Unity.
         public bool GetData(float[] data, int offsetSamples)
         {
             if (m_Data.Length == 0) return false;
-            for (int i = 0; i < data.Length; i++) data[i] = m_Data[(offsetSamples * channels + i) % m_Data.Length];
+            for (int i = 0; i < data.Length; i++) data[i] = m_Data[(offsetSamples * m_Channels + i) % m_Data.Length];
             return true;
         }
 
         public bool SetData(float[] data, int offsetSamples)
         {
             if (m_Data.Length == 0) return false;
-            for (int i = 0; i < data.Length; i++) m_Data[(offsetSamples * channels + i) % m_Data.Length] = data[i];
+            for (int i = 0; i < data.Length; i++) m_Data[(offsetSamples * m_Channels + i) % m_Data.Length] = data[i];
             return true;
         }
     }
@@ -52,7 +52,7 @@ namespace UnityEngine
 
         public static int GetPosition(string deviceName)
         {
-            return s_Clip == null ? 0 : (int)((long)((Time.realtimeSinceStartup - s_Start) * s_Clip.frequency) % s_Clip.samples);
+            return s_Clip == null ? 0 : (int)((long)((Time.realtimeSinceStartup - s_Start) * s_Clip.m_Frequency) % s_Clip.samples);
         }
 
         public static void End(string deviceName) { s_Clip = null; }
