@@ -2,7 +2,6 @@ using System.IO;
 using System.Linq;
 using LanvaTor.Client.Buttons;
 using LanvaTor.Client.UI;
-using LanvaTor.Collections;
 using LanvaTor.Entities;
 using LanvaTor.Managers;
 using LanvaTor.Required;
@@ -53,9 +52,9 @@ namespace LanvaTor.Tests
             target.actions.Single(x => x.translation == label && (x.testMethod?.Invoke() ?? true)).actionMethod();
 
         /// <summary>Buys from the shop through its menu, as its buy buttons do.</summary>
-        private static void Buy(GameClient client, int item, int amount)
+        internal static void Buy(GameClient client, int item, int amount)
         {
-            var shop = EntityCollections.Entities.First(x => x.shop);
+            var shop = client.Entity<ShEntity>(x => x.shop);
             var had = client.Player.MyItemCount(item);
             Act(shop.clEntity, ClManager.entityButtons.shop);
             Assert.True(client.RunUntil(() => client.Cl.currentMenu is ShoppingMenu), client.Log);

@@ -440,10 +440,7 @@ namespace LanvaTor.Tests
             using var client = new GameClient();
             var player = client.Join(server, "Caller");
             int phone = "Phone".GetPrefabIndex();
-            Act(client.Entity<ShEntity>(x => x.shop).clEntity, ClManager.entityButtons.shop);
-            Assert.True(client.RunUntil(() => client.Cl.currentMenu is ShoppingMenu), client.Log);
-            ActOnItem(client, phone, ClManager.itemButtons.buyOne, false);
-            Assert.True(client.RunUntil(() => player.MyItemCount(phone) == 1), client.Log);
+            CombatTests.Buy(client, phone, 1);
             client.Cl.ShowEquipmentInventory();
             ActOnItem(client, phone, ClManager.equipableButtons.bind, true);
             client.Cl.currentMenu.CloseMenu();
@@ -484,11 +481,7 @@ namespace LanvaTor.Tests
             Act(processor.clEntity, ClManager.processorButtons.process);
             WaitMessage(client, "Don't have enough Toolkit");
 
-            Act(client.Entity<ShEntity>(x => x.shop).clEntity, ClManager.entityButtons.shop);
-            Assert.True(client.RunUntil(() => client.Cl.currentMenu is ShoppingMenu), client.Log);
-            ActOnItem(client, toolkit, ClManager.itemButtons.buyOne, false);
-            Assert.True(client.RunUntil(() => player.MyItemCount(toolkit) == 1), client.Log);
-            client.Cl.currentMenu.CloseMenu();
+            CombatTests.Buy(client, toolkit, 1);
             bool Progressing() => ClientDriver.Field<ProgressBar>(client.Cl, "progressBar");
 
             Act(processor.clEntity, ClManager.processorButtons.process);

@@ -42,7 +42,7 @@ namespace LanvaTor.Entities
         private byte[] wearableIndices;
 
         // Voice chat: 16-bit samples at this rate; the main player's recording and how far it was sent
-        public const int voiceFrequency = 16000;
+        private const int voiceFrequency = 16000;
         private AudioClip voiceClip;
         private int voicePosition;
 
