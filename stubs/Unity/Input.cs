@@ -12,6 +12,7 @@ namespace UnityEngine
         public static bool anyKeyDown { get { return s_Down.ContainsValue(Time.s_FrameCount); } }
         public static string inputString { get { return ""; } }
         public static Vector3 mousePosition { get { return Vector3.zero; } }
+        public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
 
         static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
         static readonly Dictionary<KeyCode, int> s_Down = new Dictionary<KeyCode, int>(), s_Up = new Dictionary<KeyCode, int>();

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Security;
 using LanvaTor.Client.CEF;
 using LanvaTor.Client.DiscordSDK;
@@ -75,6 +76,22 @@ namespace LanvaTor.Tests
             var page = ClientDriver.Field<InputCommServer>(WebBrowser.Instance, "inCommServer");
             page.Enqueue(new EventPacket { eventObject = new ClientEvent { eventType = ClientEventType.EXECUTE_SERVER, arg1 = "greet", arg2 = "{\"from\":\"page\"}" } });
             Assert.True(client.RunUntil(() => client.Log.Contains("[CHAT] greeted with {\"from\":\"page\"}"), 10), client.Log + server.Output);
+        }
+
+        /// <summary>
+        /// A browser process that cannot start (not executable here) leaves the client playing: offline
+        /// play joins, and no frame or the quit fails on the missing channels.
+        /// </summary>
+        [Fact]
+        public void OverlayThatCannotStartLeavesTheClientPlaying()
+        {
+            var game = new GameProcess();
+            File.SetUnixFileMode(game.Path_("CEF/SharedPluginServer.exe"), UnixFileMode.UserRead);
+            ClientMenuTests.StartClient(game, nameof(ClientDriver.Offline));
+            Assert.True(game.WaitForExit(90), game.Output);
+            Assert.Contains("[CEF] Failed to Start CEF", game.Output);
+            Assert.Contains("[DRIVER] In game", game.Output);
+            Assert.DoesNotContain("NullReferenceException", game.Output);
         }
 
         [Fact]

@@ -250,6 +250,8 @@ namespace LanvaTor.Tests
             ClientDriver.Click(client.Cl.currentMenu, "Yes");
             ClientDriver.Click(client.Cl.currentMenu, "DontAsk");
             Assert.IsType<MainMenu>(client.Cl.currentMenu);
+            // declining opens no store page
+            Assert.DoesNotContain("[APP] OpenURL", client.Log);
             Assert.Equal(1, PlayerPrefs.GetInt(PrefsKey.dontAskKey));
             server.WaitForExit(0);
         }
@@ -275,7 +277,7 @@ namespace LanvaTor.Tests
         }
 
         /// <summary>The built start program as a client, clicked through by a driver of ClientDriver (StartupHook).</summary>
-        private static GameProcess StartClient(GameProcess game, string driver)
+        internal static GameProcess StartClient(GameProcess game, string driver)
         {
             Environment.SetEnvironmentVariable("DOTNET_STARTUP_HOOKS", game.Path_("LanvaTor.Tests.dll"));
             Environment.SetEnvironmentVariable("LANVATOR_TEST_DRIVER", driver);
@@ -394,6 +396,7 @@ namespace LanvaTor.Tests
             });
             Wait(() => ShManager.gameStarted && cl.myPlayer ? cl.myPlayer : null);
             Console.WriteLine("[DRIVER] In game");
+            OnLoop(Application.Quit);
         }
 
         private static ClControlButton ControlButton(ClManager cl, InputButton input)

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using LanvaTor.Client.UI;
 using LanvaTor.Collections;
@@ -93,6 +94,8 @@ namespace LanvaTor.Tests
                 Assert.True(SpinWait.SpinUntil(() => { lock (output) return output.ToString().Contains("[SRV] Ready to serve clients"); }, 60000), output.ToString());
                 Type(server, "hello plugins\r");
                 Assert.True(SpinWait.SpinUntil(() => { lock (output) return output.ToString().Contains("[EVENTTEST] console: hello plugins"); }, 10000), output.ToString());
+                // the keys are not echoed before the input line that the console draws ("hello plugin", then "hello plugins")
+                lock (output) Assert.DoesNotContain("shello plugins", Regex.Replace(output.ToString(), @"\x1b\[[0-9;]*[A-Za-z]", ""));
             }
             finally
             {

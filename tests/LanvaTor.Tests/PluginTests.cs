@@ -166,6 +166,8 @@ public class EventTestHandlers : IScript
             var server = WithEventPlugin(new GameProcess()).Start("-batchmode -singleplayer");
             using var client = new GameClient();
             client.Join(server, "Tester");
+            // arguments that are not JSON: that event is dropped, and the server goes on
+            client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.TriggerEvent, "greet", "not json");
             client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.TriggerEvent, "greet", "[\"there\", 2]");
             Assert.True(client.RunUntil(() => client.Log.Contains("[CHAT] greeted with [\"there\",2]"), 10), client.Log + server.Output);
             // F7 goes to the plugins' OnFunctionKey

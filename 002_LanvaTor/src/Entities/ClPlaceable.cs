@@ -60,7 +60,7 @@ namespace LanvaTor.Entities
 			// The preview copy loses its colliders so it cannot block the placement raycasts or
 			// players.
 			blueprint = Instantiate(placeable.placeableEntity);
-			foreach(Collider coll in blueprint.GetComponents<Collider>())
+			foreach(Collider coll in blueprint.GetComponentsInChildren<Collider>())
             {
 				coll.enabled = false;
 				Destroy(coll);

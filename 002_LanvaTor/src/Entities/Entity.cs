@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using LanvaTor.API;
 using LanvaTor.Client.Buttons;
 using LanvaTor.Collections;
@@ -32,8 +33,8 @@ namespace LanvaTor.Entities
 
         [SerializeField] protected ShEntity entity;
 
-        protected Material[] originalMaterals;
-        protected Material[] highlightedMaterials;
+        protected Material[][] originalMaterals;
+        protected Material[][] highlightedMaterials;
 
         public override void RefreshActions()
         {
@@ -103,10 +104,10 @@ namespace LanvaTor.Entities
             // retries this setup.
             if (entity.renderers.Count > 0)
             {
-                originalMaterals = entity.renderers[0].sharedMaterials;
-                highlightedMaterials = entity.renderers[0].materials;
+                originalMaterals = entity.renderers.Select(x => x.sharedMaterials).ToArray();
+                highlightedMaterials = entity.renderers.Select(x => x.materials).ToArray();
 
-                foreach (var material in highlightedMaterials)
+                foreach (var material in highlightedMaterials.SelectMany(x => x))
                 {
                     material.shader = Util.outlineShader;
                     material.SetFloat("_LineThickness", 0.005f);
@@ -166,7 +167,7 @@ namespace LanvaTor.Entities
             // free them automatically.
             if (highlightedMaterials != null)
             {
-                foreach (var value in highlightedMaterials)
+                foreach (var value in highlightedMaterials.SelectMany(x => x))
                 {
                     Destroy(value);
                 }
@@ -206,13 +207,12 @@ namespace LanvaTor.Entities
                     InitializeMaterials();
                 }
 
-                foreach (var renderer in entity.renderers)
+                for (int i = 0; i < entity.renderers.Count; i++)
                 {
-                    // Every renderer gets the first renderer's materials, so all of them must
-                    // share that layout.
-                    renderer.sharedMaterials = setting
-                        ? highlightedMaterials
-                        : originalMaterals;
+                    // Each renderer gets its own highlighted or original materials back.
+                    entity.renderers[i].sharedMaterials = setting
+                        ? highlightedMaterials[i]
+                        : originalMaterals[i];
                 }
             }
         }

@@ -23,7 +23,7 @@ namespace LanvaTor.Entities
         protected override void SetSteeringAngle(float angle)
         {
             // Steering turns the motor and not the wheels, so the wheel steering list is unused.
-            motorT.localRotation = Quaternion.AngleAxis(-angle, GetPositionT().up);
+            motorT.localRotation = Quaternion.AngleAxis(-angle, Vector3.up);
         }
 
         protected override void Move()

@@ -246,10 +246,9 @@ namespace LanvaTor.Entities
 
             // A refused shot on the server sends the true ammo count back to the controller to
             // resync.
-            if (manager.isServer)
+            if (manager.isServer && controller)
             {
-                // With no controller, ActiveController() returns null here.
-                ActiveController().svPlayer.Send(SvSendType.Self, Channel.Reliable,
+                controller.svPlayer.Send(SvSendType.Self, Channel.Reliable,
                     (byte) SendOpcodes.MountAmmo,
                     ammoCount);
             }

@@ -121,7 +121,7 @@ namespace LanvaTor.Entities
             if (entity.DistanceSqr(nextPos) > mountable.WaypointRangeSqr())
             {
                 // Index clamped so the last corner is passed as its own look-ahead.
-                int nindex = Mathf.Min(controller.cornerIndex + 1, controller.corners.Length - 1);
+                int nindex = Mathf.Min(controller.cornerIndex + 1, c - 1);
                 MoveTo(nextPos, controller.corners[nindex]);
             }
             else

@@ -148,7 +148,8 @@ namespace LanvaTor.GameConsole
             // Keys can only be read from a console; .NET throws where input is redirected.
             if (!Console.IsInputRedirected && Console.KeyAvailable)
             {
-                var pressedKey = Console.ReadKey();
+                // Not echoed: the input line is drawn by WriteInputString.
+                var pressedKey = Console.ReadKey(true);
 
                 if (pressedKey.Key == ConsoleKey.Enter)
                 {

@@ -200,9 +200,8 @@ namespace LanvaTor.Managers
 				if (prefabCollection.ContainsKey(index))
 				{
 					Debug.LogError("[SM] Duplicate Prefab in collection: " + name);
-					// A duplicate prefab index stops the whole scan with return, not continue, so
-					// later prefabs are never registered.
-					return;
+					// The first prefab with a given index wins, and duplicates are skipped.
+					continue;
 				}
 
 				prefabCollection[index] = path;

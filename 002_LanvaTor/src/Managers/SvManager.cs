@@ -826,10 +826,17 @@ namespace LanvaTor.Managers
             JToken parsedArray = null;
 
             // A blank or whitespace argument string gives a null token. Anything else must be
-            // valid JSON or JToken.Parse throws.
+            // valid JSON, or the event is dropped rather than ending the server loop.
             if (!string.IsNullOrWhiteSpace(jsonArray))
             {
-                parsedArray = JToken.Parse(jsonArray);
+                try
+                {
+                    parsedArray = JToken.Parse(jsonArray);
+                }
+                catch (JsonException)
+                {
+                    return;
+                }
             }
 
             EventsHandler.Call(eventName, sender, parsedArray);
@@ -1368,6 +1375,9 @@ namespace LanvaTor.Managers
             if (!masterHost.IsSet || !masterA.SetHost(masterAddress))
             {
                 Debug.LogError($"[SRV] Masterhost could not bind to IP: {masterAddress}. Retrying in 30 seconds.");
+                // The retry makes a host of its own.
+                masterHost.Dispose();
+                masterHost = null;
                 yield return new WaitForSecondsRealtime(30);
                 MasterLoopStarter();
                 yield break;

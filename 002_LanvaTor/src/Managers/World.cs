@@ -291,6 +291,8 @@ namespace LanvaTor.Managers
             JobHandle scheduleJobDependency = new JobHandle();
             TransformAccessArray transformAccessArray = new TransformAccessArray(transformArray);
             JobHandle jobHandle = tileJob.Schedule(transformAccessArray, scheduleJobDependency);
+            // The job must finish before its transforms are released.
+            jobHandle.Complete();
             transformAccessArray.Dispose();
         }
 

@@ -24,6 +24,9 @@ namespace LanvaTor.Prefabs
             // than stacking a second copy.
             for (int Index = transform.childCount - 1; Index >= 0; Index--)
             {
+                // Their meshes were made here, so they go with them.
+                MeshFilter chunk = transform.GetChild(Index).GetComponent<MeshFilter>();
+                if (chunk) Destroy(chunk.sharedMesh);
                 Destroy(transform.GetChild(Index).gameObject);
             }
 

@@ -11,7 +11,7 @@ namespace LanvaTor.Prefabs
     public abstract class TransportZone : Serialized
     {
         /// <summary>
-        /// A single cooldown shared by every collider in the zone, not one per vehicle.
+        /// A single cooldown shared by all vehicles in the zone, not one per vehicle.
         /// </summary>
         private readonly float delay = 2;
         private float finishTime;
@@ -33,24 +33,21 @@ namespace LanvaTor.Prefabs
             // Extends the highlight end time while anything stays inside, so the HUD stays green
             // until 2 s after the last contact.
             finishTime = Time.time + delay;
-            if (Time.time > nextTime)
+            ShTransport transport = other.GetComponent<ShTransport>();
+            if (transport && Time.time > nextTime)
             {
                 // Effect and highlight start at most once per 2 seconds for the whole zone.
                 nextTime = finishTime;
 
-                ShTransport transport = other.GetComponent<ShTransport>();
-                if (transport)
+                // The server applies the effect. Clients only highlight the HUD, and only for
+                // the local driver.
+                if (transport.manager.isServer)
                 {
-                    // The server applies the effect. Clients only highlight the HUD, and only for
-                    // the local driver.
-                    if (transport.manager.isServer)
-                    {
-                        ServerEffect(transport);
-                    }
-                    else if (!highlighted && transport.ActiveController() && transport.ActiveController().clPlayer.isMain)
-                    {
-                        StartCoroutine(HighlightHUD(GetText(transport.manager.clManager.HUD)));
-                    }
+                    ServerEffect(transport);
+                }
+                else if (!highlighted && transport.ActiveController() && transport.ActiveController().clPlayer.isMain)
+                {
+                    StartCoroutine(HighlightHUD(GetText(transport.manager.clManager.HUD)));
                 }
             }
         }

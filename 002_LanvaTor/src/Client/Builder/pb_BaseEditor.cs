@@ -106,7 +106,7 @@ namespace LanvaTor.Client.Builder
 
         void OnSetRotation(object value)
         {
-            targetTransform.localRotation = Quaternion.Euler((Vector3)value);
+            targetTransform.rotation = Quaternion.Euler((Vector3)value);
 
             pb_Selection.OnExternalUpdate();
         }

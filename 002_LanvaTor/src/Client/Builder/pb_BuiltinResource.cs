@@ -50,7 +50,7 @@ namespace LanvaTor.Client.Builder
 				// Caches and returns a copy, so changes to it leave the asset loaded by Resources
 				// untouched.
 				var instance = Object.Instantiate(res_instance);
-				pool.Add(path, instance);
+				pool[path] = instance;
 				return instance;
 			}
 
@@ -74,7 +74,7 @@ namespace LanvaTor.Client.Builder
 			{
 				// Caches the loaded asset itself, so changes to it are seen by every caller of the
 				// same path.
-				pool.Add(path, res_instance);
+				pool[path] = res_instance;
 				return res_instance;
 			}
 

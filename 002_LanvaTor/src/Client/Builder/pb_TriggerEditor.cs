@@ -39,8 +39,8 @@ namespace LanvaTor.Client.Builder
             identifierInspector.Initialize("Identifier", mTransform, new MyCallbackReturnObject(GetIdentifierEvent), OnSetIdentifierEvent, null, null);
 
             // PlayersOnly
-            identifierInspector = pb_InspectorResolver.GetInspector(typeof(bool));
-            identifierInspector.Initialize("Players Only", mTransform, new MyCallbackReturnObject(GetPlayersOnlyEvent), OnSetPlayersOnlyEvent, null, null);
+            playersOnlyInspector = pb_InspectorResolver.GetInspector(typeof(bool));
+            playersOnlyInspector.Initialize("Players Only", mTransform, new MyCallbackReturnObject(GetPlayersOnlyEvent), OnSetPlayersOnlyEvent, null, null);
 
             // Color
             colorInspector = pb_InspectorResolver.GetInspector(typeof(Color));

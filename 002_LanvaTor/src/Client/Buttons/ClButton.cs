@@ -159,14 +159,14 @@ namespace LanvaTor.Client.Buttons
             // clock.
             float timeDifference = UnityEngine.Time.time - offense.commitTime;
             System.TimeSpan timeSpan = System.TimeSpan.FromSeconds(timeDifference);
-            string s = string.Format(Util.timeFormat, timeSpan.Minutes, timeSpan.Seconds);
+            string s = string.Format(Util.timeFormat, (int)timeSpan.TotalMinutes, timeSpan.Seconds);
 
             buttonInfo.manager.clManager.ShowGameMessage("Commited " + s + " ago");
 
             // Remaining time is the adjusted expiration minus the time elapsed. For example, 300 s
             // minus 120 s gives 3 min 0 s. Once expired, the parts go negative.
             timeSpan = System.TimeSpan.FromSeconds(offense.AdjustedExpiration() - timeDifference);
-            s = string.Format(Util.timeFormat, timeSpan.Minutes, timeSpan.Seconds);
+            s = string.Format(Util.timeFormat, (int)timeSpan.TotalMinutes, timeSpan.Seconds);
             buttonInfo.manager.clManager.ShowGameMessage("Expires in " + s);
         }
     }

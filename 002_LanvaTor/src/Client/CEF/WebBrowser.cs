@@ -140,8 +140,9 @@ namespace LanvaTor.Client.CEF
             catch (Exception e)
             {
                 UnityEngine.Debug.Log("[CEF] Failed to Start CEF: " + e);
-                // On failure, no canvas is built and no connection coroutine starts. The comm
-                // fields stay null.
+                // On failure, no canvas is built, no connection coroutine starts and Update does
+                // not run. The comm fields stay null.
+                enabled = false;
                 return;
             }
 
@@ -163,10 +164,10 @@ namespace LanvaTor.Client.CEF
         void OnDestroy()
         {
             // Shutdown goes out before the channels are disposed, while the pipe is still usable.
-            outCommServer.SendShutdownEvent();
-            mainTexArray.Dispose();
-            inCommServer.Dispose();
-            outCommServer.Dispose();
+            outCommServer?.SendShutdownEvent();
+            mainTexArray?.Dispose();
+            inCommServer?.Dispose();
+            outCommServer?.Dispose();
         }
 
         Vector2 GetScreenCoords()
@@ -234,7 +235,7 @@ namespace LanvaTor.Client.CEF
 
         public void SendNavigateEvent(string url)
         {
-            if (inCommServer.IsOpen() && outCommServer.IsOpen() && mainTexArray.IsOpen())
+            if (inCommServer != null && inCommServer.IsOpen() && outCommServer.IsOpen() && mainTexArray.IsOpen())
             {
                 outCommServer.SendNavigateEvent(url);
             }
@@ -258,7 +259,8 @@ namespace LanvaTor.Client.CEF
         public void ClearScreen()
         {
             // Sized to the current screen in BGRA32 with linear colour, so the raw bytes can be
-            // copied straight from the browser frames.
+            // copied straight from the browser frames. The texture it replaces is freed.
+            Destroy(browserTexture);
             browserTexture = new Texture2D(Screen.width, Screen.height, TextureFormat.BGRA32, false, true);
             for (int y = 0; y < browserTexture.height; y++)
                 for (int x = 0; x < browserTexture.width; x++)
@@ -365,7 +367,7 @@ namespace LanvaTor.Client.CEF
                 int y = (int)mousePos.y;
 
                 // Scroll
-                int wheelDelta = (int)Input.GetAxis("Vertical");
+                int wheelDelta = (int)Input.mouseScrollDelta.y;
                 if (wheelDelta != 0)
                 {
                     MouseEvent scrollEvent = new MouseEvent()

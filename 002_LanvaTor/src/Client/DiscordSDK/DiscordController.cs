@@ -93,6 +93,7 @@ namespace LanvaTor.Client.DiscordSDK
                 catch (Exception)
                 {
                     // Errors shouldn't happen, but in case they do this will stop the infinite loop..
+                    this.discord.Dispose();
                     this.discord = null;
                 }
 

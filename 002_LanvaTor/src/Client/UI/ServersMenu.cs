@@ -111,6 +111,7 @@ namespace LanvaTor.Client.UI
             {
                 p?.DestroyPing();
             }
+            serverPings.Clear();
         }
 
         public void RefreshHosts()

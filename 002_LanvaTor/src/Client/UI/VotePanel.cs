@@ -34,10 +34,11 @@ namespace LanvaTor.Client.UI
         public IEnumerator GetVote()
         {
             // Waits one frame first so the key press that opened the panel is not counted. PageUp
-            // votes yes, PageDown votes no; after either, the loop ends.
+            // votes yes, PageDown votes no; after either, or a vote by button, the loop ends.
             do
             {
                 yield return null;
+                if (!yesButton.interactable) yield break;
                 if (Input.GetKeyDown(KeyCode.PageUp))
                 { VoteYes(); yield break; }
             } while (!Input.GetKeyDown(KeyCode.PageDown));

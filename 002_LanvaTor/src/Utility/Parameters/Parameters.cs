@@ -254,14 +254,12 @@ namespace LanvaTor.Utility.Parameters
 
         public override void WriteBytes(ref object[] args)
         {
-            if (pngBytes != null)
-            {
-                // 6 = number of params for these objects
-                if (args == null)
-                    args = new object[6];
-                args[5] = pngBytes;
-                base.WriteBytes(ref args);
-            }
+            // 6 = number of params for these objects
+            if (args == null)
+                args = new object[6];
+            // Without a heightmap slot 5 is empty, which UpdateObject's LoadImage refuses.
+            args[5] = pngBytes ?? new byte[0];
+            base.WriteBytes(ref args);
         }
         public override void ReadBytes(GameObject o)
         {

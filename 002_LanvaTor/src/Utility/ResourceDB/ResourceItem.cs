@@ -110,7 +110,7 @@ namespace LanvaTor.Utility.ResourceDB
         // Gets resources from this resource.
         public IEnumerable<ResourceItem> GetChildren(string aName, Type aResourceType, bool aSearchSubFolders)
         {
-            if (type == Type.Asset)
+            if (type != Type.Folder)
                 yield break;
 
             // Name match is a case-insensitive substring, and Unknown matches every type. Direct
