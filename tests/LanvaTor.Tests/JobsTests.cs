@@ -51,9 +51,10 @@ namespace LanvaTor.Tests
             Assert.True(client.RunUntil(() => player.job.jobIndex == JobIndex.Police
                 && items.All(x => player.MyItemCount(x.item.index) >= x.count)), client.Log);
 
+            // both NPCs walk their waypoints: each is acted on within reach
+            LivingWorldTests.WalkTo(client, police.GetPosition, 2f, () => Send(client, ReceiveOpcodes.QuitJob, police.ID));
             var citizen = Npc(client, JobIndex.Citizen);
-            Send(client, ReceiveOpcodes.QuitJob, police.ID);
-            Send(client, ReceiveOpcodes.HandsUp, citizen.ID);
+            LivingWorldTests.WalkTo(client, citizen.GetPosition, 2f, () => Send(client, ReceiveOpcodes.HandsUp, citizen.ID));
             Assert.True(client.RunUntil(() => player.job.jobIndex == JobIndex.Citizen && player.wantedLevel == 1 && player.offenses.Count == 1), client.Log);
             Assert.Equal(0, player.MyItemCount(client.manager.handcuffs.index));
             Assert.Equal(CrimeIndex.Intimidation, Assert.Single(player.offenses).crimeIndex);
@@ -84,7 +85,7 @@ namespace LanvaTor.Tests
             using var client = new GameClient();
             var player = client.Join(server, "Suspect");
             var citizen = Npc(client, JobIndex.Citizen);
-            Send(client, ReceiveOpcodes.HandsUp, citizen.ID);
+            LivingWorldTests.WalkTo(client, citizen.GetPosition, 2f, () => Send(client, ReceiveOpcodes.HandsUp, citizen.ID));
             Assert.True(client.RunUntil(() => player.wantedLevel > 0 && citizen.curEquipable && citizen.curEquipable.index == client.manager.surrender.index), client.Log);
 
             Send(client, ReceiveOpcodes.ShowCrimes, player.ID);
