@@ -115,8 +115,10 @@ namespace LanvaTor.Tests
             var server = new GameProcess().Start("-batchmode -singleplayer");
             using var client = new GameClient();
             Assert.True(client.WaitReady(server));
+            // Keeps the single-player server up once the refused peer has left, so that its disconnect is delivered.
+            var keep = new RawPlayer(server.offlinePort);
             var raw = new RawPlayer(server.offlinePort);
-            Assert.True(client.RunUntil(() => raw.Service(ENet.EventType.Connect), 10));
+            Assert.True(client.RunUntil(() => keep.Service(ENet.EventType.Connect) && raw.Service(ENet.EventType.Connect), 10));
 
             raw.Send(ReceiveOpcodes.Login, "0.9", "OFF", new byte[0]);
             Assert.True(client.RunUntil(() => raw.Service(ENet.EventType.Disconnect), 10));
