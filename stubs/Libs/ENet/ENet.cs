@@ -4,6 +4,7 @@
 // disconnect carries ENet's uint data, and LiteNetLib's timeouts come back as EventType.Timeout.
 using LiteNetLib;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
@@ -252,8 +253,9 @@ namespace ENet
     public class Host : IDisposable
     {
         NetManager manager;
-        // filled by LiteNetLib's listener while PollEvents runs on the caller's thread
-        readonly Queue<Event> events = new Queue<Event>();
+        // filled by LiteNetLib's listener on its own threads (UnsyncedEvents): a connect is accepted on the
+        // receive thread, so the peer is known before its first packet is read, as in ENet
+        readonly ConcurrentQueue<Event> events = new ConcurrentQueue<Event>();
 
         public bool IsSet => manager != null;
 
@@ -280,7 +282,8 @@ namespace ENet
             var listener = new EventBasedNetListener();
             var netManager = new NetManager(listener)
             {
-                ChannelsCount = 64
+                ChannelsCount = 64,
+                UnsyncedEvents = true
             };
 
             listener.ConnectionRequestEvent += request =>
@@ -346,20 +349,12 @@ namespace ENet
             CheckCreated();
 
             long end = Environment.TickCount64 + timeout;
-            manager.PollEvents();
-            while (events.Count == 0 && Environment.TickCount64 < end)
+            while (!events.TryDequeue(out @event))
             {
+                if (Environment.TickCount64 >= end)
+                    return 0;
                 Thread.Sleep(1);
-                manager.PollEvents();
             }
-
-            if (events.Count == 0)
-            {
-                @event = default;
-                return 0;
-            }
-
-            @event = events.Dequeue();
             return 1;
         }
 
