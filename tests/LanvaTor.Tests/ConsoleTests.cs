@@ -70,12 +70,12 @@ namespace LanvaTor.Tests
 
             var saved = DateTime.Now.AddSeconds(-1);
             Type(server, "save\r");
-            Assert.True(client.RunUntil(() => client.Log.Contains("[CLT] Saving server status..."), 10), output.ToString());
-            lock (output) Assert.Contains("Saving game..", output.ToString());
+            // the server's terminal output may come after the client's message
+            Assert.True(client.RunUntil(() => { lock (output) return client.Log.Contains("[CLT] Saving server status...") && output.ToString().Contains("Saving game.."); }, 10), output.ToString());
 
             Type(server, "exit\r");
             Assert.True(server.WaitForExit(20000), output.ToString());
-            lock (output) Assert.Contains("Exiting..", output.ToString());
+            Assert.True(SpinWait.SpinUntil(() => { lock (output) return output.ToString().Contains("Exiting.."); }, 10000), output.ToString());
             var file = Directory.GetFiles(game.Path_("persistent"), "users.db", SearchOption.AllDirectories).Single();
             using var db = new LiteDatabase($"Filename={file};ReadOnly=true");
             var user = db.GetCollection("users").FindAll().Single(x => x["Character"]["Username"] == "Tester");
@@ -92,6 +92,9 @@ namespace LanvaTor.Tests
             try
             {
                 Assert.True(SpinWait.SpinUntil(() => { lock (output) return output.ToString().Contains("[SRV] Ready to serve clients"); }, 60000), output.ToString());
+                // a peer keeps the single-player server up: without one it quits 5 s after it is ready
+                var keep = new RawPlayer(game.offlinePort);
+                Assert.True(SpinWait.SpinUntil(() => keep.Service(ENet.EventType.Connect), 10000), output.ToString());
                 Type(server, "hello plugins\r");
                 Assert.True(SpinWait.SpinUntil(() => { lock (output) return output.ToString().Contains("[EVENTTEST] console: hello plugins"); }, 10000), output.ToString());
                 // the keys are not echoed before the input line that the console draws ("hello plugin", then "hello plugins")
