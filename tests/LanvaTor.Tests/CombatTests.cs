@@ -67,7 +67,7 @@ namespace LanvaTor.Tests
         /// Done again, as a player would, until it holds: the server ignores a shot or a switch while its own
         /// copy still switches, and on a busy machine that can end after the client's (each game clock lags on its own).
         /// </summary>
-        private static bool Again(GameClient client, System.Action act, System.Func<bool> done)
+        internal static bool Again(GameClient client, System.Action act, System.Func<bool> done)
         {
             for (int i = 0; i < 10; i++)
             {
@@ -80,8 +80,7 @@ namespace LanvaTor.Tests
         /// <summary>A held item switched for another: the switch is over on both sides.</summary>
         private static void Hold(GameClient client, int item)
         {
-            Send(client, ReceiveOpcodes.TrySetEquipable, item);
-            Assert.True(client.RunUntil(() => client.Player.curEquipable.index == item && !client.Player.switching, 20), client.Log);
+            Assert.True(Again(client, () => Send(client, ReceiveOpcodes.TrySetEquipable, item), () => client.Player.curEquipable.index == item && !client.Player.switching), client.Log);
         }
 
         /// <summary>

@@ -444,10 +444,9 @@ namespace LanvaTor.Tests
             client.Cl.ShowEquipmentInventory();
             ActOnItem(client, phone, ClManager.equipableButtons.bind, true);
             client.Cl.currentMenu.CloseMenu();
-            // keys are read with no menu open; a switch is refused while the spawn's runs
-            Assert.True(client.RunUntil(() => !client.Cl.currentMenu && !player.switching), client.Log);
-            client.Press(InputType.Equipment1);
-            Assert.True(client.RunUntil(() => player.curEquipable.index == phone && player.curEquipable.CanUse()), client.Log);
+            // keys are read with no menu open; a switch is refused while the spawn's runs, so the key is pressed again
+            Assert.True(client.RunUntil(() => !client.Cl.currentMenu), client.Log);
+            Assert.True(CombatTests.Again(client, () => client.Press(InputType.Equipment1), () => player.curEquipable.index == phone && player.curEquipable.CanUse()), client.Log);
 
             client.Press(InputType.Fire);
             Assert.True(client.RunUntil(() => client.Cl.currentMenu is PhoneMenu), client.Log);
