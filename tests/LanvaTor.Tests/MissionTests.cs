@@ -57,8 +57,8 @@ namespace LanvaTor.Tests
 
             client.Cl.ShowPauseMenu();
             ((PauseMenu)client.Cl.currentMenu).Suicide();
-            Assert.True(Until(client, raw, () => Count(client) == null && Paid(client, raw, 3000), 10), client.Log + server.Output);
-            Assert.Contains("[CHAT] Survivor has won Last Man Standing", client.Log);
+            // the pay reaches the winner's peer, the chat line the client's: either may come first
+            Assert.True(Until(client, raw, () => Count(client) == null && Paid(client, raw, 3000) && client.Log.Contains("[CHAT] Survivor has won Last Man Standing"), 10), client.Log + server.Output);
         }
 
         /// <summary>Drunken Prison Brawl is Prison Brawl with every participant drunk.</summary>
@@ -133,8 +133,7 @@ namespace LanvaTor.Tests
             }
             Assert.Equal(25, markers.Length);
             Assert.Equal(red, markers.Last().index);
-            Assert.Contains("[CHAT] Rider has won the Race!", client.Log);
-            Assert.True(Paid(client, raw, 3000));
+            Assert.True(Until(client, raw, () => client.Log.Contains("[CHAT] Rider has won the Race!") && Paid(client, raw, 3000), 10), client.Log + server.Output);
         }
     }
 }
