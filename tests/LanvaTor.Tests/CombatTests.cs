@@ -63,24 +63,10 @@ namespace LanvaTor.Tests
             client.Cl.currentMenu.CloseMenu();
         }
 
-        /// <summary>
-        /// Done again, as a player would, until it holds: the server ignores a shot or a switch while its own
-        /// copy still switches, and on a busy machine that can end after the client's (each game clock lags on its own).
-        /// </summary>
-        internal static bool Again(GameClient client, System.Action act, System.Func<bool> done)
-        {
-            for (int i = 0; i < 10; i++)
-            {
-                act();
-                if (client.RunUntil(done, 2)) return true;
-            }
-            return false;
-        }
-
         /// <summary>A held item switched for another: the switch is over on both sides.</summary>
         private static void Hold(GameClient client, int item)
         {
-            Assert.True(Again(client, () => Send(client, ReceiveOpcodes.TrySetEquipable, item), () => client.Player.curEquipable.index == item && !client.Player.switching), client.Log);
+            Assert.True(client.Again(() => Send(client, ReceiveOpcodes.TrySetEquipable, item), () => client.Player.curEquipable.index == item && !client.Player.switching), client.Log);
         }
 
         /// <summary>
@@ -92,7 +78,7 @@ namespace LanvaTor.Tests
         {
             using var client = new GameClient();
             var (_, raw, other) = Join(client);
-            Assert.True(Again(client, () => raw.Send(ReceiveOpcodes.Fire), () => other.clPlayer.animator.GetBool("fire")), client.Log + server.Output);
+            Assert.True(client.Again(() => raw.Send(ReceiveOpcodes.Fire), () => other.clPlayer.animator.GetBool("fire")), client.Log + server.Output);
             Assert.DoesNotContain("Exception:", client.Log.Replace("RequestException:", ""));
         }
 
@@ -140,7 +126,7 @@ namespace LanvaTor.Tests
             client.Cl.currentMenu.CloseMenu();
             foreach (var (key, item) in new[] { (InputType.Equipment1, pistol), (InputType.Surrender, client.manager.surrender.index), (InputType.Hands, client.manager.hands.index) })
             {
-                Assert.True(Again(client, () => client.Press(key), () => player.curEquipable.index == item && !player.switching), client.Log + server.Output);
+                Assert.True(client.Again(() => client.Press(key), () => player.curEquipable.index == item && !player.switching), client.Log + server.Output);
             }
             Assert.True(client.RunUntil(() => Got(raw, SendOpcodes.SetEquipable, player, 3)), client.Log + server.Output);
             Assert.Equal(pistol, raw.Received(SendOpcodes.SetEquipable).First(r => r.ReadInt32() == player.ID).ReadInt32());

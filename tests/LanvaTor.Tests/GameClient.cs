@@ -59,6 +59,20 @@ namespace LanvaTor.Tests
             return false;
         }
 
+        /// <summary>
+        /// Done again, as a player would, until it holds: the server ignores a shot or a switch while its own
+        /// copy still switches, and on a busy machine that can end after the client's (each game clock lags on its own).
+        /// </summary>
+        public bool Again(Action act, Func<bool> done)
+        {
+            for (int i = 0; i < 10; i++)
+            {
+                act();
+                if (RunUntil(done, 2)) return true;
+            }
+            return false;
+        }
+
         public void Run(float seconds) => RunUntil(() => false, (int)Math.Ceiling(seconds));
 
         /// <summary>The first live entity of that kind (that matches) once this client has it.</summary>

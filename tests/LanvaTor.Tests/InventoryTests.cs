@@ -227,13 +227,8 @@ namespace LanvaTor.Tests
         /// </summary>
         private static ShEquipable Hold(GameClient client, ShPlayer player, int index)
         {
-            bool Holds() => player.curEquipable && player.curEquipable.index == index;
-            for (int i = 0; i < 10 && !Holds(); i++)
-            {
-                client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.TrySetEquipable, index);
-                client.RunUntil(Holds, 2);
-            }
-            Assert.True(Holds(), client.Log);
+            Assert.True(client.Again(() => client.Cl.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.TrySetEquipable, index),
+                () => player.curEquipable && player.curEquipable.index == index), client.Log);
             return player.curEquipable;
         }
 
@@ -446,7 +441,7 @@ namespace LanvaTor.Tests
             client.Cl.currentMenu.CloseMenu();
             // keys are read with no menu open; a switch is refused while the spawn's runs, so the key is pressed again
             Assert.True(client.RunUntil(() => !client.Cl.currentMenu), client.Log);
-            Assert.True(CombatTests.Again(client, () => client.Press(InputType.Equipment1), () => player.curEquipable.index == phone && player.curEquipable.CanUse()), client.Log);
+            Assert.True(client.Again(() => client.Press(InputType.Equipment1), () => player.curEquipable.index == phone && player.curEquipable.CanUse()), client.Log);
 
             client.Press(InputType.Fire);
             Assert.True(client.RunUntil(() => client.Cl.currentMenu is PhoneMenu), client.Log);
