@@ -24,7 +24,7 @@ namespace LanvaTor.Entities {
 		
         protected void ProcessAction()
         {
-			clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.ProgressAction, (byte)0, entity.ID);
+			clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.ProgressAction, ProgressIndex.Process, entity.ID);
 		}
 
 	}

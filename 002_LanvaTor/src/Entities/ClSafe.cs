@@ -26,7 +26,7 @@ namespace LanvaTor.Entities
 
         protected void RobAction()
         {
-            // Robbing is a Seize request; the server decides what happens.
+            // Robbing is a Rob request; the server decides what happens.
             clManager.SendToServer(Channel.Reliable, (byte) ReceiveOpcodes.Rob, entity.ID);
         }
     }

@@ -27,8 +27,8 @@ namespace LanvaTor.Entities
 
         public void ClSetTerritory(JobIndex ownerJobIndex, JobIndex attackerJobIndex, bool newAction)
         {
-            Color managerColor = territory.manager.jobInfo[(int)ownerJobIndex].jobColor;
-            sprite.color = new Color(managerColor.r, managerColor.g, managerColor.b, 0.25f);
+            Color ownerColor = territory.manager.jobInfo[(int)ownerJobIndex].jobColor;
+            sprite.color = new Color(ownerColor.r, ownerColor.g, ownerColor.b, 0.25f);
 
 			// A negative attacker index means there is no active war.
 			if (attackerJobIndex >= 0)

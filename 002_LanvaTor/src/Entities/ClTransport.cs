@@ -55,19 +55,19 @@ namespace LanvaTor.Entities
             transport.state = state;
         }
 
-		protected override bool BuyEntityTest() => transport.state == 2;
+		protected override bool BuyEntityTest() => transport.state == EntityState.ForSale;
 		protected void BuyEntityAction()
 		{
 			clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.BuyTransport, entity.ID);
 		}
 
-		protected bool LockTest() => transport.state == 0 && transport.owner == clManager.myPlayer;
+		protected bool LockTest() => transport.state == EntityState.Unlocked && transport.owner == clManager.myPlayer;
 		protected void LockAction()
 		{
 			clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.TransportState, entity.ID, true);
 		}
 
-		protected bool UnlockTest() => transport.state == 1 && transport.owner == clManager.myPlayer;
+		protected bool UnlockTest() => transport.state == EntityState.Locked && transport.owner == clManager.myPlayer;
 		protected void UnlockAction()
 		{
 			clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.TransportState, entity.ID, false);
@@ -77,7 +77,7 @@ namespace LanvaTor.Entities
 		/// Lockpicking needs a locked or for-sale vehicle owned by someone else, no driver, a free
 		/// player, and a lockpick.
 		/// </summary>
-		protected bool LockpickTest() => transport.state != 0 && transport.owner != clManager.myPlayer && !transport.ActiveController() && !clManager.myPlayer.IsRestrained() && clManager.myPlayer.HasItem(transport.manager.lockpick.index);
+		protected bool LockpickTest() => transport.state != EntityState.Unlocked && transport.owner != clManager.myPlayer && !transport.ActiveController() && !clManager.myPlayer.IsRestrained() && clManager.myPlayer.HasItem(transport.manager.lockpick.index);
 		protected void LockpickAction()
 		{
 			clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.ProgressAction, ProgressIndex.Lockpick, entity.ID);
@@ -94,9 +94,9 @@ namespace LanvaTor.Entities
 
 		public void Explode()
 		{
-            // Effect 3 is spawned at the vehicle and removed after 5 seconds.
+            // The BoomBig effect is spawned at the vehicle and removed after 5 seconds.
             Destroy(
-                    Instantiate(clManager.effectPrefabs[3]
+                    Instantiate(clManager.effectPrefabs[(int)EffectPrefab.BoomBig]
                     , entity.GetPosition()
                     , entity.GetRotation()
                     , entity.GetParent())
@@ -107,9 +107,9 @@ namespace LanvaTor.Entities
         {
             // Smoke and fire are made once under the engine and then toggled, so ClUpdateHealth
             // can rely on them existing.
-            smokeObject = Instantiate(clManager.effectPrefabs[9], engineTransform, false);
+            smokeObject = Instantiate(clManager.effectPrefabs[(int)EffectPrefab.SmokeEffect], engineTransform, false);
             smokeObject.SetActive(false);
-            fireObject = Instantiate(clManager.effectPrefabs[6], engineTransform, false);
+            fireObject = Instantiate(clManager.effectPrefabs[(int)EffectPrefab.FireEffect], engineTransform, false);
             fireObject.SetActive(false);
             base.Initialize();
         }

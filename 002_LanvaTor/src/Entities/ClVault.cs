@@ -55,7 +55,7 @@ namespace LanvaTor.Entities
 
             switch (vault.vaultState)
             {
-                case 1:
+                case VaultState.Locked:
                     bomb.enabled = false;
                     if (beepSound.isPlaying)
                     {
@@ -66,7 +66,7 @@ namespace LanvaTor.Entities
                         alarmSound.Stop();
                     }
                     break;
-                case 2:
+                case VaultState.Bombing:
                     bomb.enabled = true;
                     if (!beepSound.isPlaying)
                     {
@@ -77,7 +77,7 @@ namespace LanvaTor.Entities
                         alarmSound.Stop();
                     }
                     break;
-                case 0:
+                case VaultState.Open:
                     bomb.enabled = false;
                     // Explosion and bang play only for a live change, not when state arrives with
                     // activation.
@@ -103,13 +103,13 @@ namespace LanvaTor.Entities
         {
             // Bombing is offered only on a closed vault and only while the local player holds the
             // bomb item.
-            return vault.vaultState == 1 && clManager.myPlayer.HasItem(entity.manager.bomb.index);
+            return vault.vaultState == VaultState.Locked && clManager.myPlayer.HasItem(entity.manager.bomb.index);
         }
 
         protected void BombAction()
         {
             // Only a request. The server decides, and the effects come back through ClSetVault.
-            clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.ProgressAction, (byte)1, vault.ID);
+            clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.ProgressAction, ProgressIndex.Bomb, vault.ID);
         }
     }
 }

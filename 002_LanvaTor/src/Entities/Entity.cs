@@ -145,7 +145,7 @@ namespace LanvaTor.Entities
             else
             {
                 mapMarkerSprite = Instantiate(clManager.mapMarkerPrefab, entity.GetPositionT(), false);
-                mapMarkerSprite.gameObject.layer = 12;
+                mapMarkerSprite.gameObject.layer = LayerIndex.mapLayer;
                 result = true;
             }
 

@@ -43,7 +43,7 @@ namespace LanvaTor.Entities
                 // Casts up to 12 units in a random direction from 6 units above the fire. A new
                 // fire spawns only where the ray hits something.
                 if (Physics.Raycast(entity.GetPosition() + Vector3.up * 6f, Random.onUnitSphere, out var hit, 12f,
-                        1))
+                        Utility.MaskIndex.defaultMask))
                 {
                     svManager.AddNewEntity(svManager.firePrefab, entity.GetPlace(), hit.point, Quaternion.identity,
                         false);

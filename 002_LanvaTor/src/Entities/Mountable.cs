@@ -90,13 +90,13 @@ namespace LanvaTor.Entities
         {
             if (array == null) return;
 
-            var destinationArray = new byte[4];
+            var destinationArray = new byte[Sizes.ID];
 
             for (var i = 0; i < mountable.seats.Length; i++)
             {
                 // ConstrainedCopy throws if the array holds fewer bytes than the seat count
                 // requires.
-                System.Array.ConstrainedCopy(array, i * 4, destinationArray, 0, 4);
+                System.Array.ConstrainedCopy(array, i * Sizes.ID, destinationArray, 0, Sizes.ID);
                 mountable.occupants[i] = EntityCollections.FindByID<ShPlayer>(MyConverter.ToInt32(destinationArray));
             }
         }
