@@ -35,7 +35,7 @@ namespace LanvaTor.Utility
                 new GameObject
                 {
                     name = typeof(T).Name,
-                    layer = 5,
+                    layer = LayerIndex.UILayer,
                     isStatic = true
                 }.AddComponent<T>();
             }

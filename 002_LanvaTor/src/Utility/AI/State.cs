@@ -110,7 +110,7 @@ namespace LanvaTor.Utility.AI
                     }
                     else
                     {
-                        player.svPlayer.SetState((int)StateIndex.Unstuck);
+                        player.svPlayer.SetState(StateIndex.Unstuck);
                         return false;
                     }
                 }

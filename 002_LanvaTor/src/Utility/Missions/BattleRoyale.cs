@@ -26,7 +26,7 @@ namespace LanvaTor.Utility.Missions
             // The zone centre is a random x and z inside the scene bounds, with y fixed at 0.
             Vector3 position = new Vector3(UnityEngine.Random.Range(bounds.min.x, bounds.max.x), 0, UnityEngine.Random.Range(bounds.min.z, bounds.max.z));
             deathZone = manager.svManager.AddNewEntity(manager.svManager.deathZonePrefab,
-                MonoBehaviourSingleton<SceneManager>.Instance.places[0], position, Quaternion.identity, manager.svManager.missionPlayers);
+                MonoBehaviourSingleton<SceneManager>.Instance.places[PlaceIndex.SpawnPeninsula], position, Quaternion.identity, manager.svManager.missionPlayers);
             // Called after the respawns, so the first count goes out with players already placed.
             base.EnterMission();
         }

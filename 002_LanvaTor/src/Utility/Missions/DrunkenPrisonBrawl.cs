@@ -13,8 +13,8 @@ namespace LanvaTor.Utility.Missions
             base.EnterMission();
             foreach (ShPlayer player in manager.svManager.missionPlayers)
             {
-                // Starts effect 0 on every participant.
-                player.StartEffect(0);
+                // Starts the Intoxicated effect on every participant.
+                player.StartEffect(EffectIndex.Intoxicated);
             }
         }
     }

@@ -60,7 +60,7 @@ namespace LanvaTor.Utility.Missions
                     foreach (Entities.ShPlayer player in manager.svManager.missionPlayers)
                     {
                         player.svEntity.Send(SvSendType.All, Channel.Unsequenced, (byte)SendOpcodes.LocalChatMessage, player.username + " has won " + name);
-                        player.TransferMoney(1, 3000, true);
+                        player.TransferMoney(DeltaInv.AddToMe, 3000, true);
                         break;
                     }
                     manager.svManager.curMission = null;

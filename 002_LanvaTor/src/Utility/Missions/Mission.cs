@@ -3,6 +3,7 @@ using LanvaTor.Managers;
 using LanvaTor.Prefabs;
 using LanvaTor.Required;
 using LanvaTor.Utility.Networking;
+using LanvaTor.Utility.Votes;
 using UnityEngine;
 
 namespace LanvaTor.Utility.Missions
@@ -31,7 +32,7 @@ namespace LanvaTor.Utility.Missions
         {
             // Asks the server to start a vote for this mission, identified by its index, and then
             // closes the open menu.
-            manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.StartVote, (byte)0, index);
+            manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.StartVote, VoteIndex.Mission, index);
             manager.clManager.DestroyCurrentMenu();
         }
 

@@ -177,7 +177,7 @@ namespace LanvaTor.Utility.Missions
                     foreach (ShPlayer player in manager.svManager.missionPlayers)
                     {
                         checkpointMarkers[player] = manager.svManager.AddNewEntity(manager.svManager.greenCheckpointPrefab,
-                            MonoBehaviourSingleton<SceneManager>.Instance.places[0], checkpointWaypoints[0].Position(),
+                            MonoBehaviourSingleton<SceneManager>.Instance.places[PlaceIndex.SpawnPeninsula], checkpointWaypoints[0].Position(),
                             Quaternion.LookRotation(checkpointWaypoints[0].Delta(checkpointWaypoints[1])), new IDCollection<ShPlayer> { player });
                         checkpointIndex[player] = 0;
                     }
@@ -255,7 +255,7 @@ namespace LanvaTor.Utility.Missions
                             checkpoint = manager.svManager.greenCheckpointPrefab;
                             rotation = Quaternion.LookRotation(checkpointWaypoints[checkpointIndex[player]].Delta(checkpointWaypoints[checkpointIndex[player] + 1]));
                         }
-                        checkpointMarkers[player] = manager.svManager.AddNewEntity(checkpoint, MonoBehaviourSingleton<SceneManager>.Instance.places[0],
+                        checkpointMarkers[player] = manager.svManager.AddNewEntity(checkpoint, MonoBehaviourSingleton<SceneManager>.Instance.places[PlaceIndex.SpawnPeninsula],
                             checkpointWaypoints[checkpointIndex[player]].Position(), rotation, new IDCollection<ShPlayer>() { player });
                         player.svEntity.Send(SvSendType.Self, PacketFlags.Unsequenced, (byte)SendOpcodes.LocalChatMessage, "Checkpoint " + checkpointIndex[player] + "/" + checkpointCount + " You're in position " + GetPlayerPosition(player));
                     }
@@ -290,7 +290,7 @@ namespace LanvaTor.Utility.Missions
         {
             manager.svManager.SendToAll(PacketFlags.Unsequenced, (byte)SendOpcodes.LocalChatMessage, winner.username + " has won the Race!");
             // The prize amount is the same as the one LastManStanding awards.
-            winner.TransferMoney(1, 3000, true);
+            winner.TransferMoney(DeltaInv.AddToMe, 3000, true);
         }
         public override void ExitMission()
         {

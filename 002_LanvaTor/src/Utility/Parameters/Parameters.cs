@@ -611,14 +611,14 @@ namespace LanvaTor.Utility.Parameters
 
         public TransportParameters(ShTransport serialized) : base(serialized)
         {
-            // Only the for-sale state survives; any other state is restored as None.
-            forSale = serialized.state == (byte)EntityState.ForSale;
+            // Only the for-sale state survives; any other state is restored as Unlocked.
+            forSale = serialized.state == EntityState.ForSale;
         }
 
         public override void UpdateObject(GameObject o)
         {
             base.UpdateObject(o);
-            o.GetComponent<ShTransport>().state = forSale ? (byte)EntityState.ForSale : (byte)EntityState.Unlocked;
+            o.GetComponent<ShTransport>().state = forSale ? EntityState.ForSale : EntityState.Unlocked;
         }
 
         public override Type EditorType
