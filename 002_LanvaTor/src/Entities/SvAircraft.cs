@@ -28,11 +28,11 @@ namespace LanvaTor.Entities
             // above.
             if (next.y > transport.GetPosition().y)
             {
-                controller.svPlayer.SvUpdateMode(2);
+                controller.svPlayer.SvUpdateMode(MoveMode.Positive);
             }
             else
             {
-                controller.svPlayer.SvUpdateMode(1);
+                controller.svPlayer.SvUpdateMode(MoveMode.Negative);
             }
 
             // Waypoint in the tilted forward frame, so angles are measured from the flight
@@ -51,9 +51,9 @@ namespace LanvaTor.Entities
                 , radianLimit
             );
 
-            Vector3 planarVelocity = Vector3.ProjectOnPlane(aircraft.forwardT.forward, Vector3.up);
+            Vector3 planarForward = Vector3.ProjectOnPlane(aircraft.forwardT.forward, Vector3.up);
             Vector3 planarRight = Vector3.ProjectOnPlane(aircraft.forwardT.right, Vector3.up);
-            Vector3 relativeV3Pitch = aircraft.forwardT.InverseTransformDirection(planarVelocity);
+            Vector3 relativeV3Pitch = aircraft.forwardT.InverseTransformDirection(planarForward);
             Vector3 relativeV3Yaw = aircraft.forwardT.InverseTransformDirection(planarRight);
             // Current pitch and bank of the aircraft relative to level, measured in the forward
             // frame.

@@ -1,4 +1,5 @@
 using UnityEngine;
+using LanvaTor.Utility;
 
 namespace LanvaTor.Entities
 {
@@ -16,7 +17,7 @@ namespace LanvaTor.Entities
         public override int GetNavMask
         {
             // Water-only navigation area mask.
-            get { return 2; }
+            get { return NavMaskIndex.waterMask; }
         }
     }
 }

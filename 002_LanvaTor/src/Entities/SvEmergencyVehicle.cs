@@ -5,6 +5,7 @@ using UnityEngine.Audio;
 using LanvaTor.API;
 using LanvaTor.Managers;
 using LanvaTor.Utility;
+using LanvaTor.Utility.AI;
 using LanvaTor.Utility.Networking;
 
 namespace LanvaTor.Entities
@@ -15,7 +16,7 @@ namespace LanvaTor.Entities
     /// </summary>
     public class SvEmergencyVehicle : SvVehicle
     {
-        const byte pullOverState = 2;
+        const byte pullOverState = StateIndex.PullOver;
 
         public ShEmergencyVehicle emergencyVehicle;
 
@@ -41,7 +42,7 @@ namespace LanvaTor.Entities
             WaitForSeconds delay = new WaitForSeconds(0.25f);
             while (emergencyVehicle.siren)
             {
-                if (transport.ActiveController() && Physics.Raycast(emergencyVehicle.GetPositionT().TransformPoint(transport.frontOffset), emergencyVehicle.GetPositionT().forward, out RaycastHit hit, 50, 1024))
+                if (transport.ActiveController() && Physics.Raycast(emergencyVehicle.GetPositionT().TransformPoint(transport.frontOffset), emergencyVehicle.GetPositionT().forward, out RaycastHit hit, 50, MaskIndex.physicalMask))
                 {
                     if (hit.collider.GetComponent<ShTransport>() is ShTransport collidedTransport)
                     {

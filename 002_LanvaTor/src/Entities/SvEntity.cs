@@ -92,7 +92,7 @@ namespace LanvaTor.Entities
 			// transferred.
 			if (buyer.MyMoneyCount() >= entity.value)
 			{
-				buyer.TransferMoney(2, entity.value);
+				buyer.TransferMoney(DeltaInv.RemoveFromMe, entity.value);
 				return true;
 			}
 
@@ -183,7 +183,7 @@ namespace LanvaTor.Entities
 					// rolled; minCount 1 and maxCount 3 gives 1 or 2.
 					int count = UnityEngine.Random.Range(io.minCount, io.maxCount);
 					if (count > 0)
-						entity.TransferItem(1, io.itemName.GetPrefabIndex(), count, false);
+						entity.TransferItem(DeltaInv.AddToMe, io.itemName.GetPrefabIndex(), count, false);
 				}
 			}
 		}
@@ -247,7 +247,7 @@ namespace LanvaTor.Entities
 		public virtual void NewSector(Sector newSector)
 		{
 			// Unsubscribe
-			newSector.GetSectorLimits(8, out int xA, out int xB, out int zA, out int zB);
+			newSector.GetSectorLimits(SvManager.sectorRange, out int xA, out int xB, out int zA, out int zB);
 			var removeLocal = new List<Sector>();
 			foreach (Sector sector in localSectors)
 			{
@@ -601,7 +601,7 @@ namespace LanvaTor.Entities
 			{
 				// Rounding up means at least one unit of a non-default item goes each pass, so it
 				// eventually disappears; 5 units at 0.1 removes 1.
-				entity.TransferItem(2, index, Mathf.CeilToInt(entity.MyItemCount(index) * amount), true);
+				entity.TransferItem(DeltaInv.RemoveFromMe, index, Mathf.CeilToInt(entity.MyItemCount(index) * amount), true);
 			}
 
 
@@ -612,14 +612,14 @@ namespace LanvaTor.Entities
 				{
 					// A surplus of 15 at 0.1 removes 2 after rounding up.
 					count = Mathf.CeilToInt(count * amount);
-					entity.TransferItem(2, kvp.Key, count, true);
+					entity.TransferItem(DeltaInv.RemoveFromMe, kvp.Key, count, true);
 				}
 				else if (count < 0)
 				{
 					// Floor of a negative number moves away from zero, so a shortfall of 15 at 0.1
 					// adds 2 and any shortfall adds at least 1.
 					count = Mathf.FloorToInt(count * amount);
-					entity.TransferItem(1, kvp.Key, -count, true);
+					entity.TransferItem(DeltaInv.AddToMe, kvp.Key, -count, true);
 				}
 			}
 		}

@@ -91,13 +91,13 @@ namespace LanvaTor.Entities
         protected byte[] SerializeRiders()
         {
             // 4 bytes per seat holding the occupant ID, 0 for an empty seat.
-            var bytes = new byte[mountable.seats.Length * 4];
+            var bytes = new byte[mountable.seats.Length * Sizes.ID];
             int bIndex = 0;
             for (int i = 0; i < mountable.occupants.Length; i++)
             {
                 var occupant = mountable.occupants[i];
                 MyConverter.GetBytes(occupant ? occupant.ID : 0).CopyTo(bytes, bIndex);
-                bIndex += 4;
+                bIndex += Sizes.ID;
             }
             return bytes;
         }

@@ -860,13 +860,13 @@ namespace LanvaTor.Entities
         private bool BombTest(int entityID)
         {
             ShVault vault = EntityCollections.FindByID<ShVault>(entityID);
-            return InRange(vault) && vault.vaultState == 1 && player.HasItem(player.manager.bomb.index);
+            return InRange(vault) && vault.vaultState == VaultState.Locked && player.HasItem(player.manager.bomb.index);
         }
 
         private void Bomb(int entityID)
         {
             player.TransferItem(DeltaInv.RemoveFromMe, player.manager.bomb.index, 1, true);
-            EntityCollections.FindByID<ShVault>(entityID).svVault.SvSetVault(2);
+            EntityCollections.FindByID<ShVault>(entityID).svVault.SvSetVault(VaultState.Bombing);
             SvAddCrime(CrimeIndex.Bombing, null);
             CheckHeldItems();
         }

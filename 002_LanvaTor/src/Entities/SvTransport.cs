@@ -48,7 +48,7 @@ namespace LanvaTor.Entities
                 // Only the buyer is told about ownership; others see just the state change sent
                 // below.
                 buyer.svPlayer.Send(SvSendType.Self, Channel.Reliable, transportOwnerPacket, entity.ID);
-                transport.state = 1;
+                transport.state = EntityState.Locked;
             }
             else
                 transport.state = initialState;
@@ -159,9 +159,9 @@ namespace LanvaTor.Entities
         protected bool IsBlocked(out RaycastHit raycastHit)
         {
             Transform entityT = transport.GetPositionT();
-            if (Physics.Raycast(entityT.TransformPoint(transport.frontOffset), transport.ActiveController().GetRotationT().forward, out raycastHit, brakeDistance, 1538))
+            if (Physics.Raycast(entityT.TransformPoint(transport.frontOffset), transport.ActiveController().GetRotationT().forward, out raycastHit, brakeDistance, MaskIndex.entityJunctionMask))
             {
-                if (raycastHit.transform.CompareTag("Intersection"))
+                if (raycastHit.transform.CompareTag(ObjectTag.interSectionTag))
                 {
                     // Picks which light axis applies from the vehicle heading; only a result of 2
                     // lets it through.
@@ -170,7 +170,7 @@ namespace LanvaTor.Entities
                     return SceneManager.Instance.GetIntersectionColor(aligned) != 2;
                 }
 
-                if (raycastHit.transform.CompareTag("Junction"))
+                if (raycastHit.transform.CompareTag(ObjectTag.junctionTag))
                 {
                     return Vector3.Dot(entityT.forward, raycastHit.transform.forward) <= -0.5f && transport.manager.HasTraffic(raycastHit.transform);
                 }
@@ -235,7 +235,7 @@ namespace LanvaTor.Entities
         {
             Send(SvSendType.LocalOthers, Channel.Reliable, destroyEffectPacket, transport.ID);
             ExplosionDamage(20, 1500, null);
-            if (Physics.Raycast(transport.GetPosition() + Vector3.up, Vector3.down, out RaycastHit hit, 10, 1))
+            if (Physics.Raycast(transport.GetPosition() + Vector3.up, Vector3.down, out RaycastHit hit, 10, MaskIndex.defaultMask))
                 svManager.AddNewEntity(svManager.firePrefab, transport.GetPlace(), hit.point, Quaternion.identity, false);
         }
 
@@ -243,15 +243,15 @@ namespace LanvaTor.Entities
         {
             // State 1 is the owned state set in SvSetTransportOwner, so owned vehicles never count
             // as abandoned.
-            return !transport.ActiveController() && !(transport.state == 1);
+            return !transport.ActiveController() && !(transport.state == EntityState.Locked);
         }
 
         public override void Despawn()
         {
             // A computer driver is respawned with the vehicle rather than being left behind.
-            ShPlayer owner = transport.ActiveController();
-            if (owner && !owner.isHuman)
-                owner.svPlayer.Respawn();
+            ShPlayer driver = transport.ActiveController();
+            if (driver && !driver.isHuman)
+                driver.svPlayer.Respawn();
 
             base.Despawn();
         }

@@ -34,12 +34,12 @@ namespace LanvaTor.Entities
             vault.SetVault(setting);
             switch(setting)
             {
-                case 2:
+                case VaultState.Bombing:
                     // A new countdown starts each time state 2 is set. Nothing here stops an
                     // earlier one.
                     StartCoroutine(BombVault());
                     break;
-                case 0:
+                case VaultState.Open:
                     // Blast damage, with arguments 12 and 400, is applied at the moment the vault
                     // opens.
                     ExplosionDamage(12f, 400f, null);
@@ -56,11 +56,11 @@ namespace LanvaTor.Entities
             // means a 150 s full cycle.
             yield return new WaitForSeconds(bombTimer);
 
-            SvSetVault(0);
+            SvSetVault(VaultState.Open);
 
             yield return new WaitForSeconds(120f);
 
-            SvSetVault(1);
+            SvSetVault(VaultState.Locked);
         }
     }
 }
