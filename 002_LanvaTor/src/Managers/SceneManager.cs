@@ -194,7 +194,7 @@ namespace LanvaTor.Managers
 			prefabCollection.Clear();
 			foreach (string path in ResourceDB.Instance.prefabArray)
 			{
-				string[] t = path.Split('\\');
+				string[] t = path.Split(Paths.resourcePathSeparator);
 				string name = t[t.Length - 1];
 				int index = name.GetPrefabIndex();
 				if (prefabCollection.ContainsKey(index))
@@ -217,13 +217,13 @@ namespace LanvaTor.Managers
 		{
 			// Custom paths are looked up by prefab index in customObjects and throw if that index
 			// has not been loaded.
-			if (path.StartsWith("Custom"))
+			if (path.StartsWith(Paths.customFolder))
 			{
 				return customObjects[Paths.ResourceFilename(path).GetPrefabIndex()];
 			}
 			else
 			{
-				return Resources.Load<GameObject>(Path.Combine("Prefab/", path));
+				return Resources.Load<GameObject>(Path.Combine(Paths.prefabsDirectory, path));
 			}
 		}
 
@@ -283,7 +283,7 @@ namespace LanvaTor.Managers
 		{
 			// Each required type is removed once any object carries it. Whatever remains after the
 			// loop is missing from every interior and gets logged.
-			HashSet<Type> deserializeRule = new HashSet<Type>()
+			HashSet<Type> requiredTypes = new HashSet<Type>()
 			{
 				typeof(ShJail),
 				typeof(SpawnLocation)
@@ -293,10 +293,10 @@ namespace LanvaTor.Managers
 			StringBuilder builder = new StringBuilder();
 			foreach (GameObject go in allGameObjects)
 			{
-				if (deserializeRule.Count > 0)
+				if (requiredTypes.Count > 0)
 				{
 					List<Type> foundTypes = new List<Type>();
-					foreach (Type type in deserializeRule)
+					foreach (Type type in requiredTypes)
 					{
 						if (go.GetComponent(type))
 						{
@@ -306,7 +306,7 @@ namespace LanvaTor.Managers
 
 					foreach (Type foundType in foundTypes)
 					{
-						deserializeRule.Remove(foundType);
+						requiredTypes.Remove(foundType);
 					}
 				}
 				if (go.GetComponent<Serialized>() is Serialized serial)
@@ -320,7 +320,7 @@ namespace LanvaTor.Managers
 				}
 			}
 
-			foreach (Type missing in deserializeRule)
+			foreach (Type missing in requiredTypes)
 			{
 				Debug.LogError("[SM] Map missing required object: " + missing);
 			}
@@ -388,9 +388,8 @@ namespace LanvaTor.Managers
 			// objects by interior and sibling index.
 			foreach (var pair in childActionPairs)
 			{
-				var localPair = pair;
-				Serialized child = mTransform.GetChild(localPair.childIndex.interiorIndex).GetChild(localPair.childIndex.siblingIndex).GetComponent<Serialized>();
-				localPair.action.Invoke(child);
+				Serialized child = mTransform.GetChild(pair.childIndex.interiorIndex).GetChild(pair.childIndex.siblingIndex).GetComponent<Serialized>();
+				pair.action.Invoke(child);
 			}
 			// The pairs are cleared so that a later map load does not run them again.
 			childActionPairs.Clear();
@@ -493,7 +492,7 @@ namespace LanvaTor.Managers
 
 				// Manifest files and the bundle-index files are skipped because they are not asset
 				// bundles.
-				if (name == "AssetBundles" || name == "TempAsset" || Path.GetExtension(path) == ".manifest")
+				if (name == Paths.folderAssetFile || name == Paths.tempAssetFile || Path.GetExtension(path) == ".manifest")
 				{
 					continue;
 				}
@@ -527,7 +526,7 @@ namespace LanvaTor.Managers
 					GameObject.Destroy(svProp);
 				}
 
-				string snapshotPath = Paths.absoluteCustomSnapshotsPath + go.name + ".png";
+				string snapshotPath = Paths.absoluteCustomSnapshotsPath + go.name + Paths.textureExtension;
 
 				Texture2D snapshotTexture = AssetSnapshot.Render(go);
 				if (snapshotTexture)
@@ -695,14 +694,14 @@ namespace LanvaTor.Managers
 					BPLogger.LogVerbose($"[SM] [{asset.name}] [{index}] Adding relationships..");
 
 					// Add new asset to ResourceDatabase
-					ResourceItem newItem = new ResourceItem(asset.name, "Custom", ResourceItem.Type.Asset);
+					ResourceItem newItem = new ResourceItem(asset.name, Paths.customFolder, ResourceItem.Type.Asset);
 					newItem.AddRelationships();
 				}
 
 				// This runs in both branches, so a custom asset sharing an index with a built-in
 				// prefab replaces that prefab's path. Later map loads then resolve that index
 				// through customObjects.
-				prefabCollection[index] = "Custom\\" + asset.name;
+				prefabCollection[index] = Paths.customFolder + Paths.resourcePathSeparator + asset.name;
 			}
 
 			return checksum;
@@ -834,7 +833,7 @@ namespace LanvaTor.Managers
 			{
 				// "self" points to a component on the same object. Any other name is resolved
 				// globally through its prefab index.
-				if (reference.entityName == "self")
+				if (reference.entityName == Paths.selfReferenceName)
 				{
 					Type refType = Util.EntityScriptFromReference(reference.GetType());
 					targetField.SetValue(target, target.GetComponent(refType));

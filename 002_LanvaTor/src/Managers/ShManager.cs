@@ -140,9 +140,9 @@ namespace LanvaTor.Managers
                 new LanguageFR(6, "fr", "French", "Français"),
                 new LanguageDE(7, "de", "German", "Deutsch")
             };
-            language = languages[Mathf.Clamp(PlayerPrefs.GetInt("Language", 0), 0, languages.Length - 1)];
-            xSensitivity = PlayerPrefs.GetFloat("SensitivityX", xSensitivity);
-            ySensitivity = PlayerPrefs.GetFloat("SensitivityY", ySensitivity);
+            language = languages[Mathf.Clamp(PlayerPrefs.GetInt(PrefsKey.languageKey, 0), 0, languages.Length - 1)];
+            xSensitivity = PlayerPrefs.GetFloat(PrefsKey.xSensitivityKey, xSensitivity);
+            ySensitivity = PlayerPrefs.GetFloat(PrefsKey.ySensitivityKey, ySensitivity);
 
             missions = new Mission[]
             {

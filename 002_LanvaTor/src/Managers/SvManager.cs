@@ -895,13 +895,13 @@ namespace LanvaTor.Managers
 
         public void UpdateWhitelisted()
         {
-            ParseFile(ref whitelisted, Paths.AbsolutePath("whitelist.txt"));
+            ParseFile(ref whitelisted, Paths.AbsolutePath(Paths.whitelistFile));
         }
 
         public void UpdateNPCs()
         {
             var hashSet = new HashSet<string>();
-            ParseFile(ref hashSet, Paths.AbsolutePath("npc_names.txt"));
+            ParseFile(ref hashSet, Paths.AbsolutePath(Paths.npcFile));
             // The order of names follows the set's enumeration, not the file.
             names = new string[hashSet.Count];
             hashSet.CopyTo(names);
@@ -1169,7 +1169,7 @@ namespace LanvaTor.Managers
 
             // A temporary renderer and a flat collider spanning the map bounds at water height
             // exist only while the waypoint groups initialize, and are destroyed right after.
-            var server = gameObject.AddComponent<MeshRenderer>();
+            var serverRenderer = gameObject.AddComponent<MeshRenderer>();
             var serverCollider = gameObject.AddComponent<BoxCollider>();
             var bounds = MonoBehaviourSingleton<SceneManager>.Instance.bounds;
 
@@ -1181,7 +1181,7 @@ namespace LanvaTor.Managers
                 waypointGroup.Initialize(this);
             }
 
-            Destroy(server);
+            Destroy(serverRenderer);
             Destroy(serverCollider);
             // Only active direct children of each place that carry an ShEntity become server
             // entities.

@@ -105,7 +105,7 @@ namespace LanvaTor.Managers
                     destructible.Initialize(false);
                     // Interpolation smooths the rigidbody's rendered motion between physics steps.
                     destructible.rb.interpolation = RigidbodyInterpolation.Interpolate;
-                    if (destructible.CompareTag("TrafficLight"))
+                    if (destructible.CompareTag(Required.ObjectTag.trafficLightTag))
                     {
                         // DeltaAngle maps yaw into [-180, 180] and Abs folds it to 0..180. A yaw
                         // of 270 gives 90 and goes to group 1. A yaw of 200 gives 160 and goes to
@@ -205,10 +205,10 @@ namespace LanvaTor.Managers
                 // factor keeps the row below halfHeight: with a height of 64 and full weather, the
                 // row is 31 rather than 32.
                 int halfHeight = skyTexture.height / 2;
-                int width = (int)(SceneManager.Instance.dayFraction * skyTexture.width);
-                int height = (int)(weatherFraction * halfHeight * 0.9999f);
-                skyColor = skyTexture.GetPixel(width, height);
-                cloudColor = skyTexture.GetPixel(width, height + halfHeight);
+                int column = (int)(SceneManager.Instance.dayFraction * skyTexture.width);
+                int row = (int)(weatherFraction * halfHeight * 0.9999f);
+                skyColor = skyTexture.GetPixel(column, row);
+                cloudColor = skyTexture.GetPixel(column, row + halfHeight);
                 waterColor = new Color(0f, 0.5f, waterTransparency, waterTransparency);
             }
             else
