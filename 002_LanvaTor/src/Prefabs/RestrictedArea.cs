@@ -11,7 +11,7 @@ namespace LanvaTor.Prefabs
         public override bool SendInitial => false;
 
         /// <summary>
-        /// Each entry adds 15 crime to the controller of the vehicle or body, unless that
+        /// Each entry adds a Trespassing crime to the controller of the vehicle or body, unless that
         /// controller is in law enforcement.
         /// </summary>
         protected void OnTriggerEnter(Collider other)
@@ -29,7 +29,7 @@ namespace LanvaTor.Prefabs
                 ShPlayer shPlayer = shMovable.ActiveController();
                 if (shPlayer && shPlayer.job.info.groupIndex != Utility.Jobs.GroupIndex.LawEnforcement)
                 {
-                    shPlayer.svPlayer.SvAddCrime(15, null);
+                    shPlayer.svPlayer.SvAddCrime(Utility.CrimeIndex.Trespassing, null);
                 }
             }
         }

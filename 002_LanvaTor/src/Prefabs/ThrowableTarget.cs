@@ -26,7 +26,7 @@ namespace LanvaTor.Prefabs
                 ShPlayer shPlayer = shThrown.svThrown.thrower;
                 // Pays distance^1.5 rounded, measured from the target to the thrower, so 16 units
                 // gives 64.
-                shPlayer?.TransferMoney(1, Mathf.RoundToInt(Mathf.Pow(Vector3.Distance(positionT.position, shPlayer.GetPosition()), 1.5f)), true);
+                shPlayer?.TransferMoney(Utility.DeltaInv.AddToMe, Mathf.RoundToInt(Mathf.Pow(Vector3.Distance(positionT.position, shPlayer.GetPosition()), 1.5f)), true);
                 // The projectile is removed so that a single throw pays only once.
                 shThrown.Destroy();
             }
