@@ -3,6 +3,7 @@ using LanvaTor.Required;
 using LanvaTor.API;
 using LanvaTor.Managers;
 using LanvaTor.Collections;
+using LanvaTor.Utility;
 
 namespace LanvaTor.Entities
 {
@@ -31,11 +32,11 @@ namespace LanvaTor.Entities
         {
             base.MoveControlled(controller);
             float thrust;
-            if (controller.mode == 2)
+            if (controller.mode == MoveMode.Positive)
             {
                 thrust = thrustStrength;
             }
-            else if (controller.mode == 1)
+            else if (controller.mode == MoveMode.Negative)
             {
                 thrust = thrustStrength * -0.5f;
             }

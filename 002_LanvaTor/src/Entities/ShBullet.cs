@@ -41,7 +41,7 @@ namespace LanvaTor.Entities
                 
                 if (collision.collider.GetComponentInParent<ShMovable>() is ShMovable movable)
                     manager.clManager.hitEffects[movable.GetHitEffect(collision.collider, DamageIndex.Gun)].Execute(contacts[0].point, contacts[0].normal);
-                else if (collision.transform.gameObject.layer == 0)
+                else if (collision.transform.gameObject.layer == LayerIndex.defaultLayer)
                     manager.clManager.debrisBuffer.Execute(contacts[0].point, contacts[0].normal);
             }
         }

@@ -290,7 +290,7 @@ namespace LanvaTor.Entities
 
         public bool IsOutside()
         {
-            return GetPlaceIndex() == 0;
+            return GetPlaceIndex() == PlaceIndex.SpawnPeninsula;
         }
 
         /// <summary>

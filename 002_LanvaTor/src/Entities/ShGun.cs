@@ -75,10 +75,10 @@ namespace LanvaTor.Entities {
 		Vector3 ShootVector() {
 			// Seeding from ammo count plus burst index makes every peer pick the same spread
 			// vector for the same shot without syncing random state.
-			int bli = owner.AmmoCount(this) + currentBurst;
-			var randomVec = manager.randomVector[bli % manager.randomVector.Length];
-			var a = randomVec * accuracy * recoilFactor;
-			return owner.originT.TransformDirection(a.x, a.y, 1);
+			int seed = owner.AmmoCount(this) + currentBurst;
+			var randomVec = manager.randomVector[seed % manager.randomVector.Length];
+			var spread = randomVec * accuracy * recoilFactor;
+			return owner.originT.TransformDirection(spread.x, spread.y, 1);
 		}
 
         public override bool HitCheck(ref RaycastHit hit)
@@ -91,7 +91,7 @@ namespace LanvaTor.Entities {
 			Vector3 vec = ShootVector();
 
 			// Check if the bullet hit anything
-			if(Physics.Raycast(owner.originT.position, vec, out hit, range, 26373))
+			if(Physics.Raycast(owner.originT.position, vec, out hit, range, MaskIndex.allHitscanMask))
             {
 				ShMovable entityHit = hit.collider.GetComponentInParent<ShMovable>();
 
@@ -109,7 +109,7 @@ namespace LanvaTor.Entities {
 					}
 					return true;
 				}
-				else if (manager.isClient && hit.transform.gameObject.layer == 0)
+				else if (manager.isClient && hit.transform.gameObject.layer == LayerIndex.defaultLayer)
 				{
 					// bullet hole
 					manager.clManager.debrisBuffer.Execute(hit.point, hit.normal);

@@ -3,6 +3,7 @@ using LanvaTor.Required;
 using LanvaTor.API;
 using LanvaTor.Managers;
 using LanvaTor.Collections;
+using LanvaTor.Utility;
 
 namespace LanvaTor.Entities
 {
@@ -30,11 +31,11 @@ namespace LanvaTor.Entities
             base.MoveControlled(controller);
             float collective = collectiveStrength;
             // Slow and fast modes scale the lift by the controller's slow and fast input factors.
-            if (controller.mode == 1)
+            if (controller.mode == MoveMode.Negative)
             {
                 collective *= controller.slowInput;
             }
-            else if (controller.mode == 2)
+            else if (controller.mode == MoveMode.Positive)
             {
                 collective *= controller.fastInput;
             }

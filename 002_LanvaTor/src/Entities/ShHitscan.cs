@@ -29,7 +29,7 @@ namespace LanvaTor.Entities
             // The cast starts at the origin with radius 1, so distance is shortened to range -
             // radius. With range 128 the sphere edge reaches 128. Hitting the owner does not
             // count.
-            return Physics.SphereCast(owner.originT.position, radius, owner.originT.forward, out hit, range - radius, 26373) && hit.collider.GetComponentInParent<ShDestroyable>() != owner;
+            return Physics.SphereCast(owner.originT.position, radius, owner.originT.forward, out hit, range - radius, MaskIndex.allHitscanMask) && hit.collider.GetComponentInParent<ShDestroyable>() != owner;
         }
 
         protected override void HitComplete(RaycastHit hit)

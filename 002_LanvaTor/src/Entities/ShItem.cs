@@ -60,9 +60,9 @@ namespace LanvaTor.Entities
 			owner = player;
 			manager = player.manager;
 			// Held items lose colliders so they do not collide with their holder.
-			foreach (var collider2 in GetComponents<Collider>())
+			foreach (var collider in GetComponents<Collider>())
 			{
-				Destroy(collider2);
+				Destroy(collider);
 			}
 			// Each side keeps only its own half: the server drops the client part and the client
 			// drops the server part.
@@ -88,7 +88,7 @@ namespace LanvaTor.Entities
 				if (player.clPlayer.isMain && player.clPlayer.IsFirstPerson())
 				{
 					// The local first-person holder's item goes on layer 2.
-					gameObject.SetLayer(2);
+					gameObject.SetLayer(LayerIndex.firstPersonLayer);
 				}
 				Destroy(svEntity);
 				svEntity = null;
@@ -101,9 +101,9 @@ namespace LanvaTor.Entities
 		{
 			if (!isWorldEntity)
 			{
-				foreach (var collider2 in GetComponents<Collider>())
+				foreach (var collider in GetComponents<Collider>())
 				{
-					Destroy(collider2);
+					Destroy(collider);
 				}
 			}
 			base.DestroyExtras();

@@ -93,7 +93,7 @@ namespace LanvaTor.Entities
         public bool CanSpawn(Vector3 position, Quaternion rotation)
         {
             // Layer mask 1024 is layer 10 only; the bounds box is tested at the target pose.
-            return !Physics.CheckBox(position + bounds.center, bounds.extents, rotation, 1024);
+            return !Physics.CheckBox(position + bounds.center, bounds.extents, rotation, MaskIndex.physicalMask);
         }
 
         public virtual float WaypointRangeSqr()

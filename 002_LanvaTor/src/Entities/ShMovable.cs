@@ -51,8 +51,8 @@ namespace LanvaTor.Entities
         public virtual int GetHitEffect(Collider collider, DamageIndex damageIndex)
         {
             if (damageIndex == DamageIndex.Melee)
-                return 2;
-            return 1;
+                return HitEffectIndex.Blocked;
+            return HitEffectIndex.Sparks;
         }
 
         public override void ShDie()

@@ -26,7 +26,7 @@ namespace LanvaTor.Entities {
 		public bool UpdateHitPoint()
 		{
 			// Reaches 10 units along the owner's aim, on layer mask 1 only.
-			return Physics.Raycast(owner.originT.position, owner.originT.forward, out hitPoint, 10, 1);
+			return Physics.Raycast(owner.originT.position, owner.originT.forward, out hitPoint, 10, MaskIndex.defaultMask);
 		}
 
 		// Returns true on successful hit of a place able area
@@ -34,7 +34,7 @@ namespace LanvaTor.Entities {
 		{
 			// The box is 0.45 of the collider size, slightly under half, so touching surfaces do
 			// not block; the surface normal must not face much below horizontal.
-			return UpdateHitPoint() && !Physics.CheckBox(hitPoint.point + owner.GetPositionT().TransformVector(-colliderCenter.x, colliderCenter.y, -colliderCenter.z), colliderExtents, Quaternion.LookRotation(-owner.GetPositionT().forward), 1) && hitPoint.normal.y > -0.1f;
+			return UpdateHitPoint() && !Physics.CheckBox(hitPoint.point + owner.GetPositionT().TransformVector(-colliderCenter.x, colliderCenter.y, -colliderCenter.z), colliderExtents, Quaternion.LookRotation(-owner.GetPositionT().forward), MaskIndex.defaultMask) && hitPoint.normal.y > -0.1f;
 		}
 
 		public override void InitializeOnPlayer(ShPlayer player)

@@ -40,12 +40,12 @@ namespace LanvaTor.Entities
 
 			foreach (var item in input)
 			{
-				player.TransferItem(2, Util.GetPrefabIndex(item.itemName), item.count, true);
+				player.TransferItem(DeltaInv.RemoveFromMe, Util.GetPrefabIndex(item.itemName), item.count, true);
 			}
 
 			foreach (var item in output)
 			{
-				player.TransferItem(1, Util.GetPrefabIndex(item.itemName), item.count, true);
+				player.TransferItem(DeltaInv.AddToMe, Util.GetPrefabIndex(item.itemName), item.count, true);
 			}
 
 		}

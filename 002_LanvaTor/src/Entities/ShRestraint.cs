@@ -43,7 +43,7 @@ namespace LanvaTor.Entities
             // Restraining a law officer with no wanted level is a crime for the owner. Otherwise,
             // a police bot jails the target at a random jail.
             if (player.job.info.groupIndex == GroupIndex.LawEnforcement && player.wantedLevel == 0)
-                owner.svPlayer.SvAddCrime(1, player);
+                owner.svPlayer.SvAddCrime(CrimeIndex.Obstruction, player);
             else if (!owner.isHuman && owner.job is Police)
                 player.svPlayer.SvSendToJail(Util.GetRandom(manager.jails));
         }

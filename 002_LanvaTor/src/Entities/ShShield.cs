@@ -21,7 +21,7 @@ namespace LanvaTor.Entities
             // instead of the item.
             playerShield = new GameObject();
             // Layer 14 is the server-side collider layer, per the inline note.
-            playerShield.layer = 14; //Server Collider
+            playerShield.layer = LayerIndex.shieldLayer; //Server Collider
             Transform spineCol = playerShield.GetComponent<Transform>();
             spineCol.SetParent(player.GetRotationT(), false);
             spineCol.localRotation = Quaternion.Euler(-9,0,0);

@@ -42,7 +42,7 @@ namespace LanvaTor.Entities
         public override bool IsAccessible(ShPlayer attempter)
         {
             // Unlocked transports are open to all; locked or for-sale ones only to the owner.
-            return state == 0 || owner == attempter;
+            return state == EntityState.Unlocked || owner == attempter;
             //                   e.g. not hijackable ^
         }
 
@@ -102,11 +102,11 @@ namespace LanvaTor.Entities
             ShPlayer controller = ActiveController();
             if (controller)
             {
-                if (controller.mode == 1)
+                if (controller.mode == MoveMode.Negative)
                 {
                     value *= controller.slowInput;
                 }
-                else if (controller.mode == 2)
+                else if (controller.mode == MoveMode.Positive)
                 {
                     value *= controller.fastInput;
                 }
@@ -136,11 +136,11 @@ namespace LanvaTor.Entities
                 absoluteInput = controller.input.x;
                 limit = maxSpeed;
             }
-            if (controller.mode == 1)
+            if (controller.mode == MoveMode.Negative)
             {
                 limit *= controller.slowInput;
             }
-            else if (controller.mode == 2)
+            else if (controller.mode == MoveMode.Positive)
             {
                 limit *= controller.fastInput;
             }

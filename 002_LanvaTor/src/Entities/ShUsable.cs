@@ -80,7 +80,7 @@ namespace LanvaTor.Entities
 			if(ammoItem)
             {
 				// Code 2 in TransferItem removes the single ammo item.
-				owner.TransferItem(2, ammoItem.index, 1, dispatch);
+				owner.TransferItem(DeltaInv.RemoveFromMe, ammoItem.index, 1, dispatch);
 				UpdateInfo(-1);
 			}
 		}

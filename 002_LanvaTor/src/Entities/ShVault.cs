@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 
 using LanvaTor.Managers;
+using LanvaTor.Utility;
 
 namespace LanvaTor.Entities
 {
@@ -11,7 +12,7 @@ namespace LanvaTor.Entities
     public class ShVault : ShEntity
     {
         [NonSerialized]
-        public byte vaultState = 1;
+        public byte vaultState = VaultState.Locked;
 
         public ClVault clVault;
         public SvVault svVault;
@@ -24,7 +25,7 @@ namespace LanvaTor.Entities
             vaultState = newState;
 
             // Only state 0 swings the door open. Both 1 and 2 keep it at its closed rest pose.
-            if (newState == 0)
+            if (newState == VaultState.Open)
             {
                 // Moves the door one unit right and one back, then tips it 90 degrees about X.
                 vaultTransform.localPosition = Vector3.right - Vector3.forward;
