@@ -66,7 +66,7 @@ namespace LanvaTor.Client.Builder
                 // A stored Component (also from Object-typed getters, e.g. a door's other door)
                 // is focused on by its GameObject.
                 if (value is Component component) { MonoBehaviourSingleton<pb_SceneCamera>.Instance.Focus(component.gameObject); }
-                else MonoBehaviourSingleton<pb_SceneCamera>.Instance.Focus((GameObject)(object)value);
+                else MonoBehaviourSingleton<pb_SceneCamera>.Instance.Focus((GameObject)value);
             }
         }
 
@@ -81,7 +81,7 @@ namespace LanvaTor.Client.Builder
             // declaringType. That is null if the object has no such component.
             if (val && IsComponent())
             {
-                GameObject temp = (object)val as GameObject;
+                GameObject temp = val as GameObject;
 
                 if (temp)
                 {

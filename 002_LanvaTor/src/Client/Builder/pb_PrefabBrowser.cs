@@ -9,6 +9,7 @@ using LanvaTor.Utility;
 using LanvaTor.Utility.Callbacks;
 using LanvaTor.Utility.ResourceDB;
 using LanvaTor.Managers;
+using LanvaTor.Required;
 
 namespace LanvaTor.Client.Builder
 {
@@ -121,7 +122,7 @@ namespace LanvaTor.Client.Builder
                     // checks that tag to open it instead of placing it.
                     var folder = new GameObject(item.name);
                     folder.transform.SetParent(mTransform);
-                    folder.tag = "Folder";
+                    folder.tag = ObjectTag.folderTag;
                     InitializeButton(folder, parent);             
                 }
                 else if (item.type == ResourceItem.Type.Asset)

@@ -4,6 +4,7 @@ using UnityEngine.UI;
 using LanvaTor.Utility;
 using LanvaTor.Utility.Callbacks;
 using LanvaTor.Managers;
+using LanvaTor.Required;
 
 namespace LanvaTor.Client.Builder
 {
@@ -48,7 +49,7 @@ namespace LanvaTor.Client.Builder
              
             rawImage = GetComponentInChildren<RawImage>();
 
-            if (asset.CompareTag("Folder"))
+            if (asset.CompareTag(ObjectTag.folderTag))
             {
                 rawImage.texture = pb_BuiltinResource.GetResource<Texture2D>(pb_BuiltinResource.icon_FolderIcon);
                 // Built-in icons are drawn at half size.
@@ -72,7 +73,7 @@ namespace LanvaTor.Client.Builder
         private void Clicked()
         {
             // open folder
-            if (asset.CompareTag("Folder"))
+            if (asset.CompareTag(ObjectTag.folderTag))
             {
                 prefabBrowser.FillBrowser(Path.Combine(prefabBrowser.currentPrefabPath, asset.name), false);
                 return;

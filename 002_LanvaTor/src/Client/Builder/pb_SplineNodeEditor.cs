@@ -16,7 +16,7 @@ namespace LanvaTor.Client.Builder
     {
         private SplineNode _splineNode;
 
-        private pb_TypeInspector previous_inpsector;
+        private pb_TypeInspector previous_inspector;
         private pb_TypeInspector next_inspector;
 
         public override void InitializeGUI(GameObject target)
@@ -25,10 +25,10 @@ namespace LanvaTor.Client.Builder
 
             _splineNode = target.GetComponent<SplineNode>();
 
-            previous_inpsector = pb_InspectorResolver.GetInspector(typeof(Object), 1);
+            previous_inspector = pb_InspectorResolver.GetInspector(typeof(Object), 1);
             next_inspector = pb_InspectorResolver.GetInspector(typeof(Object), 1);
 
-            previous_inpsector.Initialize("Previous Node", mTransform, 
+            previous_inspector.Initialize("Previous Node", mTransform, 
                 new MyCallbackReturnObject(GetPrevious), OnSetPrevious, null, null);
             next_inspector.Initialize("Next Node", mTransform,
                 new MyCallbackReturnObject(GetNext), OnSetNext, null, null);

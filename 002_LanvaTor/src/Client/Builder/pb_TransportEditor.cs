@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.Events;
 using LanvaTor.Entities;
+using LanvaTor.Utility;
 using LanvaTor.Utility.Callbacks;
 
 namespace LanvaTor.Client.Builder
@@ -27,14 +28,14 @@ namespace LanvaTor.Client.Builder
         private object UpdateForSale()
         {
             // For sale means a state of 2. Any other state reads as not for sale.
-            return _transport.state == 2f;
+            return _transport.state == EntityState.ForSale;
         }
 
         private void OnSetForSale(object value)
         {
             bool forSale = (bool)value;
             // Unticking always writes 0, so any other earlier state is replaced, not restored.
-            _transport.state = (byte)(forSale ? 2 : 0);
+            _transport.state = forSale ? EntityState.ForSale : EntityState.Unlocked;
         }
     }
 }

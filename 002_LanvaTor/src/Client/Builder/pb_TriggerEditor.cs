@@ -36,17 +36,17 @@ namespace LanvaTor.Client.Builder
 
             // Identifier
             identifierInspector = pb_InspectorResolver.GetInspector(typeof(string));
-            identifierInspector.Initialize("Identifier", mTransform, new MyCallbackReturnObject(GetIdentifierEvent), OnSetIdentifierEvent, null, null);
+            identifierInspector.Initialize("Identifier", mTransform, new MyCallbackReturnObject(GetIdentifier), OnSetIdentifier, null, null);
 
             // PlayersOnly
             playersOnlyInspector = pb_InspectorResolver.GetInspector(typeof(bool));
-            playersOnlyInspector.Initialize("Players Only", mTransform, new MyCallbackReturnObject(GetPlayersOnlyEvent), OnSetPlayersOnlyEvent, null, null);
+            playersOnlyInspector.Initialize("Players Only", mTransform, new MyCallbackReturnObject(GetPlayersOnly), OnSetPlayersOnly, null, null);
 
             // Color
             colorInspector = pb_InspectorResolver.GetInspector(typeof(Color));
             // Color is read from _trigger.color but written through clTrigger.SetColor. Keep both
             // sides on the same state when changing either.
-            colorInspector.Initialize("Color", mTransform, new MyCallbackReturnObject(GetColorEvent), OnSetColorEvent, null, null);
+            colorInspector.Initialize("Color", mTransform, new MyCallbackReturnObject(GetColor), OnSetColor, null, null);
         }
 
         private object GetEnterEvent() => _trigger.enterEvent;
@@ -63,21 +63,21 @@ namespace LanvaTor.Client.Builder
             _trigger.exitEvent = (string)value;
         }
 
-        private object GetIdentifierEvent() => _trigger.identifier;
-        private void OnSetIdentifierEvent(object value)
+        private object GetIdentifier() => _trigger.identifier;
+        private void OnSetIdentifier(object value)
         {
             _trigger.identifier = (string)value;
         }
 
-        private object GetPlayersOnlyEvent() => _trigger.playersOnly;
-        private void OnSetPlayersOnlyEvent(object value)
+        private object GetPlayersOnly() => _trigger.playersOnly;
+        private void OnSetPlayersOnly(object value)
         {
             // Unboxing needs a non-null bool. A null value throws.
             _trigger.playersOnly = (bool)value;
         }
 
-        private object GetColorEvent() => _trigger.color;
-        private void OnSetColorEvent(object value)
+        private object GetColor() => _trigger.color;
+        private void OnSetColor(object value)
         {
             _trigger.clTrigger.SetColor((Color)value);
         }

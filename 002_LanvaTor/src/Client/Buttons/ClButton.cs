@@ -132,7 +132,7 @@ namespace LanvaTor.Client.Buttons
 
             // witnessType 1 means the witness was killed. With no witness, the label keeps its
             // prefab text.
-            if (offense.witnessType == 1)
+            if (offense.witnessType == WitnessType.Killed)
             {
                 witnessLabel.text = "Killed";
             }

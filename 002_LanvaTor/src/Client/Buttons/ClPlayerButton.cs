@@ -4,6 +4,7 @@ using UnityEngine.UI;
 using LanvaTor.Managers;
 using LanvaTor.Utility;
 using LanvaTor.Utility.Networking;
+using LanvaTor.Utility.Votes;
 using LanvaTor.Client.UI;
 using Action = LanvaTor.Utility.Action;
 
@@ -110,7 +111,7 @@ namespace LanvaTor.Client.Buttons
         /// Vote kick sends an extra byte before the player ID. Restrain, teleport and remove job
         /// send only the ID.
         /// </summary>
-        protected void VoteKickAction() { buttonInfo.manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.StartVote, (byte)1, playerInfo.player.ID); }
+        protected void VoteKickAction() { buttonInfo.manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.StartVote, VoteIndex.Kick, playerInfo.player.ID); }
         /// <summary>
         /// Kick and ban open a further menu instead of messaging the server from here.
         /// </summary>

@@ -98,8 +98,7 @@ namespace LanvaTor.Client.UI
 
         public override void Initialize(ShManager manager, params object[] args)
         {
-            var player = (ShPlayer)args[0];
-            this.player = player;
+            player = (ShPlayer)args[0];
 
             base.Initialize(manager, args);
         }

@@ -24,7 +24,7 @@ namespace LanvaTor.Client.UI
         {
             // Taking is only sent to the server on the reliable channel. The local inventory is
             // not changed here.
-            manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.TransferSearch, (byte)11, index, amount);
+            manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.TransferSearch, DeltaInv.StealFromOther, index, amount);
         }
     }
 }

@@ -13,8 +13,7 @@ namespace LanvaTor.Client.UI
         {
             base.Initialize(manager, args);
             // args[0] must be a string; a missing or non-string argument throws here.
-            var text= (string)args[0];
-            infoText.text = text;
+            infoText.text = (string)args[0];
         }
     }
 }

@@ -21,8 +21,8 @@ namespace LanvaTor.Client.UI
         private ServerInfoPanel currentServerInfoPanel;
         [SerializeField] private DirectConnectMenu directConnectMenu;
         private readonly List<Ping> serverPings = new List<Ping>();
-        private RequestHelper requestHelper1;
-        private RequestHelper requestHelper2;
+        private RequestHelper sourceRequest;
+        private RequestHelper serverlistRequest;
 
         public void ServerInfoPanel(ServerButtonInfo serverButton)
         {
@@ -65,45 +65,45 @@ namespace LanvaTor.Client.UI
         {
             // Kept in a field so Cleanup can abort it while in flight. It is cleared when the
             // request finishes or fails.
-            requestHelper1 = new RequestHelper
+            sourceRequest = new RequestHelper
             {
                 Uri = Util.RandomURL(manager.ServerlistSourceURL),
             };
-            RestClient.Get(requestHelper1).Then(response =>
+            RestClient.Get(sourceRequest).Then(response =>
             {
                 // The response body is the next URL, so surrounding whitespace and newlines are
                 // trimmed before it is requested.
                 FetchServerlist(response.Text.Trim());
-                requestHelper1 = null;
+                sourceRequest = null;
             }).Catch(err =>
             {
                 Debug.Log("[REST] Error Fetching serverlist: " + err);
-                requestHelper1 = null;
+                sourceRequest = null;
             });
         }
 
         private void FetchServerlist(string serverlistURL)
         {
-            requestHelper2 = new RequestHelper
+            serverlistRequest = new RequestHelper
             {
                 Uri = Util.RandomURL(serverlistURL),
             };
-            RestClient.Get(requestHelper2).Then(response =>
+            RestClient.Get(serverlistRequest).Then(response =>
             {
                 StartCoroutine(PingServerlist(response.Text));
-                requestHelper2 = null;
+                serverlistRequest = null;
             }).Catch(err =>
             {
                 Debug.Log("[REST] Error Fetching serverlist: " + err);
-                requestHelper2 = null;
+                serverlistRequest = null;
             });
         }
 
         private void Cleanup()
         {
             // Helpers are null once their request has finished, hence the null-conditional calls.
-            requestHelper1?.Abort();
-            requestHelper2?.Abort();
+            sourceRequest?.Abort();
+            serverlistRequest?.Abort();
             // Coroutines stop before the pings are destroyed. A halted PingServer never reaches
             // its own removal and DestroyPing, so the loop below destroys what it left.
             StopAllCoroutines();

@@ -21,12 +21,12 @@ namespace LanvaTor.Client.UI
         {
             // Giving and taking share the first byte and differ only in the second, both on the
             // reliable channel.
-            manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.TransferShop, (byte)5, index, amount);
+            manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.TransferShop, DeltaInv.MeToOther, index, amount);
         }
 
         public override void TakeAmount(int index, int amount)
         {
-            manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.TransferShop, (byte)6, index, amount);
+            manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.TransferShop, DeltaInv.OtherToMe, index, amount);
         }
     }
 }

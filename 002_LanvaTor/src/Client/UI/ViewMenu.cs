@@ -22,12 +22,12 @@ namespace LanvaTor.Client.UI
         {
             // Giving and taking share the first byte and differ only in the second, both sent
             // reliably.
-            manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.TransferView, (byte)5, index, amount);
+            manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.TransferView, DeltaInv.MeToOther, index, amount);
         }
 
         public override void TakeAmount(int index, int amount)
         {
-            manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.TransferView, (byte)6, index, amount);
+            manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.TransferView, DeltaInv.OtherToMe, index, amount);
         }
     }
 }
