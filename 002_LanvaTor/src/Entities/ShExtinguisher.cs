@@ -20,7 +20,7 @@ namespace LanvaTor.Entities
         public override bool HitCheck(ref RaycastHit hit)
         {
             // Only objects tagged "Fire" count as hits.
-            return base.HitCheck(ref hit) && hit.transform.CompareTag("Fire");
+            return base.HitCheck(ref hit) && hit.transform.CompareTag(ObjectTag.fireTag);
         }
 
         public override void HitEffect(ShDestroyable hitTarget, ShPlayer source, Collider collider)

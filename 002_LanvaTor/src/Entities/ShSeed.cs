@@ -18,7 +18,7 @@ namespace LanvaTor.Entities
         public override bool CanPlace()
         {
 			// Seeds also need a surface tagged Grass.
-			return base.CanPlace() && hitPoint.transform.CompareTag("Grass");
+			return base.CanPlace() && hitPoint.transform.CompareTag(Required.ObjectTag.grassTag);
 		}
 
         protected override void HitComplete(RaycastHit hit)

@@ -1542,7 +1542,7 @@ namespace LanvaTor.Managers
         {
             // Random spawns are parented to place 0 with worldPositionStays false, so their local
             // transform is kept relative to that place.
-            var entity = Instantiate(prefab, MonoBehaviourSingleton<SceneManager>.Instance.places[0].mTransform,
+            var entity = Instantiate(prefab, MonoBehaviourSingleton<SceneManager>.Instance.places[PlaceIndex.SpawnPeninsula].mTransform,
                 false);
             entity.svEntity.randomSpawn = true;
             entity.svEntity.randomJobIndex = randomJobIndex;

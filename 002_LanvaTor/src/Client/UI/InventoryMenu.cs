@@ -167,7 +167,7 @@ namespace LanvaTor.Client.UI
 
         public override void CloseMenu()
         {
-            // Only CloseMenu tells the server; a direct DestroyMenu sends no InventoryClose
+            // Only CloseMenu tells the server; a direct DestroyMenu sends no StopInventory
             // packet.
             manager.clManager.SendToServer(Channel.Reliable, (byte)ReceiveOpcodes.StopInventory);
             base.CloseMenu();

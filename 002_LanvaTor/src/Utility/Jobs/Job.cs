@@ -76,7 +76,7 @@ namespace LanvaTor.Utility.Jobs
                     return true;
                 }
             }
-            // Also returns false when the switch to Combat fails, even though targetEntity has
+            // Also returns false when the switch to Attack fails, even though targetEntity has
             // already been set.
             return false;
         }

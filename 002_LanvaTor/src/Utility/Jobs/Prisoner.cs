@@ -7,7 +7,7 @@ namespace LanvaTor.Utility.Jobs
     {
         public override void ResetJobAI()
         {
-            // Always returns to Normal, ignoring the stop flag.
+            // Always returns to Waypoint, ignoring the stop flag.
             player.svPlayer.SetState(StateIndex.Waypoint);
         }
     }
