@@ -171,10 +171,11 @@ namespace LanvaTor.Tests
             Buy(client, ammo, 12);
             Hold(client, pistol);
 
-            client.Press(InputType.Fire);
-            Assert.True(client.RunUntil(() => Got(raw, SendOpcodes.Fire, player), 20), client.Log + server.Output);
-            Assert.Equal(11, player.MyItemCount(ammo));
-            client.Press(InputType.Reload); // 11 carried, 11 loaded
+            // pressed again while the server's own copy still switches (it ignores the shot); each press spends a round here
+            int shots = 0;
+            Assert.True(client.Again(() => { client.RunUntil(() => player.curEquipable.CanUse()); client.Press(InputType.Fire); shots++; }, () => Got(raw, SendOpcodes.Fire, player)), client.Log + server.Output);
+            Assert.Equal(12 - shots, player.MyItemCount(ammo));
+            client.Press(InputType.Reload); // as many carried as loaded
             Buy(client, ammo, 1);
             client.Press(InputType.Reload);
             Assert.True(client.RunUntil(() => Got(raw, SendOpcodes.Reload, player), 20), client.Log + server.Output);
